@@ -421,7 +421,7 @@ public class BirdRushStage : MonoBehaviour
         // time. A gap within ExcellentTimeDiff counts as excellent.
         float timeDiff = Mathf.Abs(enemy.HitTime - GameData.getTimeFromPosX(m_checkObj.position.x));
         bool excellent = timeDiff <= GameData.ExcellentTimeDiff;
-        enemy.hit(excellent);
+        enemy.hit(excellent, false);
 
         m_rewardMgr.hitEnemy(excellent, enemy.Type);
 
@@ -434,7 +434,7 @@ public class BirdRushStage : MonoBehaviour
             // An excellent hit gives 5 coins for blue or gold birds and 3 for others, and adds to
             // the combo. A normal hit gives 3 for blue or gold and 0 for others, and clears the
             // combo.
-            if(enemy.Type == EnemyManager.EnemyType.BlueBird || 
+            if(enemy.Type == EnemyManager.EnemyType.Bird || 
                 enemy.Type == EnemyManager.EnemyType.GoldBird)
             {
                 coinNum = 5;
@@ -449,7 +449,7 @@ public class BirdRushStage : MonoBehaviour
         else
         {
             fxMgr.addSpriteEffect(FXManager.SpriteEffectType.Hit, hitPos);
-            if (enemy.Type == EnemyManager.EnemyType.BlueBird ||
+            if (enemy.Type == EnemyManager.EnemyType.Bird ||
                 enemy.Type == EnemyManager.EnemyType.GoldBird)
             {
                 coinNum = 3;

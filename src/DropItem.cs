@@ -20,6 +20,7 @@ public class DropItem : MonoBehaviour
     [System.FlagsAttribute]
     public enum DropItemType
     {
+        Na = 0,
         HeadArmor = 1,
         BodyArmor = 2,
         LegArmor = 4,

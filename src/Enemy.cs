@@ -46,7 +46,7 @@ public class Enemy : MonoBehaviour
     bool m_gravityEnable = false;
     bool m_pause = false;
 
-    EnemyManager.EnemyType m_type = EnemyManager.EnemyType.Common;
+    EnemyManager.EnemyType m_type = EnemyManager.EnemyType.Bird;
     public EnemyManager.EnemyType Type
     {
         get { return m_type; }

@@ -304,6 +304,14 @@ public class GameData {
 		Max			= 24,				// 道具數量
 	};
 
+	public static int m_maxItem							= (int)Item.Max;		// PlayerData 的道具數量
+
+	// alltext 裡標籤文字的欄位
+	public static class TextsCSV {
+		public const int ACHIEVEMENT_TEXT				= 0;
+		public const int BESTSCORE_TEXT					= 0;
+	}
+
 	// 素材名稱和素材數量
 	public struct Material {
 		public Material ( int type, int amount ) {

@@ -326,7 +326,7 @@ public class InGameUIPage : UIPage
         {
             if(chestIndex < 3)
             {
-                fxMgr.playAudioEffect(FXManager.AudioEffectType.Arm1 + chestIndex);
+                fxMgr.playAudioEffect(FXManager.AudioEffectType.Get_Dash + chestIndex);
             }
             else
             {

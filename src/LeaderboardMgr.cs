@@ -122,7 +122,7 @@ public class LeaderboardMgr : MonoSingleton<LeaderboardMgr> {
 				break;
 			}
 			PlayerData pd = MonoSingleton<PlayerData>.Instance;
-			long scoreNow = pd.Score;
+			long scoreNow = (long)pd.Score;
 			if ( scoreNow < m_highScore ) {
 				pd.Score = m_highScore;
 				pd.save();

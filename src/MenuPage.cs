@@ -120,7 +120,7 @@ public class MenuPage : MonoBehaviour
 		var playerData = MonoSingleton<PlayerData>.Instance;
 		for (int i=0;i<length;++i) {
 			toret.Add(true);
-			var curLevel = (int)playerData.getItem(GameData.Item.SUIT_0 + i);
+			var curLevel = (int)playerData.getItem((int)GameData.Item.Suit1 + i);
 			// Indexes by the current level. With 11 levels (0..10) loaded, a level above 10 would
 			// fall outside the list.
 			var suit = SuitsMaterialList[i][curLevel];
@@ -181,7 +181,7 @@ public class MenuPage : MonoBehaviour
 		for (int i=0, loopEnd=6; i < loopEnd; ++i) {
 			GUILayout.BeginHorizontal();		
 
-			var curLevel = (int)playerData.getItem(GameData.Item.SUIT_0 + i);
+			var curLevel = (int)playerData.getItem((int)GameData.Item.Suit1 + i);
 			GUILayout.Label("Suit_"+i + " Level : " + curLevel);
 			var debugText = string.Empty;
 			var suit = m_suitsMaterialList[i][curLevel];
@@ -196,7 +196,7 @@ public class MenuPage : MonoBehaviour
 			if (GUILayout.Button("LevelUP")) {
 				// Level 10 is the cap, matching the 11 rows (0..10) that load() reads per suit.
 				if (curLevel < 10 && isEnough) {
-					playerData.setItem(GameData.Item.SUIT_0 + i, curLevel+1);
+					playerData.setItem((int)GameData.Item.Suit1 + i, curLevel+1);
 					foreach (var material in suit.Data) {
 						playerData.setItem(material.Type, playerData.getItem(material.Type) - material.Amount);
 					}
@@ -322,7 +322,7 @@ public class MenuPage : MonoBehaviour
 		}
 
 		var curSuit = playerData.CurSuit;
-		var curLevel = (int)playerData.getItem(GameData.Item.SUIT_0 + curSuit);
+		var curLevel = (int)playerData.getItem((int)GameData.Item.Suit1 + curSuit);
 		for (int i = 0; i < GameData.SuitSize; ++i) {
 			GameObject g = m_suits [i];
 			Common.setActiveRecursively (g, i == curSuit);

@@ -411,7 +411,7 @@ public class StageManager : MonoBehaviour{
                 float time = m_curStageMaxTime + node.time;
                 
                 BlockData.Node node1 = goldBirdCheck(node);
-                bool useAppearSound = node1.enemyType == EnemyManager.EnemyType.GoldBird;
+                bool useAppearSound = node1.enemyType == (int)EnemyManager.EnemyType.GoldBird;
                 // Only the first enemy of a warning block plays the warning sound. hasWarning
                 // blocks the rest.
                 bool useWarningSound = blockData.m_warning && !hasWarning;
@@ -438,9 +438,9 @@ public class StageManager : MonoBehaviour{
     private BlockData.Node goldBirdCheck(BlockData.Node node)
     {
         var dest = node;
-        if(node.enemyType == EnemyManager.EnemyType.Giraffe)
+        if(node.enemyType == (int)EnemyManager.EnemyType.Giraffe)
         {
-            node.dropItemFlag = DropItem.DropItemType.Na;
+            node.dropItemFlag = (int)DropItem.DropItemType.Na;
         }
         else
         {
@@ -450,7 +450,7 @@ public class StageManager : MonoBehaviour{
         // A gold bird needs four things: none yet in this background, the background timer below
         // GoldBirdSceneTime, no chest held, and a roll at GoldBirdDropRate scaled by the suit
         // bonus out of 10000.
-        if (node.enemyType == EnemyManager.EnemyType.Giraffe &&
+        if (node.enemyType == (int)EnemyManager.EnemyType.Giraffe &&
             ! m_hasDropGoldBird &&
             m_backgroundTimer < GameData.GoldBirdSceneTime && 
             (!m_rewardMgr.HasChest) &&
@@ -459,10 +459,10 @@ public class StageManager : MonoBehaviour{
             // A new node is built so that a GoldBird type is never written back into the shared
             // block data.
             dest = new BlockData.Node(node);
-            dest.enemyType = EnemyManager.EnemyType.GoldBird;
+            dest.enemyType = (int)EnemyManager.EnemyType.GoldBird;
             // 128 * 2^k gives 128, 256 or 512 for group 0, 1 or 2. These are the chest type IDs
             // that OnChestContect maps to levels 1 to 3.
-            dest.dropItemFlag = (DropItem.DropItemType)(128 * (int)Mathf.Pow(2, Common.randomGroup(GameData.GoldBridChestRate)));
+            dest.dropItemFlag = (int)(DropItem.DropItemType)(128 * (int)Mathf.Pow(2, Common.randomGroup(GameData.GoldBridChestRate)));
             // Limits gold birds to one per background. checkBackground resets the flag.
             m_hasDropGoldBird = true;
         }

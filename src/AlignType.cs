@@ -1,0 +1,6 @@
+public enum AlignType
+{
+    Left,
+    Center,
+    Right,
+}
