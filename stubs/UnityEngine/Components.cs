@@ -154,6 +154,12 @@ namespace UnityEngine
 
         internal virtual Vector2 BoxSize { get { return new Vector2(0, 0); } }
 
+        internal bool Contains(Vector3 p)
+        {
+            Vector3 c = transform.position + (Vector3)offset, s = transform.localScale;
+            return Math.Abs(p.x - c.x) <= Math.Abs(BoxSize.x * s.x) / 2f && Math.Abs(p.y - c.y) <= Math.Abs(BoxSize.y * s.y) / 2f;
+        }
+
         internal bool Overlaps(Collider2D other)
         {
             Vector3 a = transform.position + (Vector3)offset, b = other.transform.position + (Vector3)other.offset;

@@ -36,14 +36,15 @@ namespace UnityEngine
         /// <summary>Empties the scene and the engine state (a new run, or a test's own world).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in s_scene.ToArray()) go.m_destroyed = true;
-            foreach (MonoBehaviour b in s_behaviours) b.m_destroyed = true;
+            foreach (GameObject go in s_scene.ToArray())
+                if (!go.m_destroyed && go.transform.parent == null) Destroy(go, true);
             s_scene.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear();
             s_pendingDestroy.Clear(); s_pendingLoads.Clear(); s_contacts.Clear();
             Time.Reset();
             Input.Reset();
             QuitRequested = false;
             ExceptionCount = 0;
+            s_pressed = s_lastTouchOver = null;
             BeforeFrame = null;
         }
 
@@ -493,6 +494,7 @@ namespace UnityEngine
             Time.Advance(deltaTime);
             if (BeforeFrame != null) BeforeFrame();
             LoadLevels();
+            MouseMessages();
             foreach (MonoBehaviour b in Running())
                 if (!b.m_started) { b.m_started = true; Message(b, "Start"); }
             foreach (MonoBehaviour b in Running()) Message(b, "FixedUpdate");
@@ -514,6 +516,41 @@ namespace UnityEngine
         {
             for (float t = 0; t < seconds - 1e-5f && !QuitRequested; t += frameTime) Step(frameTime);
         }
+
+        static GameObject s_pressed;
+
+        // A touch acts as the mouse: OnMouseDown on the collider under the finger when it lands,
+        // OnMouseUp when it lifts, and OnMouseUpAsButton when it lifts over the same collider.
+        static void MouseMessages()
+        {
+            GameObject under = null;
+            Camera cam = Camera.main;
+            if (Input.touchCount > 0 && cam != null)
+            {
+                Vector3 p = cam.ScreenToWorldPoint(Input.GetTouch(0).position);
+                foreach (GameObject go in s_scene)
+                {
+                    Collider2D c = go.activeInHierarchy ? go.GetComponent<Collider2D>() : null;
+                    if (c != null && c.enabled && c.Contains(p)) under = go;
+                }
+            }
+            if (Input.touchCount > 0 && s_pressed == null && under != null)
+            {
+                s_pressed = under;
+                SendMessage(under, "OnMouseDown", null);
+            }
+            else if (Input.touchCount == 0 && s_pressed != null)
+            {
+                GameObject pressed = s_pressed;
+                s_pressed = null;
+                if (pressed == null) return;
+                SendMessage(pressed, "OnMouseUp", null);
+                if (s_lastTouchOver == pressed) SendMessage(pressed, "OnMouseUpAsButton", null);
+            }
+            if (Input.touchCount > 0) s_lastTouchOver = under;
+        }
+
+        static GameObject s_lastTouchOver;
 
         // 2D triggers: OnTriggerEnter2D when the boxes of two active colliders begin to overlap and
         // at least one of them is a trigger.

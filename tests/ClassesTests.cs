@@ -1,0 +1,230 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Soomla.Store;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The rules of the game's own helper classes that the jobs rest on.</summary>
+public class ClassesTests : World
+{
+    [Fact]
+    public void CsvCursorReadsOnFromTheLastCellRead()
+    {
+        CSVLoader csv = new CSVLoader();
+        csv.setAllStr("a,1,2.5,x\r\nb,\"one, two\",3\n");
+        Assert.True(csv.searchKey("a"));
+        Assert.Equal(3, csv.getParameterCount());
+        Assert.Equal(1, csv.getInt());
+        Assert.Equal(2.5f, csv.getFloat());
+        Assert.Equal("x", csv.getString());
+        Assert.Equal(2.5f, csv.searchKey("a") ? float.Parse(csv.getString(1), System.Globalization.CultureInfo.InvariantCulture) : 0);
+        Assert.Equal("x", csv.getString());
+        Assert.Equal("def", csv.getString(7, "def"));
+        Assert.True(csv.searchKey("b"));
+        Assert.Equal("one, two", csv.getString(0));
+        Assert.Equal(3, csv.getInt());
+        Assert.False(csv.searchKey("c"));
+    }
+
+    [Fact]
+    public void PlayerDataSaveIsReadBackExactlyAfterARestart()
+    {
+        PlayerData pd = Make<PlayerData>();
+        pd.load();
+        pd.addCoin(1234);
+        pd.setItem((int)GameData.Item.Suit3, 7);
+        pd.setItem((int)GameData.Item.Scene2_leg, 0.1f);
+        pd.CurSuit = 2;
+        pd.Score = 98765.5f;
+        pd.Language = "EN, \"quoted\"";
+        pd.FinishInGameTutorial = true;
+        pd.RiceBallUseTime = new DateTime(2026, 12, 14, 10, 11, 12, DateTimeKind.Utc);
+        pd.useRiceBall(2, pd.RiceBallUseTime);
+        string saved = Common.toString(pd);
+
+        Engine.Reset();
+        PlayerData again = Make<PlayerData>();
+        again.load();
+        Assert.Equal(saved, Common.toString(again));
+        Assert.Equal(1234, again.getCoin());
+        Assert.Equal(7, again.getSuitLevel(2));
+        Assert.Equal(0.1f, again.getItem((int)GameData.Item.Scene2_leg));
+        Assert.Equal(2, again.CurSuit);
+        Assert.Equal("EN, \"quoted\"", again.Language);
+        Assert.Equal(GameData.MaxRiceBall - 2, again.CurRiceBallNumber);
+        Assert.Equal(pd.RiceBallUseTime, again.RiceBallUseTime);
+    }
+
+    [Fact]
+    public void AnEmptySaveStartsANewPlayer()
+    {
+        PlayerData pd = Make<PlayerData>();
+        Common.fromString(pd, "");
+        pd.load();
+        Assert.Equal(1, pd.getSuitLevel(0));
+        Assert.Equal("TW", pd.Language);
+        Assert.Equal(GameData.MaxRiceBall, pd.CurRiceBallNumber);
+    }
+
+    [Fact]
+    public void MiniJsonReadsTheAdSettingsAndWritesTheLogLists()
+    {
+        IDictionary dict = Common.fromMiniJson("{\"android\": {\"2.0.11\": {\"AdColony\": \"False\", \"n\": [1, 2.5, true, null]}}}") as IDictionary;
+        IDictionary version = (IDictionary)((IDictionary)dict["android"])["2.0.11"];
+        Assert.Equal("False", version["AdColony"]);
+        Assert.Equal(new List<object> { 1L, 2.5, true, null }, version["n"]);
+        Assert.Null(Common.fromMiniJson("<html>not json</html>"));
+        Assert.Equal("[3,0,12]", Common.toMiniJson(new List<int> { 3, 0, 12 }));
+    }
+
+    [Fact]
+    public void ChanceRollsFollowTheirWeights()
+    {
+        for (int i = 0; i < 50; i++)
+        {
+            Assert.Equal(1, Common.randomGroup(new float[] { 0, 100, 0 }));
+            Assert.False(Common.random(0, 1000));
+            Assert.True(Common.random(1000, 1000));
+        }
+        int[] counts = new int[2];
+        for (int i = 0; i < 2000; i++) counts[Common.randomGroup(new float[] { 1, 3 })]++;
+        Assert.InRange(counts[1], 1300, 1700);
+    }
+
+    [Fact]
+    public void NamedChildrenAreFoundAndShownOneAtATime()
+    {
+        GameObject root = new GameObject("root");
+        GameObject a = new GameObject("1"), b = new GameObject("2"), deep = new GameObject("Hint");
+        a.transform.parent = root.transform;
+        b.transform.parent = root.transform;
+        deep.transform.parent = b.transform;
+        b.SetActive(false);
+        Assert.Same(deep, Common.deepFind(root, "Hint"));
+        Assert.Null(Common.find(root, "Hint"));
+        Assert.Null(Common.deepFind(root, "none"));
+        Common.setChildInaciveButThis(root, "2");
+        Assert.False(a.activeSelf);
+        Assert.True(b.activeSelf);
+        Assert.Equal("02:05", Common.TimeStr(125.4f));
+    }
+
+    [Fact]
+    public void AchievementLevelsUpIsClaimedOnceAndKeepsItsProgress()
+    {
+        PlayerData pd = Make<PlayerData>();
+        pd.load();
+        AchievementSys achi = AchievementSys.Instance;
+        achi.init();
+        Assert.Equal(10, achi.Number);
+        achi.addValue(AchievementSys.Type.Hit, 9);
+        Assert.False(achi.hasAnyLevelUp());
+        achi.addValue(AchievementSys.Type.Hit, 1);
+        Assert.True(achi.hasLevelUp(0));
+        Assert.Equal(100, achi.getRewardAmount(0));
+
+        achi.applyReward(0);
+        Assert.Equal(100, pd.getCoin());
+        Assert.Equal(1, achi.getLevel(0));
+        Assert.False(achi.hasLevelUp(0));
+        achi.applyReward(0);
+        Assert.Equal(100, pd.getCoin());
+
+        achi.addValue(AchievementSys.Type.Strike, 10);
+        int riceBalls = pd.CurRiceBallNumber;
+        achi.applyReward(1);
+        Assert.Equal(riceBalls + 1, pd.CurRiceBallNumber);
+
+        achi.init();
+        Assert.Equal(10, achi.getValue(0));
+        Assert.Equal(1, achi.getLevel(0));
+        Assert.Equal(0, achi.getLvMaxCount());
+    }
+
+    [Fact]
+    public void PoolHandsBackWhatWasReturned()
+    {
+        GameObject prefab = new GameObject("coin");
+        prefab.AddComponent<SpriteRenderer>();
+        ReuseManager pool = new ReuseManager();
+        GameObject first = pool.get(prefab) as GameObject;
+        Assert.Equal("coin(Clone)", first.name);
+        GameObject second = pool.get(prefab) as GameObject;
+        Assert.NotSame(first, second);
+        pool.back(first);
+        Assert.Same(first, pool.get(prefab));
+        pool.back(second.GetComponent<SpriteRenderer>());
+        Assert.Same(second, pool.get(prefab));
+        pool.back(second);
+        pool.clear();
+        Assert.NotSame(second, pool.get(prefab));
+    }
+
+    [Fact]
+    public void OnlyAPaidPurchaseCreditsRiceBalls()
+    {
+        PlayerData pd = Make<PlayerData>();
+        pd.load();
+        IAPManager iap = Make<IAPManager>();
+        iap.init();
+        Assert.True(iap.Available);
+        Assert.Equal(5, iap.ItemDict.Count);
+        Assert.Equal("$30.00", iap.ItemDict[IAPManager.SELSATIA_RICEBALL_PACK2].MarketPriceAndCurrency);
+        int before = pd.CurRiceBallNumber;
+
+        iap.purchase(IAPManager.SELSATIA_RICEBALL_PACK2);
+        Engine.Run(1f);
+        Assert.Equal(before, pd.CurRiceBallNumber);
+
+        SoomlaStore.CompletePurchaseForTest();
+        Assert.Equal(before + 85, pd.CurRiceBallNumber);
+        Engine.Reset();
+        PlayerData saved = Make<PlayerData>();
+        saved.load();
+        Assert.Equal(before + 85, saved.CurRiceBallNumber);
+    }
+
+    [Fact]
+    public void ContactIsReportedOnlyWhileEnabled()
+    {
+        GameObject enemy = new GameObject("enemy");
+        enemy.AddComponent<BoxCollider2D>().isTrigger = true;
+        CollisionBehaviour cb = enemy.AddComponent<CollisionBehaviour>();
+        GameObject hitbox = new GameObject("punch");
+        hitbox.tag = "col_provider";
+        hitbox.AddComponent<BoxCollider2D>();
+        hitbox.transform.position = new Vector3(5, 0, 0);
+        List<GameObject> contacts = new List<GameObject>();
+        cb.OnContact += c => contacts.Add(c.OtherObj);
+
+        Engine.Step(0.02f);
+        Assert.Empty(contacts);
+        hitbox.transform.position = new Vector3(0.5f, 0, 0);
+        Engine.Run(0.1f, 0.02f);
+        Assert.Equal(new[] { hitbox }, contacts);
+        Assert.Equal("col_provider", cb.OtherObj.tag);
+
+        hitbox.transform.position = new Vector3(5, 0, 0);
+        Engine.Step(0.02f);
+        cb.enabled = false;
+        hitbox.transform.position = Vector3.zero;
+        Engine.Step(0.02f);
+        Assert.Single(contacts);
+    }
+
+    [Fact]
+    public void HopEndsWhereItBegan()
+    {
+        JumpTween hop = Make<JumpTween>();
+        hop.m_targetPos = new Vector3(0, 50, 0);
+        hop.m_totalTime = 0.25f;
+        hop.play();
+        Engine.Run(0.125f);
+        Assert.True(hop.IsPlaying);
+        Assert.InRange(hop.transform.localPosition.y, 45f, 50f);
+        Engine.Run(0.2f);
+        Assert.False(hop.IsPlaying);
+        Assert.Equal(Vector3.zero, hop.transform.localPosition);
+    }
+}
