@@ -33,6 +33,9 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> SceneObjects() { return s_scene.ToArray(); }
 
+        /// <summary>The scene's root objects, in the order they were made.</summary>
+        public static List<GameObject> Roots() { return s_scene.FindAll(go => go.transform.parent == null); }
+
         /// <summary>Empties the scene and the engine state (a new run, or a test's own world).</summary>
         public static void Reset()
         {
@@ -184,6 +187,7 @@ namespace UnityEngine
 
         internal static Object Instantiate(Object original)
         {
+            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject;
             if (original is Component) source = ((Component)original).gameObject;
             if (source == null)

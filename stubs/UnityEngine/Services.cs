@@ -187,6 +187,12 @@ namespace UnityEngine
             string file = Path.Combine(Root, path);
             foreach (string ext in s_textExtensions)
                 if (File.Exists(file + ext)) asset = new TextAsset { name = Path.GetFileName(path), m_text = File.ReadAllText(file + ext) };
+            if (File.Exists(file + ".prefab"))
+            {
+                asset = Views.LoadView(File.ReadAllText(file + ".prefab"));
+                asset.name = Path.GetFileName(path);
+            }
+            if (File.Exists(file + ".asset")) asset = Views.LoadAsset(Path.GetFileName(path), File.ReadAllText(file + ".asset"));
             if (asset == null) Debug.LogWarning("Resources.Load: nothing at " + path);
             s_cache[path] = asset;
             return asset;
