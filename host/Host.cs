@@ -18,6 +18,7 @@ public static class Host
 {
     public const float FrameTime = 1f / 60f;
     const float AfterInput = 0.1f;
+    const float OffScreen = 1500f;
 
     /// <summary>The boot scene: the camera and FXManager from their views, and one object kept
     /// across scenes with FlowManager and the managers it finds; activating it wakes FlowManager,
@@ -130,6 +131,9 @@ public static class Host
             TextMesh mesh = go.GetComponent<TextMesh>();
             if (go.GetComponent<UIWidget>() == null && go.GetComponent<UIButton>() == null && go.GetComponent<UIToggle>() == null
                 && go.GetComponent<UIEventListener>() == null && mesh == null && go.GetComponent<ClickBehaviour>() == null) continue;
+            // A page slid off the screen (NGUI pages hide by moving away) is not on the screen.
+            Vector3 p = t.position;
+            if (Mathf.Abs(p.x) > OffScreen || Mathf.Abs(p.y) > OffScreen) continue;
             string text = label != null ? label.text : mesh != null ? mesh.text : null;
             sb.Append(PathOf(t));
             if (go.GetComponent<UIToggle>() != null) sb.Append(go.GetComponent<UIToggle>().value ? " [x]" : " [ ]");

@@ -57,8 +57,7 @@ public class AchievementPage : UIPage
 
     public override void pageShow()
     {
-        // Starts at 1, so row 0 is not refreshed on show; refrashList covers all rows from 0.
-        for (int i = m_achiSys.Number, j = 1; j < i; j++)
+        for (int i = m_achiSys.Number, j = 0; j < i; j++)
         {
             m_itemList[j].init(j);
         }

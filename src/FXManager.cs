@@ -130,9 +130,7 @@ public class FXManager : MonoSingleton<FXManager>
 		m_coinAudioSource.playOnAwake = false;
 		this.m_coinAudioSource.volume = 0.05f;
 
-		// The sound setting is applied and then overwritten, so sound is always on after Start.
 		this.Enable = GameData.m_soundEnable;
-		m_enable = true;
 		this.m_reuseMgr.NGUIObj = true;
 		this.m_reuseMgr.Parent = this.gameObject;
 		this.m_omamoriTweenColor = this.m_omamoriGO.GetComponent<TweenColor>();

@@ -7,8 +7,10 @@
 // arrays, objects for [Serializable] classes, and references: "path" (an object of the same view,
 // "" or "." being its root), "path#Type" (a component on it), "res:Name" (another asset). A sprite,
 // clip, texture, material or font is its name: a blank placeholder. Behaviours take "enabled".
-// A reference field that the view leaves empty is filled with a blank, inactive child named after
-// the field, holding a component of the field's type; arrays and lists start empty.
+// "path#Type:1" is the second such component. A reference field that the view leaves empty, of
+// type GameObject (a blank inactive child) or of an engine or NGUI component type (a blank active
+// child holding it), is filled with a child named after the field; arrays and lists start empty.
+// Fields of the game's own component types stay empty, as "None" in the inspector.
 // A ScriptableObject (NAME.asset) is JSON {"type": "ClassName", field: value, ...}.
 using System;
 using System.Collections;
@@ -131,7 +133,7 @@ namespace UnityEngine
                         if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
                         else if (ft.IsGenericType) f.SetValue(target, Activator.CreateInstance(ft));
                         else if (ft == typeof(GameObject) && owner != null && depth < 3) f.SetValue(target, Blank(owner, f.Name, null));
-                        else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && owner != null && depth < 3)
+                        else if (Fillable(ft) && owner != null && depth < 3)
                         {
                             Component c = Blank(owner, f.Name, ft).GetComponent(ft);
                             f.SetValue(target, c);
@@ -145,10 +147,22 @@ namespace UnityEngine
                     }
             }
 
+            static readonly Type[] s_fillable = { typeof(UIRect), typeof(UIButtonColor), typeof(UIToggle), typeof(UIScrollView),
+                typeof(UIGrid), typeof(UIProgressBar), typeof(UIRoot), typeof(UISpriteAnimation), typeof(UITweener), typeof(SpringPosition) };
+
+            static bool Fillable(Type t)
+            {
+                if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract) return false;
+                if (!typeof(MonoBehaviour).IsAssignableFrom(t)) return true;
+                foreach (Type f in s_fillable)
+                    if (f.IsAssignableFrom(t)) return true;
+                return false;
+            }
+
             static GameObject Blank(Component owner, string name, Type component)
             {
                 GameObject go = new GameObject(name, false);
-                go.m_activeSelf = false;
+                go.m_activeSelf = component != null;
                 go.layer = owner.gameObject.layer;
                 go.transform.SetParent(owner.transform, false);
                 if (component != null && component != typeof(Transform)) go.Attach((Component)Activator.CreateInstance(component, true));
@@ -206,13 +220,20 @@ namespace UnityEngine
                            && !typeof(ScriptableObject).IsAssignableFrom(type);
                 if (art) return Placeholder(type, r);
                 string path = r, typeName = null;
-                int hash = r.IndexOf('#');
+                int hash = r.IndexOf('#'), nth = 0;
                 if (hash >= 0) { path = r.Substring(0, hash); typeName = r.Substring(hash + 1); }
+                if (typeName != null && typeName.Contains(":"))
+                {
+                    nth = int.Parse(typeName.Substring(typeName.IndexOf(':') + 1));
+                    typeName = typeName.Substring(0, typeName.IndexOf(':'));
+                }
                 Transform t = path == "" || path == "." ? Root.transform : Root.transform.Find(path);
                 if (t == null) throw new InvalidOperationException("view " + Root.name + " has no object " + path);
                 Type want = typeName != null ? FindType(typeName) : type == typeof(Object) ? typeof(GameObject) : type;
                 if (want == typeof(GameObject)) return t.gameObject;
-                Component c = t.gameObject.GetComponent(want);
+                Component c = null;
+                foreach (Component each in t.gameObject.m_components)
+                    if (want.IsInstanceOfType(each) && nth-- == 0) { c = each; break; }
                 if (c == null) throw new InvalidOperationException("view object " + path + " has no " + want.Name);
                 return c;
             }
