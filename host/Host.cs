@@ -120,10 +120,18 @@ public static class Host
         return null;
     }
 
-    /// <summary>The screen: each active UI object's path, with its label text.</summary>
+    /// <summary>The screen: each active UI object's path, with its label text; then the world's
+    /// sprites that can be touched or hit (enemies, drops), with their place seen from the camera.</summary>
     public static string Show()
     {
-        StringBuilder sb = new StringBuilder();
+        StringBuilder sb = new StringBuilder(), world = new StringBuilder();
+        Camera cam = Camera.main;
+        foreach (Transform t in Active())
+        {
+            if (cam == null || t.GetComponent<Collider2D>() == null || t.GetComponent<SpriteRenderer>() == null) continue;
+            Vector3 p = t.position - cam.transform.position;
+            world.Append(PathOf(t)).AppendFormat(CultureInfo.InvariantCulture, " @ x {0:+0.0;-0.0} y {1:0.0}\n", p.x, t.position.y);
+        }
         foreach (Transform t in Active())
         {
             GameObject go = t.gameObject;
@@ -140,6 +148,6 @@ public static class Host
             if (!string.IsNullOrEmpty(text)) sb.Append(": ").Append(text.Replace("\n", "\\n"));
             sb.Append('\n');
         }
-        return sb.ToString();
+        return sb.Append(world).ToString();
     }
 }

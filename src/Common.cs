@@ -82,28 +82,37 @@ public static class Common
     }
 
     /// <summary>
-    /// The first object with this name anywhere below root, active or not, or null.
+    /// The first object below root, active or not, whose name contains this text ("head" finds
+    /// "armor_head(Clone)"), or null.
     /// </summary>
     public static GameObject deepFind(GameObject root, string name)
     {
+        return deepFind(root, name, false);
+    }
+
+    /// <summary>
+    /// As deepFind, with the whole name matching.
+    /// </summary>
+    public static GameObject deepFindS(GameObject root, string name)
+    {
+        return deepFind(root, name, true);
+    }
+
+    private static GameObject deepFind(GameObject root, string name, bool same)
+    {
         foreach (Transform child in root.transform)
         {
-            if (child.name == name)
+            if (same ? child.name == name : child.name.Contains(name))
             {
                 return child.gameObject;
             }
-            GameObject found = deepFind(child.gameObject, name);
+            GameObject found = deepFind(child.gameObject, name, same);
             if (found != null)
             {
                 return found;
             }
         }
         return null;
-    }
-
-    public static GameObject deepFindS(GameObject root, string name)
-    {
-        return deepFind(root, name);
     }
 
     public static void setActiveRecursively(GameObject go, bool active)

@@ -177,14 +177,12 @@ public class Reward : MonoBehaviour {
 	}
 	
 	
-	/// <summary>
-	/// updateDoubleTimer is not called from here, so the double state never expires on its own.
-	/// </summary>
 	void Update () {
         if (m_pause)
         {
             return;
         }
+        updateDoubleTimer();
 	}
 
 

@@ -18,6 +18,8 @@ public abstract class World : IDisposable
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", m_prefs);
         Environment.SetEnvironmentVariable("WWW_SERVER", null);
         Engine.Reset();
+        UnityEngine.Random.seed = 1;
+        GameData.m_playPrestartTutorial = false;
     }
 
     public void Dispose()
@@ -40,6 +42,58 @@ public abstract class World : IDisposable
         Engine.Run(5f, Host.FrameTime);
         Assert.Equal(FlowManager.Flow.Menu, FlowManager.Instance.m_curFlow);
         return Object.FindObjectOfType(typeof(PrestartMainPage)) as PrestartMainPage;
+    }
+
+    /// <summary>From the menu, the start button twice (no items bought), then the stage's
+    /// opening wait.</summary>
+    protected static StageManager BootToGame(Action<PlayerData> save = null)
+    {
+        BootToMenu(save);
+        Tap("StartButton", "StartButton");
+        StageManager stage = null;
+        for (int i = 0; i < 300 && stage == null; i++)
+        {
+            Engine.Step(Host.FrameTime);
+            stage = Object.FindObjectOfType(typeof(StageManager)) as StageManager;
+        }
+        Assert.Equal(FlowManager.Flow.Game, FlowManager.Instance.m_curFlow);
+        return stage;
+    }
+
+    /// <summary>Plays on for the simulated seconds, touching each enemy's height on the screen as it
+    /// comes within one frame of the check point (a strike), when attack says so; stops early, with
+    /// true, once until holds.</summary>
+    protected static bool Play(float seconds, Func<Enemy, bool> attack = null, Func<bool> until = null)
+    {
+        StageManager stage = Object.FindObjectOfType(typeof(StageManager)) as StageManager;
+        bool touched = false;
+        for (float t = 0; t < seconds - 1e-4f && !Engine.QuitRequested; t += Host.FrameTime)
+        {
+            Vector2? touch = null;
+            GameObject root = GameObject.Find(GameData.m_enemyRootName);
+            if (root != null && stage != null && !touched)
+            {
+                float step = GameData.m_cameraTransTween.m_velocity.x * Host.FrameTime;
+                foreach (Transform e in root.transform)
+                {
+                    Enemy enemy = e.GetComponent<Enemy>();
+                    float dx = e.position.x - stage.m_checkObj.position.x;
+                    if (e.gameObject.activeSelf && !enemy.Dead && enemy.collider2D.enabled && dx > 0 && dx <= 1.5f * step
+                        && (attack == null || attack(enemy)))
+                        touch = Camera.main.WorldToScreenPoint(e.position);
+                }
+            }
+            touched = touch != null;
+            Input.SetTouch(touch);
+            Engine.Step(Host.FrameTime);
+            if (until != null && until())
+            {
+                Input.SetTouch(null);
+                return true;
+            }
+        }
+        Input.SetTouch(null);
+        return false;
     }
 
     /// <summary>The label text at that path, or null when it is not on the screen.</summary>

@@ -136,10 +136,40 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() { return m_states.Values.GetEnumerator(); }
     }
 
-    public class Animator : Behaviour
+    /// <summary>An animation controller in its plainest form: a trigger shows the clip's part (an
+    /// attack's hitbox) for the clip's time, as the attack animation does. Nothing else plays.</summary>
+    public class Animator : MonoBehaviour
     {
-        public string lastTrigger { get; private set; }
-        public void SetTrigger(string name) { lastTrigger = name; }
+        [Serializable]
+        public class Clip
+        {
+            public string trigger;
+            public GameObject part;
+            public float time = 0.1f;
+        }
+
+        public Clip[] clips = new Clip[0];
+        readonly Dictionary<GameObject, float> m_shown = new Dictionary<GameObject, float>();
+
+        public void SetTrigger(string name)
+        {
+            foreach (Clip clip in clips)
+                if (clip.trigger == name && clip.part != null)
+                {
+                    clip.part.SetActive(true);
+                    m_shown[clip.part] = Time.time + clip.time;
+                }
+        }
+
+        void Update()
+        {
+            foreach (KeyValuePair<GameObject, float> shown in new List<KeyValuePair<GameObject, float>>(m_shown))
+                if (Time.time >= shown.Value)
+                {
+                    m_shown.Remove(shown.Key);
+                    if (shown.Key != null) shown.Key.SetActive(false);
+                }
+        }
     }
 
     public sealed class Rigidbody2D : Component

@@ -53,21 +53,24 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- messages
 
-        static MethodInfo FindMethod(Type type, string name)
+        // A message with an argument goes to a one-parameter method of that name, or else to one
+        // without parameters; one without an argument (Invoke, the life cycle) only to the latter.
+        static MethodInfo FindMethod(Type type, string name, bool withArg)
         {
-            string key = type.FullName + ":" + name;
+            string key = type.FullName + ":" + name + withArg;
             MethodInfo found;
             if (s_methods.TryGetValue(key, out found)) return found;
-            for (Type t = type; t != null && found == null; t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == name && m.GetParameters().Length <= 1) { found = m; break; }
+            for (int count = withArg ? 1 : 0; count >= 0 && found == null; count--)
+                for (Type t = type; t != null && found == null; t = t.BaseType)
+                    foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (m.Name == name && m.GetParameters().Length == count) { found = m; break; }
             s_methods[key] = found;
             return found;
         }
 
         internal static object Call(object target, string method, object arg)
         {
-            MethodInfo m = FindMethod(target.GetType(), method);
+            MethodInfo m = FindMethod(target.GetType(), method, arg != null);
             if (m == null) return null;
             try
             {
@@ -287,9 +290,16 @@ namespace UnityEngine
                 foreach (object o in (IList)value) copy.Add(CopyValue(o, item, map));
                 return copy;
             }
-            object clone = Activator.CreateInstance(value.GetType(), true);
+            object clone = New(value.GetType());
             CopyFields(value, clone, map);
             return clone;
+        }
+
+        // A [Serializable] class may have no parameterless constructor; Unity makes it without one.
+        internal static object New(Type type)
+        {
+            return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }
 
         // ---------------------------------------------------------------- Destroy

@@ -125,6 +125,10 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random s_random = new System.Random();
+        static int s_seed;
+
+        /// <summary>Unity 4's seed: setting it restarts the sequence.</summary>
+        public static int seed { get { return s_seed; } set { s_seed = value; s_random = new System.Random(value); } }
 
         public static float Range(float min, float max) { return min + (float)s_random.NextDouble() * (max - min); }
 

@@ -208,14 +208,18 @@ namespace UnityEngine
                     return list;
                 }
                 if (typeof(Object).IsAssignableFrom(type)) return Reference(type, v.GetString());
-                object obj = Activator.CreateInstance(type, true);
+                object obj = Engine.New(type);
                 Fill(obj, v);
                 return obj;
             }
 
             Object Reference(Type type, string r)
             {
-                if (r.StartsWith("res:")) return Resources.Load(r.Substring(4));
+                if (r.StartsWith("res:"))
+                {
+                    Object asset = Resources.Load(r.Substring(4));
+                    return asset is GameObject && typeof(Component).IsAssignableFrom(type) ? ((GameObject)asset).GetComponent(type) : asset;
+                }
                 bool art = !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && type != typeof(Object)
                            && !typeof(ScriptableObject).IsAssignableFrom(type);
                 if (art) return Placeholder(type, r);

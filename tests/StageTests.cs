@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The main stage's jobs, played with touches at the enemies' heights.</summary>
+public class StageTests : World
+{
+    static Enemy Next(StageManager stage, Func<Enemy, bool> kind)
+    {
+        Enemy next = null;
+        GameObject root = GameObject.Find(GameData.m_enemyRootName);
+        if (root == null) return null;
+        foreach (Transform e in root.transform)
+        {
+            Enemy enemy = e.GetComponent<Enemy>();
+            float dx = e.position.x - stage.m_checkObj.position.x;
+            if (e.gameObject.activeSelf && !enemy.Dead && dx > 0 && kind(enemy) && (next == null || e.position.x < next.transform.position.x)) next = enemy;
+        }
+        return next;
+    }
+
+    static readonly Func<Enemy, bool> NoRush = e => (e.m_dropItemFlag & (DropItem.DropItemType.Rush | DropItem.DropItemType.Chest1)) == 0;
+
+    /// <summary>Plays (striking all but what brings a rush) until an enemy of that kind is the next
+    /// one to come.</summary>
+    static Enemy WaitFor(StageManager stage, Func<Enemy, bool> kind)
+    {
+        for (int i = 0; i < 120; i++)
+        {
+            Enemy e = Next(stage, kind);
+            if (e != null && Next(stage, x => true) == e) return e;
+            Play(0.5f, NoRush);
+        }
+        throw new Exception("no such enemy came");
+    }
+
+    static void TouchWhen(StageManager stage, Enemy enemy, float dx)
+    {
+        while (enemy.transform.position.x - stage.m_checkObj.position.x > dx) Engine.Step(Host.FrameTime);
+        Host.Touch(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1}",
+            540, Camera.main.WorldToScreenPoint(enemy.transform.position).y));
+    }
+
+    [Fact]
+    public void PlayAStageScrollsSpawnsAndCounts()
+    {
+        StageManager stage = BootToGame();
+        float x = Camera.main.transform.position.x;
+        Play(15f);
+        Assert.True(Camera.main.transform.position.x - x > 50);
+        Assert.True(GameObject.Find(GameData.m_enemyRootName).transform.childCount > 5);
+        Reward r = stage.m_rewardMgr;
+        Assert.True(r.Score > 0 && r.Coin > 0);
+        Tap("PauseButton");
+        Engine.Run(5f);
+        Assert.Equal(((int)r.Score).ToString(), Text("HUD/Score"));
+        Assert.Equal(((int)r.Coin).ToString(), Text("HUD/Coin"));
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void ATouchInTheBandHitsAndOnTimeStrikes()
+    {
+        StageManager stage = BootToGame();
+        Reward r = stage.m_rewardMgr;
+        Play(60f, NoRush, () => !stage.IsRush && Time.time > 10);
+        Enemy first = WaitFor(stage, e => e.Type == EnemyManager.EnemyType.Giraffe);
+        float before = r.Score;
+        int strikes = r.StrikeCount;
+        TouchWhen(stage, first, 0.8f);
+        Assert.True(first.Dead);
+        Assert.Equal(strikes, r.StrikeCount);
+        Assert.Equal(0, r.Combo);
+        Assert.Equal(101, r.Score - before);
+
+        Enemy second = WaitFor(stage, e => e.Type == EnemyManager.EnemyType.Giraffe);
+        Assert.Null(Host.Find("head"));
+        TouchWhen(stage, second, 0.15f);
+        Assert.True(second.Dead);
+        Assert.Equal(strikes + 1, r.StrikeCount);
+        Assert.Equal(1, r.Combo);
+    }
+
+    [Fact]
+    public void MatchingAttackKnocksArmourOffAndItCountsInTheResult()
+    {
+        StageManager stage = BootToGame();
+        Enemy armoured = WaitFor(stage, e => (e.m_dropItemFlag & DropItem.DropItemType.HeadArmor) != 0);
+        Assert.NotNull(Common.deepFind(armoured.gameObject, "head"));
+        TouchWhen(stage, armoured, 0.15f);
+        Assert.False(armoured.Dead);
+        Assert.Null(Common.deepFind(armoured.gameObject, "head"));
+        Play(20f);
+        Assert.True(Play(60f, e => false, () => Host.Find("NoContinue") != null));
+        float[] items = (float[])stage.m_rewardMgr.Items.Clone();
+        Assert.True(items.Skip(2).Take(15).Sum() > 0);
+        Tap("NoContinue");
+        Engine.Run(5f);
+        Assert.Equal(FlowManager.Flow.Reward, FlowManager.Instance.m_curFlow);
+        Assert.Equal(items, GameData.m_rewardItem);
+    }
+
+    [Fact]
+    public void DropsAreCollectedAndChestsOpenAtTheSceneChange()
+    {
+        StageManager stage = BootToGame();
+        Reward r = stage.m_rewardMgr;
+        List<bool> doubles = new List<bool>();
+        r.OnDoubleStateChanged += doubles.Add;
+        bool rush = false, chest = false, opened = false;
+        Play(90f, null, () =>
+        {
+            rush |= stage.IsRush;
+            chest |= r.HasChest;
+            opened |= chest && !r.HasChest;
+            return opened && doubles.Count > 0;
+        });
+        Assert.True(r.Coin > 50);
+        Assert.True(rush);
+        Assert.True(opened);
+        Assert.True(doubles[0]);
+        Assert.True(Play(40f, e => (e.m_dropItemFlag & (DropItem.DropItemType.DoubleMoney | DropItem.DropItemType.Chest1)) == 0,
+            () => doubles.Contains(false)));
+    }
+
+    [Fact]
+    public void RushIsFasterStrikesEveryHitAndEasesBack()
+    {
+        StageManager stage = BootToGame();
+        Reward r = stage.m_rewardMgr;
+        Assert.True(Play(60f, null, () => stage.IsRush));
+        float normal = GameData.getStageSpeed();
+        Assert.Equal(normal * GameData.RushSpeedRatio, GameData.m_cameraTransTween.m_velocity.x, 3);
+        Enemy next = WaitFor(stage, e => e.Type == EnemyManager.EnemyType.Giraffe);
+        int strikes = r.StrikeCount;
+        TouchWhen(stage, next, 0.8f);
+        Assert.True(next.Dead);
+        Assert.Equal(strikes + 1, r.StrikeCount);
+        Assert.True(Play(30f, e => (e.m_dropItemFlag & (DropItem.DropItemType.Rush | DropItem.DropItemType.Chest1)) == 0, () => !stage.IsRush));
+        Assert.Equal(GameData.getStageSpeed(), GameData.m_cameraTransTween.m_velocity.x, 3);
+    }
+}
