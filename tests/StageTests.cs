@@ -142,4 +142,171 @@ public class StageTests : World
         Assert.True(Play(30f, e => (e.m_dropItemFlag & (DropItem.DropItemType.Rush | DropItem.DropItemType.Chest1)) == 0, () => !stage.IsRush));
         Assert.Equal(GameData.getStageSpeed(), GameData.m_cameraTransTween.m_velocity.x, 3);
     }
+
+    [Fact]
+    public void InvincibleSurvivesAGiraffe()
+    {
+        StageManager stage = BootToGame(pd => pd.addCoin(300), "Item2");
+        Assert.True(Play(60f, e => false, () => Host.Find("Omamori") != null));
+        Assert.True(Play(5f, null, () => Host.Find("Omamori") == null));
+        Engine.Run(1f);
+        Assert.False((Object.FindObjectOfType(typeof(PlayerCtrl)) as PlayerCtrl).Dead);
+        Assert.Null(Host.Find("NoContinue"));
+    }
+
+    [Fact]
+    public void GlovesStripArmourOnAPlainHit()
+    {
+        StageManager stage = BootToGame(pd => pd.addCoin(600), "Item3");
+        Enemy armoured = WaitFor(stage, e => (e.m_dropItemFlag & DropItem.DropItemType.BodyArmor) != 0);
+        TouchWhen(stage, armoured, 0.8f);
+        Assert.True(armoured.Dead);
+        Assert.Null(Common.deepFind(armoured.gameObject, "body"));
+        Assert.Equal(DropItem.DropItemType.Na, armoured.m_dropItemFlag & DropItem.DropItemType.LegArmor);
+    }
+
+    [Fact]
+    public void NetCatchesAGoldBirdAndFrontAlphaFadesTheFront()
+    {
+        StageManager stage = BootToGame(pd => pd.addCoin(1000), "Item1", "Item4");
+        Play(1f);
+        Assert.Equal(0.5f, GameObject.Find("Background1(Clone)").transform.Find("Track1/Front").GetComponent<SpriteRenderer>().color.a);
+        Enemy gold = null;
+        Assert.True(Play(300f, e => e.Type != EnemyManager.EnemyType.GoldBird, () =>
+            (gold = Next(stage, e => e.Type == EnemyManager.EnemyType.GoldBird)) != null));
+        Assert.True(Play(20f, e => e != gold, () => gold.Dead));
+        Assert.True(gold.gameObject.activeSelf);
+        Assert.False(gold.collider2D.enabled);
+    }
+
+    [Fact]
+    public void GoldBirdAndWarningNoticesFlash()
+    {
+        StageManager stage = BootToGame();
+        bool gold = false, warning = false;
+        Assert.True(Play(300f, null, () =>
+        {
+            gold |= Host.Find("HUD/GoldBirdNotify") != null;
+            warning |= Host.Find("HUD/WarningNotify") != null;
+            return gold && warning;
+        }));
+    }
+
+    [Fact]
+    public void ScenesChangeOnTheirTimerAndEveryThirdSpeedsUp()
+    {
+        StageManager stage = BootToGame();
+        List<string> scenes = new List<string>();
+        bool speedUp = false;
+        Assert.True(Play(200f, null, () =>
+        {
+            string n = Text("SceneMessage/Number");
+            if (n != "" && !scenes.Contains(n)) scenes.Add(n);
+            speedUp |= Host.Find("SceneMessage/SpeedUp") != null;
+            return GameData.m_speedRatio > GameData.InitSpeedRatio;
+        }));
+        Assert.Equal(new[] { "1", "2" }, scenes);
+        Assert.Equal(GameData.InitSpeedRatio + GameData.AccelerateRatio, GameData.m_speedRatio, 4);
+        Engine.Step(Host.FrameTime);
+        Assert.True(speedUp || Host.Find("SceneMessage/SpeedUp") != null);
+    }
+
+    static void Die(StageManager stage)
+    {
+        Assert.True(Play(90f, e => false, () => Host.Find("NoContinue") != null));
+    }
+
+    [Fact]
+    public void ARiceBallContinuesTheRun()
+    {
+        using (new LocalServer())
+        {
+            StageManager stage = BootToGame();
+            Die(stage);
+            Tap("Continue/Retry");
+            Engine.Run(4f);
+            Assert.Equal(GameData.MaxRiceBall - 1, PlayerData.Instance.CurRiceBallNumber);
+            Assert.Null(Host.Find("NoContinue"));
+            float x = Camera.main.transform.position.x;
+            Play(2f);
+            Assert.True(Camera.main.transform.position.x > x + 5);
+            Assert.Equal(FlowManager.Flow.Game, FlowManager.Instance.m_curFlow);
+        }
+    }
+
+    [Fact]
+    public void AVideoContinuesTheRunAndDecliningEndsIt()
+    {
+        using (new LocalServer())
+        {
+            StageManager stage = BootToGame();
+            Die(stage);
+            Engine.Run(2f);
+            Tap("FreeVideo/Video");
+            Engine.Run(4f);
+            Assert.Null(Host.Find("NoContinue"));
+            Assert.False((Object.FindObjectOfType(typeof(PlayerCtrl)) as PlayerCtrl).Dead);
+            Die(stage);
+            Host.Back();
+            Engine.Run(5f);
+            Assert.Equal(FlowManager.Flow.Reward, FlowManager.Instance.m_curFlow);
+        }
+    }
+
+    [Fact]
+    public void PauseResumeAndQuitToTheMenu()
+    {
+        StageManager stage = BootToGame();
+        Play(3f);
+        Tap("PauseButton");
+        float x = Camera.main.transform.position.x;
+        Engine.Run(1f);
+        Assert.Equal(x, Camera.main.transform.position.x);
+        Assert.NotNull(Host.Find("Pause/Resume"));
+        Host.Back();
+        Assert.Equal("3", Text("ResumeTime"));
+        Engine.Run(3.5f);
+        Assert.Null(Host.Find("ResumeTime"));
+        Assert.True(Camera.main.transform.position.x > x);
+        Host.Back();
+        Assert.NotNull(Host.Find("Pause/Exit"));
+        Tap("Pause/Exit");
+        Engine.Run(3f);
+        Assert.Equal(FlowManager.Flow.Menu, FlowManager.Instance.m_curFlow);
+    }
+
+    [Fact]
+    public void TimeAndPositionAreInverse()
+    {
+        GameData.resetVariable();
+        GameData.m_checkPos = new Vector3(1.5f, 0, 0);
+        GameData.m_speed = 5;
+        Assert.Equal(2.5f, GameData.getPosFromTime(0f));
+        Assert.Equal(12.5f, GameData.getPosFromTime(2f));
+        Assert.Equal(2f, GameData.getTimeFromPosX(12.5f));
+        Assert.Equal(-0.2f, GameData.getTimeFromPosX(1.5f), 5);
+    }
+
+    [Fact]
+    public void ComboScoresGrowAndChestsNeverRepeatADoubleInForce()
+    {
+        Make<PlayerData>().load();
+        GameData.Init();
+        Reward r = new GameObject().AddComponent<Reward>();
+        Make<SuitEffect>();
+        Engine.Step(Host.FrameTime);
+        Assert.Equal(0, r.addCombo());
+        Assert.Equal(GameData.ComboBaseScore + 2 * GameData.ComboAddScore, r.addCombo());
+        Assert.Equal(GameData.ComboBaseScore + 3 * GameData.ComboAddScore, r.addCombo());
+        Assert.Equal(3, r.MaxCombo);
+        r.clearCombo();
+        Assert.Equal(0, r.Combo);
+        r.addDouble(1);
+        for (int i = 0; i < 100; i++)
+        {
+            r.addChest(1);
+            Assert.NotEqual(1, r.openChest());
+            Assert.NotEqual((int)DropItem.DropItemType.DoubleMoney, r.ChestItem);
+        }
+    }
 }

@@ -46,10 +46,12 @@ public abstract class World : IDisposable
 
     /// <summary>From the menu, the start button twice (no items bought), then the stage's
     /// opening wait.</summary>
-    protected static StageManager BootToGame(Action<PlayerData> save = null)
+    protected static StageManager BootToGame(Action<PlayerData> save = null, params string[] items)
     {
         BootToMenu(save);
-        Tap("StartButton", "StartButton");
+        Tap("StartButton");
+        foreach (string item in items) Tap("ItemPage/" + item);
+        Tap("StartButton");
         StageManager stage = null;
         for (int i = 0; i < 300 && stage == null; i++)
         {
