@@ -93,7 +93,7 @@ public class RewardScene : MonoBehaviour
 		m_headPage.AutoUpdateCoin = false;
 		m_headPage.pageInit();
 		m_playerData = MonoSingleton<PlayerData>.Instance;
-		m_headCoin.setValue(m_playerData.getCoin());
+		m_headCoin.setValue(m_playerData.getCoin(), false);
 
 		m_achiPage.pageInit();
 
@@ -287,8 +287,8 @@ public class RewardScene : MonoBehaviour
 				// The ratio runs from 0 to 1 over timeMax; InverseLerp clamps it, so the last
 				// frame lands exactly on both end values.
 				float ratio = Mathf.InverseLerp(0f,timeMax,timer);
-				m_headCoin.setValue(Mathf.FloorToInt(Mathf.Lerp(headFromCoin, headToCoin, ratio)));
-				m_coin.setValue(Mathf.FloorToInt(Mathf.Lerp(coin, rewardToCoin, ratio)));
+				m_headCoin.setValue(Mathf.FloorToInt(Mathf.Lerp(headFromCoin, headToCoin, ratio)), false);
+				m_coin.setValue(Mathf.FloorToInt(Mathf.Lerp(coin, rewardToCoin, ratio)), false);
 				yield return new WaitForEndOfFrame();
 			}
 			m_fxMgr.endAudioEffect();
@@ -459,7 +459,7 @@ public class RewardScene : MonoBehaviour
 					go.SetActive(true);
 				}
 				float ratio = Mathf.InverseLerp(0f,timeMax,timer);
-				m_headCoin.setValue(Mathf.FloorToInt(Mathf.Lerp(headFromCoin, headToCoin, ratio)));
+				m_headCoin.setValue(Mathf.FloorToInt(Mathf.Lerp(headFromCoin, headToCoin, ratio)), false);
 				yield return new WaitForEndOfFrame();
 			}
 			

@@ -67,19 +67,19 @@ public abstract class World : IDisposable
     /// true, once until holds.</summary>
     protected static bool Play(float seconds, Func<Enemy, bool> attack = null, Func<bool> until = null)
     {
-        StageManager stage = Object.FindObjectOfType(typeof(StageManager)) as StageManager;
         bool touched = false;
         for (float t = 0; t < seconds - 1e-4f && !Engine.QuitRequested; t += Host.FrameTime)
         {
             Vector2? touch = null;
             GameObject root = GameObject.Find(GameData.m_enemyRootName);
-            if (root != null && stage != null && !touched)
+            Transform check = GameData.m_checkPointTrans;
+            if (root != null && check != null && !touched)
             {
                 float step = GameData.m_cameraTransTween.m_velocity.x * Host.FrameTime;
                 foreach (Transform e in root.transform)
                 {
                     Enemy enemy = e.GetComponent<Enemy>();
-                    float dx = e.position.x - stage.m_checkObj.position.x;
+                    float dx = e.position.x - check.position.x;
                     if (e.gameObject.activeSelf && !enemy.Dead && enemy.collider2D.enabled && dx > 0 && dx <= 1.5f * step
                         && (attack == null || attack(enemy)))
                         touch = Camera.main.WorldToScreenPoint(e.position);

@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The bird-rush stage and the reward scene after each kind of round.</summary>
+public class RewardTests : World
+{
+    [Fact]
+    public void BirdRushPlaysItsScenesAndEndsInTheBirdReward()
+    {
+        using (new LocalServer())
+        {
+            BootToMenu(pd => pd.addRiceBall(10));
+            Tap("BirdRushButton", "Stage2", "ConfirmPanel/Yes");
+            Engine.Run(1f);
+            BirdRushStage stage = Object.FindObjectOfType(typeof(BirdRushStage)) as BirdRushStage;
+            Reward r = stage.m_rewardMgr;
+            int scenes = 0;
+            string last = null;
+            Assert.True(Play(200f, null, () =>
+            {
+                if (FlowManager.Instance.m_curFlow == FlowManager.Flow.BirdReward) return true;
+                string n = Host.Find("HUD/m_scoreLabelText") == null ? null : Text("HUD/m_scoreLabelText");
+                if (n != last) { last = n; scenes++; }
+                return false;
+            }));
+            Assert.Equal(new[] { r.BirdNum, r.StrikeCount, r.MaxCombo }, GameData.m_rewardItem.Skip(17).Take(3).Select(f => (int)f));
+            Assert.True(r.Coin >= 2 * GameData.BirdStageSceneCoin);
+            Assert.True(r.StrikeCount > 0);
+        }
+    }
+
+    [Fact]
+    public void RewardAfterAStageCreditsAndSavesThenShowsAchievementsAndTheMenu()
+    {
+        StageManager stage = BootToGame(pd => pd.addCoin(7));
+        Play(30f);
+        Assert.True(Play(90f, e => false, () => Host.Find("NoContinue") != null));
+        Tap("NoContinue");
+        Assert.True(Play(10f, null, () => Object.FindObjectOfType(typeof(StageManager)) == null));
+        float[] items = (float[])GameData.m_rewardItem.Clone();
+        Assert.True(Play(60f, null, () => Host.Find("Reward(Clone)/Next") != null));
+        PlayerData pd = PlayerData.Instance;
+        Assert.Equal(7 + (int)items[0], pd.getCoin());
+        Assert.Equal((7 + (int)items[0]).ToString(), Text("Reward(Clone)/Head/m_coinText"));
+        Assert.Equal(items.Skip(2).Take(15), Enumerable.Range(2, 15).Select(i => pd.getItem(i)));
+        int total = (int)items[1] + (int)items[0] * GameData.m_coinScore + (int)items.Skip(2).Take(15).Sum(a => a * GameData.m_armorScore);
+        Assert.Equal(total.ToString(), Text("NormalPanel/TotalScore"));
+        Assert.Equal(total, pd.Score);
+        Assert.NotNull(Host.Find("NormalPanel/m_newScoreText"));
+
+        Tap("Reward(Clone)/Next");
+        Engine.Run(1f);
+        Assert.NotNull(Host.Find("Reward(Clone)/AchievementPage/Grid/Item2"));
+        Tap("Reward(Clone)/Menu");
+        Engine.Run(5f);
+        Assert.Equal(FlowManager.Flow.Menu, FlowManager.Instance.m_curFlow);
+        Assert.True(GameData.m_playPrestartTutorial);
+        Engine.Reset();
+        Make<PlayerData>().load();
+        Assert.Equal(total, PlayerData.Instance.Score);
+        Assert.Equal(7 + (int)items[0], PlayerData.Instance.getCoin());
+    }
+
+    [Fact]
+    public void BirdRewardPaysEachGoalMetTimesTheStageRate()
+    {
+        BootToMenu(pd => pd.addCoin(5));
+        GameData.m_birdStageSceneIndex = 1;
+        GameData.m_rewardItem = new float[24];
+        GameData.m_rewardItem[0] = 10;
+        GameData.m_rewardItem[17] = GameData.BirdStageTakeDown;
+        GameData.m_rewardItem[18] = GameData.BirdStageStrike - 1;
+        GameData.m_rewardItem[19] = GameData.BirdStageCombo;
+        FlowManager.Instance.changeFlow(FlowManager.Flow.BirdReward);
+        Engine.Run(8f);
+        Assert.Equal("+ 100", Text("BirdPanel/TakeDownCoin"));
+        Assert.Equal("+ 0", Text("BirdPanel/StrikeCoin"));
+        Assert.Equal("525", Text("BirdPanel/TotalCoin"));
+        Assert.Equal(5 + 525, PlayerData.Instance.getCoin());
+        Assert.False(GameData.m_playPrestartTutorial);
+        Assert.Equal(250, GameData.getBirdBaseCoin(1));
+        Assert.Equal(0, GameData.getBirdBaseCoin(GameData.BirdStageCoinRate.Length));
+    }
+}
