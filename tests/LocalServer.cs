@@ -10,9 +10,12 @@ public sealed class LocalServer : IDisposable
 {
     readonly HttpListener m_listener = new HttpListener();
     readonly string m_root;
+    readonly string m_adSettings;
 
-    public LocalServer()
+    /// <summary>adSettings, when given, is served in place of the ad-switch file.</summary>
+    public LocalServer(string adSettings = null)
     {
+        m_adSettings = adSettings;
         m_root = Path.GetFullPath(Path.Combine(UnityEngine.Application.streamingAssetsPath, "..", "..", "stubs", "server"));
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -34,7 +37,12 @@ public sealed class LocalServer : IDisposable
             string path = Path.Combine(m_root, ctx.Request.Url.AbsolutePath.TrimStart('/'));
             if (Directory.Exists(path)) path = Path.Combine(path, "index.html");
             ctx.Response.Headers["Date"] = DateTime.UtcNow.ToString("r");
-            if (File.Exists(path))
+            if (m_adSettings != null && path.EndsWith("KarateSelsatiaAdSetting.txt"))
+            {
+                byte[] body = System.Text.Encoding.UTF8.GetBytes(m_adSettings);
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+            }
+            else if (File.Exists(path))
             {
                 byte[] body = File.ReadAllBytes(path);
                 ctx.Response.OutputStream.Write(body, 0, body.Length);

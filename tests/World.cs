@@ -20,6 +20,7 @@ public abstract class World : IDisposable
         Engine.Reset();
         UnityEngine.Random.seed = 1;
         GameData.m_playPrestartTutorial = false;
+        GameData.m_adColonyVisiable = GameData.m_interstitialVisiable = GameData.m_bannerVisiable = false;
     }
 
     public void Dispose()

@@ -17,6 +17,7 @@ namespace UnityEngine
         static readonly List<Invocation> s_invokes = new List<Invocation>();
         static readonly List<Object> s_pendingDestroy = new List<Object>();
         static readonly List<AsyncOperation> s_pendingLoads = new List<AsyncOperation>();
+        static readonly List<Action> s_later = new List<Action>();
         static readonly HashSet<long> s_contacts = new HashSet<long>();
         static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
 
@@ -42,9 +43,10 @@ namespace UnityEngine
             foreach (GameObject go in s_scene.ToArray())
                 if (!go.m_destroyed && go.transform.parent == null) Destroy(go, true);
             s_scene.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear();
-            s_pendingDestroy.Clear(); s_pendingLoads.Clear(); s_contacts.Clear();
+            s_pendingDestroy.Clear(); s_pendingLoads.Clear(); s_contacts.Clear(); s_later.Clear();
             Time.Reset();
             Input.Reset();
+            Social.Reset();
             QuitRequested = false;
             ExceptionCount = 0;
             s_pressed = s_lastTouchOver = null;
@@ -456,6 +458,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>An outside service's answer, delivered at the start of the next frame.</summary>
+        internal static void Later(Action answer) { s_later.Add(answer); }
+
         // ---------------------------------------------------------------- levels and quitting
 
         internal static AsyncOperation LoadLevelAsync(string level)
@@ -509,6 +514,12 @@ namespace UnityEngine
             if (BeforeFrame != null) BeforeFrame();
             LoadLevels();
             MouseMessages();
+            foreach (Action answer in s_later.ToArray())
+            {
+                s_later.Remove(answer);
+                try { answer(); }
+                catch (Exception e) { LogException(e); }
+            }
             foreach (MonoBehaviour b in Running())
                 if (!b.m_started) { b.m_started = true; Message(b, "Start"); }
             foreach (MonoBehaviour b in Running()) Message(b, "FixedUpdate");

@@ -261,6 +261,8 @@ namespace UnityEngine
         public void Dispose() { }
     }
 
+    /// <summary>The sign-in service: signing in succeeds, and each board keeps its best score.
+    /// As with the real service, answers come in a later frame.</summary>
     public static class Social
     {
         class LocalUser : ILocalUser
@@ -268,8 +270,7 @@ namespace UnityEngine
             public bool authenticated { get; private set; }
             public void Authenticate(Action<bool> callback)
             {
-                authenticated = true;
-                callback(true);
+                Engine.Later(() => { authenticated = true; callback(true); });
             }
         }
 
@@ -278,8 +279,14 @@ namespace UnityEngine
             public long value { get; set; }
         }
 
-        static readonly LocalUser s_user = new LocalUser();
+        static LocalUser s_user = new LocalUser();
         static readonly Dictionary<string, long> s_best = new Dictionary<string, long>();
+
+        internal static void Reset()
+        {
+            s_user = new LocalUser();
+            s_best.Clear();
+        }
 
         public static ILocalUser localUser { get { return s_user; } }
 
@@ -287,19 +294,20 @@ namespace UnityEngine
         {
             long best;
             if (!s_best.TryGetValue(board, out best) || score > best) s_best[board] = score;
-            callback(true);
+            Engine.Later(() => callback(true));
         }
 
         public static void LoadScores(string leaderboardID, Action<IScore[]> callback)
         {
             long best;
-            callback(s_best.TryGetValue(leaderboardID, out best) ? new IScore[] { new Score { value = best } } : new IScore[0]);
+            IScore[] scores = s_best.TryGetValue(leaderboardID, out best) ? new IScore[] { new Score { value = best } } : new IScore[0];
+            Engine.Later(() => callback(scores));
         }
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             Debug.Log("Social: achievement " + achievementID + " " + progress + "%");
-            callback(true);
+            Engine.Later(() => callback(true));
         }
 
         public static void ShowLeaderboardUI()
