@@ -139,8 +139,7 @@ namespace UnityEngine
                             f.SetValue(target, c);
                             FillBlanks(c, depth + 1);
                         }
-                        else if (typeof(Object).IsAssignableFrom(ft) && !typeof(Component).IsAssignableFrom(ft) && ft != typeof(GameObject)
-                                 && !typeof(ScriptableObject).IsAssignableFrom(ft) && !ft.IsAbstract)
+                        else if (IsArt(ft))
                             f.SetValue(target, Placeholder(ft, f.Name));
                         else if (!typeof(Object).IsAssignableFrom(ft) && ft.IsClass && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null)
                             f.SetValue(target, Activator.CreateInstance(ft));
@@ -167,6 +166,13 @@ namespace UnityEngine
                 go.transform.SetParent(owner.transform, false);
                 if (component != null && component != typeof(Transform)) go.Attach((Component)Activator.CreateInstance(component, true));
                 return go;
+            }
+
+            // Sprites, clips, textures, materials, fonts: assets that stand for art, made blank.
+            static bool IsArt(Type t)
+            {
+                return typeof(Object).IsAssignableFrom(t) && t != typeof(Object) && t != typeof(GameObject) && !t.IsAbstract
+                       && !typeof(Component).IsAssignableFrom(t) && !typeof(ScriptableObject).IsAssignableFrom(t);
             }
 
             static Object Placeholder(Type type, string name)
@@ -220,9 +226,7 @@ namespace UnityEngine
                     Object asset = Resources.Load(r.Substring(4));
                     return asset is GameObject && typeof(Component).IsAssignableFrom(type) ? ((GameObject)asset).GetComponent(type) : asset;
                 }
-                bool art = !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && type != typeof(Object)
-                           && !typeof(ScriptableObject).IsAssignableFrom(type);
-                if (art) return Placeholder(type, r);
+                if (IsArt(type)) return Placeholder(type, r);
                 string path = r, typeName = null;
                 int hash = r.IndexOf('#'), nth = 0;
                 if (hash >= 0) { path = r.Substring(0, hash); typeName = r.Substring(hash + 1); }
