@@ -27,7 +27,7 @@ public class AchievementSys
     /// Reward type 1 is rice balls; any other is the PlayerData item slot it adds to (0 coins,
     /// 2 to 16 materials).
     /// </summary>
-    public const int RiceBallReward = 1;
+    private const int RiceBallReward = 1;
 
     private const string DataPath = "achievement";
     private const string SaveKey = "Achievement";
@@ -43,7 +43,7 @@ public class AchievementSys
         public string name = string.Empty;
     }
 
-    private static AchievementSys s_instance;
+    private static AchievementSys m_instance;
 
     private List<Item> m_items = new List<Item>();
 
@@ -51,11 +51,11 @@ public class AchievementSys
     {
         get
         {
-            if (s_instance == null)
+            if (m_instance == null)
             {
-                s_instance = new AchievementSys();
+                m_instance = new AchievementSys();
             }
-            return s_instance;
+            return m_instance;
         }
     }
 
@@ -196,14 +196,14 @@ public class AchievementSys
         return count;
     }
 
-    /// <summary>
-    /// The reward of the level to claim next; at LvMax, that of the last level.
-    /// </summary>
     public int getRewardType(int index)
     {
         return m_items[index].rewardType;
     }
 
+    /// <summary>
+    /// The reward of the level to claim next; at LvMax, that of the last level.
+    /// </summary>
     public int getRewardAmount(int index)
     {
         Item item = m_items[index];

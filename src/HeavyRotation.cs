@@ -34,7 +34,7 @@ public class HeavyRotation : MonoBehaviour
     private static Vector3 rotate(Vector3 v, float degrees)
     {
         float r = degrees * Mathf.PI / 180f;
-        float c = Mathf.Sin(r + Mathf.PI / 2f), s = Mathf.Sin(r);
+        float c = Mathf.Cos(r), s = Mathf.Sin(r);
         return new Vector3(v.x * c - v.y * s, v.x * s + v.y * c, v.z);
     }
 }

@@ -10,9 +10,9 @@ namespace GoogleMobileAds.Api
         public string Message;
     }
 
-    public enum AdPosition { Top, Bottom, TOP_RIGHT }
+    public enum AdPosition { TOP_RIGHT }
 
-    public enum Gender { Unknown, Male, Female }
+    public enum Gender { Male }
 
     public class AdSize
     {
@@ -37,13 +37,12 @@ namespace GoogleMobileAds.Api
     {
         public event EventHandler<EventArgs> AdLoaded, AdOpened, AdClosing, AdClosed, AdLeftApplication;
         public event EventHandler<AdFailedToLoadEventArgs> AdFailedToLoad;
-        public bool Visible { get; private set; }
 
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
 
         public void LoadAd(AdRequest request) { if (AdLoaded != null) AdLoaded(this, EventArgs.Empty); }
-        public void Show() { Visible = true; Debug.Log("Ad: banner shown"); }
-        public void Hide() { Visible = false; Debug.Log("Ad: banner hidden"); }
+        public void Show() { Debug.Log("Ad: banner shown"); }
+        public void Hide() { Debug.Log("Ad: banner hidden"); }
     }
 
     public class InterstitialAd

@@ -83,7 +83,6 @@ namespace Soomla.Store
     {
         public enum Consumable { NONCONSUMABLE, CONSUMABLE, SUBSCRIPTION }
 
-        public string ProductId;
         public Consumable consumable;
         public double Price;
         /// <summary>The market's price text, filled when the market's item details are refreshed.</summary>
@@ -91,7 +90,7 @@ namespace Soomla.Store
 
         public MarketItem(string productId, Consumable consumable, double price)
         {
-            ProductId = productId; this.consumable = consumable; Price = price;
+            this.consumable = consumable; Price = price;
         }
     }
 
@@ -99,7 +98,6 @@ namespace Soomla.Store
     {
         public static Action OnSoomlaStoreInitialized;
         public static Action<List<MarketItem>> OnMarketItemsRefreshFinished;
-        public static Action<PurchasableVirtualItem> OnMarketPurchaseStarted;
         public static Action<PurchasableVirtualItem, string, Dictionary<string, string>> OnMarketPurchase;
     }
 
@@ -114,8 +112,6 @@ namespace Soomla.Store
         static readonly Dictionary<string, PurchasableVirtualItem> s_items = new Dictionary<string, PurchasableVirtualItem>();
         static readonly List<PurchasableVirtualItem> s_pending = new List<PurchasableVirtualItem>();
 
-        public static bool Initialized { get; private set; }
-
         /// <summary>Takes the catalogue, then reports the market's items with their price texts.</summary>
         public static bool Initialize(IStoreAssets storeAssets)
         {
@@ -124,7 +120,6 @@ namespace Soomla.Store
             List<MarketItem> market = new List<MarketItem>();
             foreach (PurchasableVirtualItem item in storeAssets.GetCurrencyPacks()) Add(item, market);
             foreach (PurchasableVirtualItem item in storeAssets.GetGoods()) Add(item, market);
-            Initialized = true;
             if (StoreEvents.OnSoomlaStoreInitialized != null) StoreEvents.OnSoomlaStoreInitialized();
             if (StoreEvents.OnMarketItemsRefreshFinished != null) StoreEvents.OnMarketItemsRefreshFinished(market);
             return true;
@@ -147,7 +142,6 @@ namespace Soomla.Store
             PurchasableVirtualItem item;
             if (!s_items.TryGetValue(itemId, out item)) throw new ArgumentException("unknown item " + itemId);
             s_pending.Add(item);
-            if (StoreEvents.OnMarketPurchaseStarted != null) StoreEvents.OnMarketPurchaseStarted(item);
         }
 
         /// <summary>For tests only: the market pays the oldest pending purchase.</summary>

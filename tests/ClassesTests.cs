@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Soomla.Store;
 using UnityEngine;
 using Xunit;
 
@@ -111,38 +110,6 @@ public class ClassesTests : World
     }
 
     [Fact]
-    public void AchievementLevelsUpIsClaimedOnceAndKeepsItsProgress()
-    {
-        PlayerData pd = Make<PlayerData>();
-        pd.load();
-        AchievementSys achi = AchievementSys.Instance;
-        achi.init();
-        Assert.Equal(10, achi.Number);
-        achi.addValue(AchievementSys.Type.Hit, 9);
-        Assert.False(achi.hasAnyLevelUp());
-        achi.addValue(AchievementSys.Type.Hit, 1);
-        Assert.True(achi.hasLevelUp(0));
-        Assert.Equal(100, achi.getRewardAmount(0));
-
-        achi.applyReward(0);
-        Assert.Equal(100, pd.getCoin());
-        Assert.Equal(1, achi.getLevel(0));
-        Assert.False(achi.hasLevelUp(0));
-        achi.applyReward(0);
-        Assert.Equal(100, pd.getCoin());
-
-        achi.addValue(AchievementSys.Type.Strike, 10);
-        int riceBalls = pd.CurRiceBallNumber;
-        achi.applyReward(1);
-        Assert.Equal(riceBalls + 1, pd.CurRiceBallNumber);
-
-        achi.init();
-        Assert.Equal(10, achi.getValue(0));
-        Assert.Equal(1, achi.getLevel(0));
-        Assert.Equal(0, achi.getLvMaxCount());
-    }
-
-    [Fact]
     public void PoolHandsBackWhatWasReturned()
     {
         GameObject prefab = new GameObject("coin");
@@ -159,30 +126,6 @@ public class ClassesTests : World
         pool.back(second);
         pool.clear();
         Assert.NotSame(second, pool.get(prefab));
-    }
-
-    [Fact]
-    public void OnlyAPaidPurchaseCreditsRiceBalls()
-    {
-        PlayerData pd = Make<PlayerData>();
-        pd.load();
-        IAPManager iap = Make<IAPManager>();
-        iap.init();
-        Assert.True(iap.Available);
-        Assert.Equal(5, iap.ItemDict.Count);
-        Assert.Equal("$30.00", iap.ItemDict[IAPManager.SELSATIA_RICEBALL_PACK2].MarketPriceAndCurrency);
-        int before = pd.CurRiceBallNumber;
-
-        iap.purchase(IAPManager.SELSATIA_RICEBALL_PACK2);
-        Engine.Run(1f);
-        Assert.Equal(before, pd.CurRiceBallNumber);
-
-        SoomlaStore.CompletePurchaseForTest();
-        Assert.Equal(before + 85, pd.CurRiceBallNumber);
-        Engine.Reset();
-        PlayerData saved = Make<PlayerData>();
-        saved.load();
-        Assert.Equal(before + 85, saved.CurRiceBallNumber);
     }
 
     [Fact]

@@ -190,6 +190,8 @@ public class MenuTests : World
     {
         BootToMenu(pd => pd.addCoin(0));
         AchievementSys achi = AchievementSys.Instance;
+        achi.applyReward(0);
+        Assert.Equal(0, PlayerData.Instance.getCoin());
         achi.addValue(AchievementSys.Type.Hit, 1000);
         Tap("AchievementButton");
         Engine.Run(1f);

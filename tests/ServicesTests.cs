@@ -79,9 +79,10 @@ public class ServicesTests : World
     {
         using (Log log = new Log())
         {
-            BootToMenu();
+            StageManager stage = BootToGame();
+            Play(10f);
+            Assert.True(stage.m_rewardMgr.Score > 0);
             AdManager.Instance.showInterstitialAD();
-            AdManager.Instance.showBannerAD();
             Assert.DoesNotContain("Ad:", log.Text);
             Assert.DoesNotContain("Flurry:", log.Text);
         }

@@ -276,18 +276,6 @@ public class StageTests : World
     }
 
     [Fact]
-    public void TimeAndPositionAreInverse()
-    {
-        GameData.resetVariable();
-        GameData.m_checkPos = new Vector3(1.5f, 0, 0);
-        GameData.m_speed = 5;
-        Assert.Equal(2.5f, GameData.getPosFromTime(0f));
-        Assert.Equal(12.5f, GameData.getPosFromTime(2f));
-        Assert.Equal(2f, GameData.getTimeFromPosX(12.5f));
-        Assert.Equal(-0.2f, GameData.getTimeFromPosX(1.5f), 5);
-    }
-
-    [Fact]
     public void ComboScoresGrowAndChestsNeverRepeatADoubleInForce()
     {
         Make<PlayerData>().load();

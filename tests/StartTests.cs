@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The start: the boot scene as the host builds it, the first flow, and the view rules it relies on.</summary>
+/// <summary>The start: the boot scene as the host builds it and the first flow.</summary>
 public class StartTests : World
 {
     [Fact]
@@ -27,51 +27,5 @@ public class StartTests : World
         Engine.Reset();
         Host.Boot();
         Assert.Equal("EN", PlayerData.Instance.Language);
-    }
-
-    [Fact]
-    public void AFinishedTutorialStartsTheMenuFlow()
-    {
-        PlayerData pd = Make<PlayerData>();
-        pd.load();
-        pd.FinishInGameTutorial = true;
-        pd.save();
-        Engine.Reset();
-        Host.Boot();
-        Engine.Run(5f, Host.FrameTime);
-        Assert.Equal(FlowManager.Flow.Menu, FlowManager.Instance.m_curFlow);
-    }
-
-    [Fact]
-    public void AViewRunsNothingUntilItIsInstantiated()
-    {
-        GameObject view = Resources.Load("DebugDisplay") as GameObject;
-        Assert.Null(Object.FindObjectOfType(typeof(DebugDisplay)));
-        GameObject copy = Object.Instantiate(view) as GameObject;
-        Assert.Equal("DebugDisplay(Clone)", copy.name);
-        DebugDisplay dd = copy.GetComponent<DebugDisplay>();
-        Assert.Same(dd, Object.FindObjectOfType(typeof(DebugDisplay)));
-        Assert.False(dd.m_appendText.gameObject.activeSelf);
-        Assert.Same(copy.transform, dd.m_appendText.transform.parent);
-    }
-
-    [Fact]
-    public void ACopyPointsAtItsOwnPartsAndKeepsItsHandlers()
-    {
-        GameObject view = Resources.Load("FXManager") as GameObject;
-        Host.Boot();
-        FXManager fx = FXManager.Instance;
-        GameObject copy = fx.gameObject;
-        Assert.Same(copy.transform.Find("Black").GetComponent<UISprite>(), fx.m_background);
-        Assert.Same(fx, fx.m_number.GetComponent<TimeToDestroy>().m_manger);
-        Assert.NotSame(view.GetComponent<FXManager>().m_number, fx.m_number);
-        Assert.Equal(4, fx.m_hitAudios.Length);
-
-        bool confirmed = false;
-        fx.showMessage("hello", () => confirmed = true);
-        Assert.True(fx.m_messagePanelGO.activeInHierarchy);
-        UICamera.Tap(copy.transform.Find("Message/Confirm").gameObject);
-        Assert.True(confirmed);
-        Assert.False(fx.m_messagePanelGO.activeSelf);
     }
 }

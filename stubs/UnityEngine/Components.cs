@@ -2,7 +2,6 @@
 // state that code sets and reads; nothing is drawn or played. Camera maps world and screen points
 // orthographically; Collider2D boxes feed the trigger messages in Engine.cs.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -115,13 +114,12 @@ namespace UnityEngine
         public float time { get; set; }
     }
 
-    public sealed class Animation : Behaviour, IEnumerable
+    public sealed class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
-        public bool isPlaying { get; private set; }
 
-        public bool Play() { isPlaying = true; return true; }
-        public void Stop() { isPlaying = false; }
+        public bool Play() { return true; }
+        public void Stop() { }
 
         public AnimationState this[string name]
         {
@@ -132,8 +130,6 @@ namespace UnityEngine
                 return s;
             }
         }
-
-        public IEnumerator GetEnumerator() { return m_states.Values.GetEnumerator(); }
     }
 
     /// <summary>An animation controller in its plainest form: a trigger shows the clip's part (an

@@ -29,9 +29,6 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by game code inside a message, coroutine or Invoke (logged, then the loop goes on, as in Unity).</summary>
         public static int ExceptionCount { get; private set; }
 
-        /// <summary>Called before each frame's messages, so a driver can set input for that frame.</summary>
-        public static event Action BeforeFrame;
-
         internal static IEnumerable<GameObject> SceneObjects() { return s_scene.ToArray(); }
 
         /// <summary>The scene's root objects, in the order they were made.</summary>
@@ -50,7 +47,6 @@ namespace UnityEngine
             QuitRequested = false;
             ExceptionCount = 0;
             s_pressed = s_lastTouchOver = null;
-            BeforeFrame = null;
         }
 
         // ---------------------------------------------------------------- messages
@@ -492,13 +488,6 @@ namespace UnityEngine
                 if (b.m_awoken && b.gameObject.activeInHierarchy) Message(b, "OnApplicationQuit");
         }
 
-        /// <summary>Sends OnApplicationPause(paused) to every active behaviour, as the OS does.</summary>
-        public static void Pause(bool paused)
-        {
-            foreach (MonoBehaviour b in s_behaviours.ToArray())
-                if (b.m_awoken && b.gameObject.activeInHierarchy) Message(b, "OnApplicationPause", paused);
-        }
-
         // ---------------------------------------------------------------- the frame
 
         static IEnumerable<MonoBehaviour> Running()
@@ -511,7 +500,6 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Time.Advance(deltaTime);
-            if (BeforeFrame != null) BeforeFrame();
             LoadLevels();
             MouseMessages();
             foreach (Action answer in s_later.ToArray())

@@ -103,6 +103,7 @@ namespace UnityEngine
         public static int Abs(int v) { return Math.Abs(v); }
         public static float Asin(float f) { return (float)Math.Asin(f); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
+        public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }

@@ -221,7 +221,7 @@ namespace UnityEngine
     /// default this machine's loopback), with the URL's host and path as the request path, so
     /// https://host/a.txt asks for SERVER/host/a.txt. Simulated time stands still while it runs.
     /// </summary>
-    public sealed class WWW : IDisposable
+    public sealed class WWW
     {
         internal const string ServerSetting = "WWW_SERVER";
         static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
@@ -258,7 +258,6 @@ namespace UnityEngine
         public string error { get { return isDone ? m_error : null; } }
         public string text { get; private set; }
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
-        public void Dispose() { }
     }
 
     /// <summary>The sign-in service: signing in succeeds, and each board keeps its best score.
