@@ -71,6 +71,7 @@ public class ItemFeild : MonoBehaviour
         if (m_pressed)
         {
             m_pressed = false;
+            m_toggle.value = false;
             m_iconSprite.color = Color.gray;
             m_nameSprite.color = Color.gray;
             m_priceText.color = Color.black;

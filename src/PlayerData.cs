@@ -135,9 +135,9 @@ public class PlayerData : MonoSingleton<PlayerData>  {
         // Asking for more than the current stock does nothing and raises no event.
         if (number <= CurRiceBallNumber)
         {
-            // The recharge clock only starts when spending from a full stock; a partial stock
-            // keeps its earlier start time.
-            if (CurRiceBallNumber == GameData.MaxRiceBall)
+            // The recharge clock only starts when spending from a full stock (at or above the
+            // cap); a partial stock keeps its earlier start time.
+            if (CurRiceBallNumber >= GameData.MaxRiceBall)
             {
                 RiceBallUseTime = now;
             }

@@ -275,6 +275,15 @@ public class PrestartMainPage : UIPage
         this.m_helfBlack.SetActive(busy);
     }
 
+    private void OnDestroy()
+    {
+        // Every way out of the menu destroys this page; the leaderboard outlives it.
+        if (MonoSingleton<LeaderboardMgr>.Instance != null)
+        {
+            MonoSingleton<LeaderboardMgr>.Instance.OnBusy -= new Action<bool>(this.onLeaderboardBusy);
+        }
+    }
+
     private IEnumerator enterGameProc()
     {
         this.m_audio.Stop();

@@ -224,11 +224,11 @@ public class RewardScene : MonoBehaviour
 		// whose name is i+1 is the only one shown while its count runs.
 		for(int i=0; i<15; i++)
 		{
-			m_armorNumber.setValue(0, false);
 			tar = GameData.m_rewardItem[i+2];
 			if(tar == 0)
 				continue;
 			
+			m_armorNumber.setValue(0, false);
 			Common.setInaciveButThis(m_armors, (i+1).ToString());
 
 			m_fxMgr.beginAudioEffect(FXManager.AudioEffectType.Counting);

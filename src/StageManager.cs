@@ -722,7 +722,7 @@ public class StageManager : MonoBehaviour{
 
         m_dropItemMgr.addCoin(dropCoinCount, enemy.gameObject.transform.position, OnCoinContect, strong);
 
-        if (enemy.Type == EnemyManager.EnemyType.Giraffe || enemy.Type == EnemyManager.EnemyType.GoldBird)
+        if (enemy.Type == EnemyManager.EnemyType.Bird || enemy.Type == EnemyManager.EnemyType.GoldBird)
         {
             m_achiSys.addValue(AchievementSys.Type.Bird, 1);
         }

@@ -32,7 +32,7 @@ public class MenuTests : World
     {
         using (new LocalServer())
         {
-            BootToMenu(pd => { pd.addCoin(340); pd.Score = 1234; pd.useRiceBall(2, DateTime.UtcNow.AddSeconds(-60)); });
+            BootToMenu(pd => { pd.addCoin(340); pd.Score = 1234; pd.addRiceBall(1); pd.useRiceBall(3, DateTime.UtcNow.AddSeconds(-60)); });
             Engine.Run(1f);
             Assert.Equal("340", Text("Head/m_coinText"));
             Assert.Equal("1234", Text("Head/m_bestScoreText"));
@@ -152,6 +152,8 @@ public class MenuTests : World
         Assert.Equal(1000, PlayerData.Instance.getCoin());
         Assert.False(GameData.hasGameItemFlags(GameData.GameItem.Net));
         Assert.Equal("開始", Text("StartButton/m_startButtonText"));
+        Tap("StartButton", "ItemPage/Item4");
+        Assert.Equal(289, PlayerData.Instance.getCoin());
     }
 
     [Fact]

@@ -50,6 +50,10 @@ public class RewardTests : World
         Assert.Equal(total.ToString(), Text("NormalPanel/TotalScore"));
         Assert.Equal(total, pd.Score);
         Assert.NotNull(Host.Find("NormalPanel/m_newScoreText"));
+        int last = Enumerable.Range(2, 15).Last(i => items[i] > 0);
+        Assert.True(last < 16);
+        Assert.NotNull(Host.Find("ArmorIcon/" + (last - 1)));
+        Assert.Equal(((int)items[last]).ToString(), Text("NormalPanel/ArmorNumber"));
 
         Tap("Reward(Clone)/Next");
         Engine.Run(1f);

@@ -95,6 +95,8 @@ public class ServicesTests : World
         using (Log log = new Log())
         {
             BootToMenu(pd => pd.Score = 500);
+            Tap("SettingButton", "LanguageButton", "LanguagePage/EN");
+            Engine.Run(3f);
             Tap("RankingButton");
             Engine.Run(2f);
             Assert.Contains("Flurry: RankingClick", log.Text);

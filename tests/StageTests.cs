@@ -69,9 +69,10 @@ public class StageTests : World
         Play(60f, NoRush, () => !stage.IsRush && Time.time > 10);
         Enemy first = WaitFor(stage, e => e.Type == EnemyManager.EnemyType.Giraffe);
         float before = r.Score;
-        int strikes = r.StrikeCount;
+        int strikes = r.StrikeCount, birds = AchievementSys.Instance.getValue(2), giraffes = AchievementSys.Instance.getValue(3);
         TouchWhen(stage, first, 0.8f);
         Assert.True(first.Dead);
+        Assert.Equal(new[] { birds, giraffes + 1 }, new[] { AchievementSys.Instance.getValue(2), AchievementSys.Instance.getValue(3) });
         Assert.Equal(strikes, r.StrikeCount);
         Assert.Equal(0, r.Combo);
         Assert.Equal(101, r.Score - before);

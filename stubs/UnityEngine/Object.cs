@@ -53,6 +53,12 @@ namespace UnityEngine
 
     public class ScriptableObject : Object { }
 
+    /// <summary>Thrown, as in Unity, when code uses a GameObject that has been destroyed.</summary>
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class TextAsset : Object
     {
         internal string m_text;
@@ -102,7 +108,11 @@ namespace UnityEngine
             }
         }
 
-        public void SetActive(bool value) { Engine.SetActive(this, value); }
+        public void SetActive(bool value)
+        {
+            if (m_destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+            Engine.SetActive(this, value);
+        }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
