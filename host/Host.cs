@@ -1,10 +1,11 @@
 // The start: a console program that plays the engine's part. It builds the boot scene, runs the
-// engine stand-in's frame loop in fixed steps of simulated time, and reads one command a line:
-//   tap NAME      a tap on the active object with that name or path, as NGUI's camera delivers it
+// engine stand-in's frame loop in fixed steps of simulated time, and from its first frame reads one
+// command a line:
+//   tap NAME      a tap on the object on the screen with that name or path, as NGUI's camera delivers it
 //   touch X Y     a touch at screen coordinates (for the in-game attacks)
 //   back          the Escape / Android back key
 //   wait SECONDS  let simulated time pass
-//   show          print the screen: each active UI object's path with its label text, in tree order
+//   show          print the screen: each UI object on it with its label text, in tree order
 //   quit
 // It also ends when the game calls Application.Quit or input ends.
 using System;
@@ -18,7 +19,9 @@ public static class Host
 {
     public const float FrameTime = 1f / 60f;
     const float AfterInput = 0.1f;
-    const float OffScreen = 1500f;
+    // The UI's screen in NGUI units: a root 800 high on the 9:16 screen. GameData's hidden places
+    // (MessageHidePos, PopcornButtonHideHight) lie below it, their shown places on it.
+    const float UIHalfWidth = 225f, UIHalfHeight = 400f;
 
     /// <summary>The boot scene: the camera and FXManager from their views, and one object kept
     /// across scenes with FlowManager and the managers it finds; activating it wakes FlowManager,
@@ -42,7 +45,7 @@ public static class Host
     public static int Main(string[] args)
     {
         Boot();
-        Engine.Run(3f, FrameTime);
+        Engine.Step(FrameTime);
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -63,13 +66,13 @@ public static class Host
         return 0;
     }
 
-    /// <summary>Taps the active object with that name or path; false when there is none.</summary>
+    /// <summary>Taps the object on the screen with that name or path; false when there is none.</summary>
     public static bool Tap(string name)
     {
         GameObject target = Find(name);
         if (target == null)
         {
-            Console.WriteLine("no active object " + name);
+            Console.WriteLine("nothing on the screen named " + name);
             return false;
         }
         UICamera.Tap(target);
@@ -99,6 +102,8 @@ public static class Host
         return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
     }
 
+    // The active objects, in tree order, but for what lies under a disabled UIPanel: NGUI draws
+    // none of it.
     static IEnumerable<Transform> Active()
     {
         Stack<Transform> stack = new Stack<Transform>();
@@ -107,16 +112,35 @@ public static class Host
         while (stack.Count > 0)
         {
             Transform t = stack.Pop();
-            if (!t.gameObject.activeSelf) continue;
+            UIPanel panel = t.GetComponent<UIPanel>();
+            if (!t.gameObject.activeSelf || (panel != null && !panel.enabled)) continue;
             yield return t;
             for (int i = t.childCount - 1; i >= 0; i--) stack.Push(t.GetChild(i));
         }
     }
 
+    static bool IsUI(GameObject go)
+    {
+        return go.GetComponent<UIWidget>() != null || go.GetComponent<UIButton>() != null || go.GetComponent<UIToggle>() != null
+            || go.GetComponent<UIEventListener>() != null;
+    }
+
+    // A UI object is on the screen within the UI's screen (NGUI pages hide by moving away), a
+    // sprite or text of the world within the camera's view; an object that draws nothing counts
+    // as on it.
+    static bool OnScreen(Transform t)
+    {
+        Vector3 p = t.position;
+        if (IsUI(t.gameObject)) return Mathf.Abs(p.x) < UIHalfWidth && Mathf.Abs(p.y) < UIHalfHeight;
+        if (Camera.main == null || (t.GetComponent<Renderer>() == null && t.GetComponent<TextMesh>() == null)) return true;
+        Vector3 s = Camera.main.WorldToScreenPoint(p);
+        return s.x >= 0 && s.x <= Screen.width && s.y >= 0 && s.y <= Screen.height;
+    }
+
     public static GameObject Find(string name)
     {
         foreach (Transform t in Active())
-            if (t.name == name || PathOf(t).EndsWith("/" + name) || PathOf(t) == name) return t.gameObject;
+            if (OnScreen(t) && (t.name == name || PathOf(t).EndsWith("/" + name) || PathOf(t) == name)) return t.gameObject;
         return null;
     }
 
@@ -128,7 +152,7 @@ public static class Host
         Camera cam = Camera.main;
         foreach (Transform t in Active())
         {
-            if (cam == null || t.GetComponent<Collider2D>() == null || t.GetComponent<SpriteRenderer>() == null) continue;
+            if (cam == null || t.GetComponent<Collider2D>() == null || t.GetComponent<SpriteRenderer>() == null || !OnScreen(t)) continue;
             Vector3 p = t.position - cam.transform.position;
             world.Append(PathOf(t)).AppendFormat(CultureInfo.InvariantCulture, " @ x {0:+0.0;-0.0} y {1:0.0}\n", p.x, t.position.y);
         }
@@ -137,11 +161,7 @@ public static class Host
             GameObject go = t.gameObject;
             UILabel label = go.GetComponent<UILabel>();
             TextMesh mesh = go.GetComponent<TextMesh>();
-            if (go.GetComponent<UIWidget>() == null && go.GetComponent<UIButton>() == null && go.GetComponent<UIToggle>() == null
-                && go.GetComponent<UIEventListener>() == null && mesh == null && go.GetComponent<ClickBehaviour>() == null) continue;
-            // A page slid off the screen (NGUI pages hide by moving away) is not on the screen.
-            Vector3 p = t.position;
-            if (Mathf.Abs(p.x) > OffScreen || Mathf.Abs(p.y) > OffScreen) continue;
+            if ((!IsUI(go) && mesh == null && go.GetComponent<ClickBehaviour>() == null) || !OnScreen(t)) continue;
             string text = label != null ? label.text : mesh != null ? mesh.text : null;
             sb.Append(PathOf(t));
             if (go.GetComponent<UIToggle>() != null) sb.Append(go.GetComponent<UIToggle>().value ? " [x]" : " [ ]");

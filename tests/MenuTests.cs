@@ -126,6 +126,7 @@ public class MenuTests : World
     {
         BootToMenu(pd => pd.addCoin(1000));
         Tap("StartButton");
+        Engine.Run(1f);
         Assert.Equal("出發", Text("StartButton/m_startButtonText"));
         Tap("ItemPage/Item2", "ItemPage/Item4");
         Assert.Equal(1000 - 300, PlayerData.Instance.getCoin());
@@ -142,6 +143,7 @@ public class MenuTests : World
     {
         BootToMenu(pd => { pd.addCoin(1000); pd.CurSuit = 4; pd.setItem((int)GameData.Item.Suit5, 40); });
         Tap("StartButton");
+        Engine.Run(1f);
         Assert.Equal("711", Text("ItemPage/Item4/Price"));
         Tap("ItemPage/Item4");
         Assert.Equal(289, PlayerData.Instance.getCoin());
@@ -152,7 +154,9 @@ public class MenuTests : World
         Assert.Equal(1000, PlayerData.Instance.getCoin());
         Assert.False(GameData.hasGameItemFlags(GameData.GameItem.Net));
         Assert.Equal("開始", Text("StartButton/m_startButtonText"));
-        Tap("StartButton", "ItemPage/Item4");
+        Tap("StartButton");
+        Engine.Run(1f);
+        Tap("ItemPage/Item4");
         Assert.Equal(289, PlayerData.Instance.getCoin());
     }
 

@@ -198,18 +198,14 @@ public class StageTests : World
     {
         StageManager stage = BootToGame();
         List<string> scenes = new List<string>();
-        bool speedUp = false;
         Assert.True(Play(200f, null, () =>
         {
             string n = Text("SceneMessage/Number");
-            if (n != "" && !scenes.Contains(n)) scenes.Add(n);
-            speedUp |= Host.Find("SceneMessage/SpeedUp") != null;
-            return GameData.m_speedRatio > GameData.InitSpeedRatio;
+            if (!string.IsNullOrEmpty(n) && !scenes.Contains(n)) scenes.Add(n);
+            return Host.Find("SceneMessage/SpeedUp/m_sceneSpeedUpText") != null;
         }));
         Assert.Equal(new[] { "1", "2" }, scenes);
         Assert.Equal(GameData.InitSpeedRatio + GameData.AccelerateRatio, GameData.m_speedRatio, 4);
-        Engine.Step(Host.FrameTime);
-        Assert.True(speedUp || Host.Find("SceneMessage/SpeedUp") != null);
     }
 
     static void Die(StageManager stage)

@@ -12,10 +12,12 @@ using Xunit;
 public abstract class World : IDisposable
 {
     readonly string m_prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
+    readonly string m_boards = Path.Combine(Path.GetTempPath(), "boards-" + Guid.NewGuid().ToString("N") + ".json");
 
     protected World()
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", m_prefs);
+        Environment.SetEnvironmentVariable("LEADERBOARD_FILE", m_boards);
         Environment.SetEnvironmentVariable("WWW_SERVER", null);
         Engine.Reset();
         UnityEngine.Random.seed = 1;
@@ -27,6 +29,7 @@ public abstract class World : IDisposable
     {
         Engine.Reset();
         File.Delete(m_prefs);
+        File.Delete(m_boards);
     }
 
     /// <summary>Starts the game on a save that has finished the in-game tutorial (adjusted by
@@ -51,6 +54,7 @@ public abstract class World : IDisposable
     {
         BootToMenu(save);
         Tap("StartButton");
+        Engine.Run(1f);
         foreach (string item in items) Tap("ItemPage/" + item);
         Tap("StartButton");
         StageManager stage = null;

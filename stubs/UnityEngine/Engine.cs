@@ -499,6 +499,9 @@ namespace UnityEngine
         /// <summary>Runs one frame of simulated time.</summary>
         public static void Step(float deltaTime)
         {
+            // While a request is in flight a frame lasts its time in real time too, so the game's
+            // timeouts, counted in frame time, mean on a server what they mean on a device.
+            if (WWW.InFlight) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(deltaTime));
             Time.Advance(deltaTime);
             LoadLevels();
             MouseMessages();

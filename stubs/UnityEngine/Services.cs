@@ -1,8 +1,8 @@
 // Stand-in for the Unity 4 engine (UnityEngine): the static services src calls. Time (simulated),
 // Input (set by the host between frames), Application, Screen (a fixed portrait size), PlayerPrefs
 // (kept in a file), Resources (reading Assets/Resources), Debug, WWW (a real HTTP GET, sent to the
-// server that the WWW_SERVER setting names), Social (a sign-in stand-in), the inspector attributes
-// and the legacy GUI, which draws nothing.
+// server that the WWW_SERVER setting names), Social (a sign-in stand-in whose boards are kept in a
+// file), the inspector attributes and the legacy GUI, which draws nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -217,24 +217,31 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A real HTTP GET. Every request goes to the server that the WWW_SERVER setting names (by
-    /// default this machine's loopback), with the URL's host and path as the request path, so
-    /// https://host/a.txt asks for SERVER/host/a.txt. Simulated time stands still while it runs.
+    /// A real HTTP GET. Every request goes to the server that the WWW_SERVER setting names, with
+    /// the URL's host and path as the request path, so https://host/a.txt asks for
+    /// SERVER/host/a.txt; with no server set it fails at once, as with no network. The request runs
+    /// beside the frames; while one is in flight the engine paces its frames to real time.
     /// </summary>
     public sealed class WWW
     {
         internal const string ServerSetting = "WWW_SERVER";
         static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-        readonly Task m_task;
-        string m_error;
+        static int s_inFlight;
+        readonly Task m_task = Task.CompletedTask;
+        string m_error = "Cannot resolve destination host";
 
         public WWW(string url)
         {
             string server = Environment.GetEnvironmentVariable(ServerSetting);
-            if (string.IsNullOrEmpty(server)) server = "http://127.0.0.1:8000";
+            if (string.IsNullOrEmpty(server)) return;
             Uri uri = new Uri(url);
+            m_error = null;
+            System.Threading.Interlocked.Increment(ref s_inFlight);
             m_task = Fetch(server.TrimEnd('/') + "/" + uri.Host + uri.AbsolutePath);
         }
+
+        /// <summary>Whether any request is still running.</summary>
+        internal static bool InFlight { get { return System.Threading.Volatile.Read(ref s_inFlight) > 0; } }
 
         async Task Fetch(string url)
         {
@@ -252,16 +259,22 @@ namespace UnityEngine
             {
                 m_error = e.Message;
             }
+            finally
+            {
+                System.Threading.Interlocked.Decrement(ref s_inFlight);
+            }
         }
 
-        public bool isDone { get { m_task.Wait(TimeSpan.FromSeconds(15)); return m_task.IsCompleted; } }
+        public bool isDone { get { return m_task.IsCompleted; } }
         public string error { get { return isDone ? m_error : null; } }
         public string text { get; private set; }
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
     }
 
-    /// <summary>The sign-in service: signing in succeeds, and each board keeps its best score.
-    /// As with the real service, answers come in a later frame.</summary>
+    /// <summary>The sign-in service: signing in succeeds, and each board keeps its best score, in
+    /// the file that the LEADERBOARD_FILE setting names (leaderboard.json in the working directory
+    /// by default), as the service's server keeps it across starts. As with the real service,
+    /// answers come in a later frame.</summary>
     public static class Social
     {
         class LocalUser : ILocalUser
@@ -279,27 +292,43 @@ namespace UnityEngine
         }
 
         static LocalUser s_user = new LocalUser();
-        static readonly Dictionary<string, long> s_best = new Dictionary<string, long>();
 
-        internal static void Reset()
+        static string BoardsFile
         {
-            s_user = new LocalUser();
-            s_best.Clear();
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("LEADERBOARD_FILE");
+                return string.IsNullOrEmpty(path) ? "leaderboard.json" : path;
+            }
         }
+
+        static Dictionary<string, long> Boards
+        {
+            get
+            {
+                return File.Exists(BoardsFile)
+                    ? JsonSerializer.Deserialize<Dictionary<string, long>>(File.ReadAllText(BoardsFile))
+                    : new Dictionary<string, long>();
+            }
+        }
+
+        internal static void Reset() { s_user = new LocalUser(); }
 
         public static ILocalUser localUser { get { return s_user; } }
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
+            Dictionary<string, long> boards = Boards;
             long best;
-            if (!s_best.TryGetValue(board, out best) || score > best) s_best[board] = score;
+            if (!boards.TryGetValue(board, out best) || score > best) boards[board] = score;
+            File.WriteAllText(BoardsFile, JsonSerializer.Serialize(boards));
             Engine.Later(() => callback(true));
         }
 
         public static void LoadScores(string leaderboardID, Action<IScore[]> callback)
         {
             long best;
-            IScore[] scores = s_best.TryGetValue(leaderboardID, out best) ? new IScore[] { new Score { value = best } } : new IScore[0];
+            IScore[] scores = Boards.TryGetValue(leaderboardID, out best) ? new IScore[] { new Score { value = best } } : new IScore[0];
             Engine.Later(() => callback(scores));
         }
 
@@ -311,8 +340,9 @@ namespace UnityEngine
 
         public static void ShowLeaderboardUI()
         {
-            foreach (KeyValuePair<string, long> b in s_best) Debug.Log("Leaderboard " + b.Key + ": " + b.Value);
-            if (s_best.Count == 0) Debug.Log("Leaderboard: no scores");
+            Dictionary<string, long> boards = Boards;
+            foreach (KeyValuePair<string, long> b in boards) Debug.Log("Leaderboard " + b.Key + ": " + b.Value);
+            if (boards.Count == 0) Debug.Log("Leaderboard: no scores");
         }
 
         public static void ShowAchievementsUI() { Debug.Log("Social: achievements"); }
