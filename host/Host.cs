@@ -125,12 +125,14 @@ public static class Host
             || go.GetComponent<UIEventListener>() != null;
     }
 
-    // A UI object is on the screen within the UI's screen (NGUI pages hide by moving away), a
-    // sprite or text of the world within the camera's view; an object that draws nothing counts
-    // as on it.
+    // A UI object is on the screen within the UI's screen (NGUI pages hide by moving away) unless
+    // it is a disabled widget, a sprite or text of the world within the camera's view; an object
+    // that draws nothing counts as on it.
     static bool OnScreen(Transform t)
     {
         Vector3 p = t.position;
+        UIWidget widget = t.GetComponent<UIWidget>();
+        if (widget != null && !widget.enabled) return false;
         if (IsUI(t.gameObject)) return Mathf.Abs(p.x) < UIHalfWidth && Mathf.Abs(p.y) < UIHalfHeight;
         if (Camera.main == null || (t.GetComponent<Renderer>() == null && t.GetComponent<TextMesh>() == null)) return true;
         Vector3 s = Camera.main.WorldToScreenPoint(p);

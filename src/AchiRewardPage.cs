@@ -3,7 +3,7 @@ using UnityEngine;
 public class AchiRewardPage : UIPage {
 
 	// same as index of enuMgr
-	private const int RocketIndex = 8;
+	private const int RocketIndex = (int)ITEM.HELICOPTER;
 	// for search csv key if this reward is rocket
 	private const string RocketKey = "RocketObtainText";
 

@@ -206,6 +206,7 @@ public class MenuTests : World
         Assert.Equal("Lv0", Text("Grid/Item2/PreLv"));
         Tap("Grid/Item1");
         Assert.Equal("100", Text("RewardPage/Amount"));
+        Assert.Null(Host.Find("m_rocketObtainText"));
         Assert.Equal(100, PlayerData.Instance.getCoin());
         Assert.Equal(1, achi.getLevel(0));
         Tap("RewardPage/Apply");
@@ -218,7 +219,16 @@ public class MenuTests : World
         Tap("Grid/Item1", "RewardPage/Apply");
         Assert.Equal(5, achi.getLvMaxCount());
         Assert.Equal(1, PlayerData.Instance.getSuitLevel((int)ITEM.HELICOPTER));
-        Assert.NotNull(Host.Find("RewardPage/Icon/6"));
+        Assert.Equal("獲得火箭！", Text("RewardPage/Icon/6/m_rocketObtainText"));
+        Assert.Null(Host.Find("RewardPage/Amount"));
+        Assert.Null(Host.Find("RewardPage/IconBoard"));
+        Tap("RewardPage/Apply", "AchievementPage/Exit");
+        Engine.Run(1f);
+        Tap("SelectSuitButton", "Toggle7");
+        Assert.Equal((int)ITEM.HELICOPTER, PlayerData.Instance.CurSuit);
+        Engine.Reset();
+        BootToMenu();
+        Assert.Equal("火箭", Text("m_suitNameText"));
     }
 
     [Fact]

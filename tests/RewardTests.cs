@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -17,18 +18,21 @@ public class RewardTests : World
             Engine.Run(1f);
             BirdRushStage stage = Object.FindObjectOfType(typeof(BirdRushStage)) as BirdRushStage;
             Reward r = stage.m_rewardMgr;
-            int scenes = 0;
-            string last = null;
+            List<string> scenes = new List<string>();
             Assert.True(Play(200f, null, () =>
             {
                 if (FlowManager.Instance.m_curFlow == FlowManager.Flow.BirdReward) return true;
-                string n = Host.Find("HUD/m_scoreLabelText") == null ? null : Text("HUD/m_scoreLabelText");
-                if (n != last) { last = n; scenes++; }
+                string n = Text("HUD/Score");
+                if (n != null && n.EndsWith("/3") && !scenes.Contains(n)) scenes.Add(n);
+                Assert.Contains(Text("HUD/m_scoreLabelText"), new[] { null, "關卡" });
                 return false;
             }));
+            Assert.Equal(new[] { "1/3", "2/3", "3/3" }, scenes);
             Assert.Equal(new[] { r.BirdNum, r.StrikeCount, r.MaxCombo }, GameData.m_rewardItem.Skip(17).Take(3).Select(f => (int)f));
             Assert.True(r.Coin >= 2 * GameData.BirdStageSceneCoin);
-            Assert.True(r.StrikeCount > 0);
+            Engine.Run(10f);
+            foreach (string goal in new[] { "TakeDownCoin", "StrikeCoin", "MaxComboCoin" })
+                Assert.NotEqual("+ 0", Text("BirdPanel/" + goal));
         }
     }
 
@@ -52,7 +56,7 @@ public class RewardTests : World
         Assert.NotNull(Host.Find("NormalPanel/m_newScoreText"));
         int last = Enumerable.Range(2, 15).Last(i => items[i] > 0);
         Assert.True(last < 16);
-        Assert.NotNull(Host.Find("ArmorIcon/" + (last - 1)));
+        Assert.Equal(new[] { last - 1 }, Enumerable.Range(1, 15).Where(i => Host.Find("ArmorIcon/" + i) != null));
         Assert.Equal(((int)items[last]).ToString(), Text("NormalPanel/ArmorNumber"));
 
         Tap("Reward(Clone)/Next");
@@ -66,6 +70,18 @@ public class RewardTests : World
         Make<PlayerData>().load();
         Assert.Equal(total, PlayerData.Instance.Score);
         Assert.Equal(7 + (int)items[0], PlayerData.Instance.getCoin());
+    }
+
+    [Fact]
+    public void ARoundWithNoArmourShowsNoArmourIcon()
+    {
+        BootToMenu();
+        GameData.m_rewardItem = new float[24];
+        GameData.m_rewardItem[0] = 10;
+        FlowManager.Instance.changeFlow(FlowManager.Flow.Reward);
+        Engine.Run(10f);
+        Assert.NotNull(Text("NormalPanel/TotalScore"));
+        Assert.Empty(Enumerable.Range(1, 15).Where(i => Host.Find("ArmorIcon/" + i) != null));
     }
 
     [Fact]

@@ -54,6 +54,7 @@ public class StageTests : World
         Assert.True(GameObject.Find(GameData.m_enemyRootName).transform.childCount > 5);
         Reward r = stage.m_rewardMgr;
         Assert.True(r.Score > 0 && r.Coin > 0);
+        Assert.Null(Host.Find("Head/m_coinText"));
         Tap("PauseButton");
         Engine.Run(5f);
         Assert.Equal(((int)r.Score).ToString(), Text("HUD/Score"));
@@ -111,17 +112,18 @@ public class StageTests : World
         Reward r = stage.m_rewardMgr;
         List<bool> doubles = new List<bool>();
         r.OnDoubleStateChanged += doubles.Add;
-        bool rush = false, chest = false, opened = false;
+        bool rush = false, chest = false, opened = false, shown = false;
         Play(90f, null, () =>
         {
             rush |= stage.IsRush;
             chest |= r.HasChest;
             opened |= chest && !r.HasChest;
-            return opened && doubles.Count > 0;
+            shown |= Enumerable.Range(0, 6).Any(i => Host.Find("Proxy3/Chest3/OpenChest_3_" + i) != null);
+            return shown && doubles.Count > 0;
         });
         Assert.True(r.Coin > 50);
         Assert.True(rush);
-        Assert.True(opened);
+        Assert.True(opened && shown);
         Assert.True(doubles[0]);
         Assert.True(Play(40f, e => (e.m_dropItemFlag & (DropItem.DropItemType.DoubleMoney | DropItem.DropItemType.Chest1)) == 0,
             () => doubles.Contains(false)));
@@ -220,6 +222,7 @@ public class StageTests : World
         {
             StageManager stage = BootToGame();
             Die(stage);
+            Assert.NotNull(Host.Find("Head/m_coinText"));
             Tap("Continue/Retry");
             Engine.Run(4f);
             Assert.Equal(GameData.MaxRiceBall - 1, PlayerData.Instance.CurRiceBallNumber);
