@@ -214,7 +214,11 @@ public class AdManager : MonoSingleton<AdManager>
         {
             return;
         }
-        // Create an interstitial.
+        // Create an interstitial, releasing the one it replaces.
+        if (m_interstitial != null)
+        {
+            m_interstitial.Destroy();
+        }
         m_interstitial = new InterstitialAd(adUnitInterstitialId);
 
         // Register for ad events.
@@ -311,6 +315,8 @@ public class AdManager : MonoSingleton<AdManager>
 
     public void HandleInterstitialClosed(object sender, System.EventArgs args)
     {
+        // The shown interstitial is used up until its replacement loads.
+        m_interstitialAvailable = false;
         initInterstitial();
     }
 

@@ -158,6 +158,7 @@ public class BackgroundMgr : MonoBehaviour
         {
             GameObject blackGo = m_reuseMgr.get(m_black) as GameObject;
             blackGo.SetActive(true);
+            blackGo.GetComponent<BackgroundSensor>().OnExit += onBackgroundExit;
 
             Common.changGOParent(blackGo, m_tracks[3], true, false);
             firstPos = new Vector3(firstPos.x + m_cellRect.width, firstPos.y, firstPos.z);

@@ -233,7 +233,7 @@ public class BirdRushStage : MonoBehaviour
     void updateHUD()
     {
         m_ui.setCoin((int)m_rewardMgr.Coin);
-        m_ui.setSceneNumber(m_sceneNum + "/3");
+        m_ui.setSceneNumber(m_sceneNum + "/" + m_sceneMax);
         m_ui.setCombo(m_rewardMgr.Combo);
     }
 

@@ -91,7 +91,7 @@ public class CountingTween : MonoBehaviour
             // A step that rounds to zero becomes a single unit in the step's direction.
             if (Mathf.Abs(deltaCoin) <= 0)
             {
-                deltaCoin = 1 * (int)Mathf.Sign(deltaCoin);
+                deltaCoin = 1 * (int)Mathf.Sign(m_playDiff);
             }
 
             deltaCoin = System.Math.Min(System.Math.Abs(m_target - m_current), Mathf.Abs(deltaCoin)) * (int)Mathf.Sign(deltaCoin);

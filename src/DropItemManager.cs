@@ -91,7 +91,7 @@ public class DropItemManager : MonoSingleton<DropItemManager>
     }
     /// <summary>
     /// Any type other than BodyArmor or LegArmor falls back to the head prefab. The sprite is set
-    /// before activation, and the item isn't added to m_list, so pause skips worn armour.
+    /// before activation, and the item isn't added to m_list until it falls, so pause skips worn armour.
     /// </summary>
     public GameObject addArmor(DropItem.DropItemType armorType, int spriteIndex = 0)
     {
@@ -175,6 +175,7 @@ public class DropItemManager : MonoSingleton<DropItemManager>
         di.detachArmor();
         di.m_collision.OnContact += OnContact;
         di.m_dropItemMgr = this;
+        m_list.Add(di);
         // Order 3 draws the falling armour above worn armour, which uses 2.
         di.setSpriteLayer(3);
     }
@@ -191,6 +192,7 @@ public class DropItemManager : MonoSingleton<DropItemManager>
         di.Velocity = m_velocityTemp;
         di.armorImpact();
         di.m_dropItemMgr = this;
+        m_list.Add(di);
         di.destroyLater(destroyTime);
     }
     public void addWing(Vector3 pos, Action<CollisionBehaviour> OnContact)

@@ -214,8 +214,11 @@ public class Enemy : MonoBehaviour
         if (di != null)
         {
             GameObject gameObject = Common.deepFind(this.gameObject, name);
-            gameObject.transform.parent = null;
-            di.deleteItem(gameObject);
+            if (gameObject != null)
+            {
+                gameObject.transform.parent = null;
+                di.deleteItem(gameObject);
+            }
         }
         else
         {

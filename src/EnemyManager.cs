@@ -210,6 +210,10 @@ public class EnemyManager : MonoSingleton<EnemyManager>
 		enemy.m_dropItemFlag = 0;
 		enemy.gameObject.SetActive(false);
 		m_enemyList.Remove(enemy);
+		// The pool may hand this object out as the next enemy, which must not link to itself.
+		if (enemy == m_lastEnemy) {
+			m_lastEnemy = null;
+		}
 		m_reuseMgr.back(enemy.gameObject);
 	}
 

@@ -113,7 +113,7 @@ public class FXManager : MonoSingleton<FXManager>
 	{
 		// A second copy created by a scene load destroys itself, so only the first instance
 		// survives between scenes.
-		if (m_Instance != null) {
+		if (m_Instance != null && m_Instance != this) {
 			GameObject.Destroy(gameObject);
 		} else {
 			base.Awake();
@@ -199,7 +199,8 @@ public class FXManager : MonoSingleton<FXManager>
 			return;
 		}
 		// Stopping first makes a rapid hit cut off the previous hit sound instead of overlapping
-		// it.
+		// it; a looping effect on the shared source is ended first.
+		this.endAudioEffect();
 		if (m_audioSoruce.isPlaying) {
 			m_audioSoruce.Stop();
 		}
@@ -209,6 +210,10 @@ public class FXManager : MonoSingleton<FXManager>
 
 	public void playPunch4Audio()
 	{
+		if (m_audioSoruce == null || !m_enable) {
+			return;
+		}
+		this.endAudioEffect();
 		m_audioSoruce.clip = m_hitAudios[3];
 		m_audioSoruce.Play();
 	}
@@ -338,8 +343,8 @@ public class FXManager : MonoSingleton<FXManager>
 	public void endAudioEffect()
 	{
 		// Stop is skipped when nothing was begun, so a one-shot on the shared source is not cut
-		// off by a needless end call.
-		if (!m_enable || !m_effectBegin) {
+		// off by a needless end call. A loop begun before sound was turned off still ends.
+		if (!m_effectBegin) {
 			return;
 		}
 		m_effectBegin = false;
@@ -459,8 +464,10 @@ public class FXManager : MonoSingleton<FXManager>
 	public void showMessage(string messageStr, Action callBack)
 	{
 		// The back key is taken over while the message shows and given back on confirm; a second
-		// showMessage before confirm records this handler as the old one, so the first is lost.
-		m_oldReturnKeyPress = MonoSingleton<FlowManager>.Instance.ReturnKeyPress;
+		// showMessage before confirm keeps the handler recorded by the first.
+		if (MonoSingleton<FlowManager>.Instance.ReturnKeyPress != (Action)messageConfirm) {
+			m_oldReturnKeyPress = MonoSingleton<FlowManager>.Instance.ReturnKeyPress;
+		}
 		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = messageConfirm;
 		this.m_messageText.text = messageStr;
 		this.m_messagePanelGO.SetActive(true);
@@ -474,9 +481,11 @@ public class FXManager : MonoSingleton<FXManager>
 		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = m_oldReturnKeyPress;
 		m_oldReturnKeyPress = null;
 		if (this.m_messageConfirmCallBack != null) {
-			this.m_messageConfirmCallBack();
-			// The callback is cleared after it runs, so each message calls it at most once.
+			// The callback is cleared before it runs, so each message calls it at most once and a
+			// message it shows keeps its own callback.
+			Action callBack = this.m_messageConfirmCallBack;
 			m_messageConfirmCallBack = null;
+			callBack();
 		}
 	}
 

@@ -197,6 +197,7 @@ public class FallDownEffect : MonoBehaviour, IFadeInEffect
     public void init()
     {
         m_trans = transform;
+        m_timer = 0;
         m_oldPos = m_trans.position;
         m_startPos = new Vector3(m_oldPos.x, m_oldPos.y + 6, m_oldPos.z);
         m_trans.position = m_startPos;
@@ -205,9 +206,12 @@ public class FallDownEffect : MonoBehaviour, IFadeInEffect
 
     void Start()
     {
-        // Runs init a second time after init from FadeInEffectPlayer; the later call takes the
-        // already raised position as the rest point.
-        init();
+        // FadeInEffectPlayer may have run init already; a second init would take the raised
+        // position as the rest point.
+        if (m_trans == null)
+        {
+            init();
+        }
     }
 
     void Update()

@@ -10,8 +10,8 @@ public class FixNGUICamera : MonoBehaviour
 		if (m_camera != null)
 		{
             // Orthographic size scales with the aspect ratio measured against 9:16; a 1080x1920
-            // screen gives 1, and a taller 1080x2160 screen gives about 1.11.
-            m_camera.orthographicSize = (1.0f)*(Screen.height / (float)Screen.width)/0.5625f;  
+            // screen gives 1, and a taller 1080x2160 screen gives 1.125.
+            m_camera.orthographicSize = (1.0f)*(Screen.height / (float)Screen.width)*0.5625f;  
 		}
 	}
 }

@@ -50,7 +50,7 @@ public class FlowManager : MonoSingleton<FlowManager>
     public override void Awake()
     {
         //起始场景不要被销毁
-        if (MonoSingleton<FlowManager>.m_Instance != null)
+        if (MonoSingleton<FlowManager>.m_Instance != null && MonoSingleton<FlowManager>.m_Instance != this)
         {
             // A second copy, such as one made by reloading the start scene, destroys itself so the
             // first manager is kept.

@@ -176,13 +176,13 @@ public class HeadPage : UIPage
     public override void pageInit()
     {
         m_playerData = PlayerData.Instance;
-        m_playerData.OnRiceBallValueChange += onRiceBallValueChange;
         GameData.setUILabelTextFromCSV(m_bestScoreLabelText, GameData.TextsCSV.BESTSCORE_TEXT);
 
         if (m_playerData == null)
         {
             return;
         }
+        m_playerData.OnRiceBallValueChange += onRiceBallValueChange;
 
         if (m_autoUpdateCoin)
         {
@@ -216,10 +216,12 @@ public class HeadPage : UIPage
             {
                 yield return new WaitForEndOfFrame();
             }
-            if (www.error == null)
+            string dateStr;
+            DateTime curTime;
+            // A missing or unreadable Date header leaves the refill as it is, like a failed request.
+            if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
+                DateTime.TryParse(dateStr, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out curTime))
             {
-                string dateStr = www.responseHeaders["DATE"];
-                DateTime curTime = DateTime.Parse(dateStr);
                 TimeSpan deltaTime = curTime - m_playerData.RiceBallUseTime;
 
                 // seperate the total delta time to integer count and offset second

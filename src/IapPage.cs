@@ -39,7 +39,8 @@ public class IapPage : UIPage
         
         if (m_iap == null)
         {
-            // With no purchase manager, m_init stays false and purchase presses are ignored.
+            // With no purchase manager, m_init stays false: the page shows no prices and purchase
+            // presses are ignored.
             return;
         }
         // Order must match the shop items: index i here is the price slot m_items[i] and the
@@ -58,7 +59,7 @@ public class IapPage : UIPage
     public override void pageShow()
     {
         // Prices are filled only when all five products are loaded.
-        if (m_iap.ItemDict.Count == 5)
+        if (m_init && m_iap.ItemDict.Count == 5)
         {
             for (int i = 0; i < m_iap.ItemDict.Count; i++)
             {
@@ -69,7 +70,10 @@ public class IapPage : UIPage
 
         base.pageShow();
         // Purchasing is started when the page opens and stopped when it closes.
-        m_iap.startPurchase();
+        if (m_init)
+        {
+            m_iap.startPurchase();
+        }
     }
 
     public override void returnKeyPress()
@@ -81,7 +85,10 @@ public class IapPage : UIPage
     {
         base.pageHide();
         OnPageClose();
-        m_iap.stopPurchase();
+        if (m_init)
+        {
+            m_iap.stopPurchase();
+        }
     }
 
     public void closePress()
@@ -94,6 +101,8 @@ public class IapPage : UIPage
 
     public void iapPress(GameObject go)
     {
+        if (!m_init)
+            return;
         // The network error check comes before the input check, so the message shows even while
         // input is inactive.
         if (!Common.hasInternet() || !m_iap.Available)

@@ -164,10 +164,10 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 		m_punchClikBe.OnPress += punchButPress;
 		m_kickClikBe.OnPress += kickButPress;
 		
-		// Scales the orthographic size by the screen's height/width relative to 0.5625 (9:16), so
-		// a 9:16 portrait screen keeps the authored size and a taller one zooms out; a 1080x2340
-		// screen gives a factor of about 1.156.
-		m_camera.orthographicSize = m_camera.orthographicSize*((float)Screen.height/Screen.width)/0.5625f;
+		// Scales the orthographic size by the screen's height/width relative to 16:9 (times 0.5625),
+		// so a 9:16 portrait screen keeps the authored size and a taller one zooms out; a 1080x2340
+		// screen gives a factor of about 1.219.
+		m_camera.orthographicSize = m_camera.orthographicSize*((float)Screen.height/Screen.width)*0.5625f;
 		m_camera.backgroundColor = Color.black;
 		
 		m_state = State.GamePlaying;
@@ -311,7 +311,10 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 	{
 		showHead(enable);
 		m_continueUIRootGO.SetActive(enable);
-		m_continueBgmAudio.Play();
+		if (enable)
+		{
+			m_continueBgmAudio.Play();
+		}
 		m_continueBgmAudio.enabled = GameData.m_musicEanble;
 		m_riceBallAnime.gameObject.rigidbody2D.isKinematic = true;
 		m_riceBallAnime.gameObject.transform.localPosition = Vector3.zero;
@@ -425,8 +428,11 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 	
 	public IEnumerator birdRewardProc(int coin)
 	{
-		// Moves the player model made by initPlayerModel onto the bird reward page, so
-		// m_mainRoleGO must already exist.
+		// Moves the player model, made by initPlayerModel on first use, onto the bird reward page.
+		if (m_mainRoleGO == null)
+		{
+			initPlayerModel();
+		}
 		Common.changGOParent(m_mainRoleGO,m_birdRewardPage.m_mainRolePoint,true,true);
 		m_state = State.GameRewarding;
 		yield return StartCoroutine(m_birdRewardPage.show(coin));
@@ -755,7 +761,8 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 			m_locks[b].gameObject.SetActive(b < number);
 			m_locks[b].changeSprite(0);
 		}
-		m_lockNumber = number;
+		// Only locks that exist can be opened later.
+		m_lockNumber = System.Math.Min(number, a);
 	}
 	
 	public void unlock()

@@ -407,7 +407,7 @@ public class InGameUIPage : UIPage
     }
 
     /// <summary>
-    /// Continue offer loop, running until m_retryEndPress is set by retry or decline. A video is
+    /// Continue offer loop, running until m_retryEndPress is set by retry, a watched video or decline. A video is
     /// offered only while m_videoAdRemind is positive, and each offer uses one up even if no video
     /// is watched.
     /// </summary>
@@ -803,6 +803,9 @@ public class InGameUIPage : UIPage
 
     private IEnumerator onVideoFinishedCorotine()
     {      
+        // Ends continueProc's loop as a paid retry does, skipping the game-over animation.
+        m_retryEndPress = true;
+        m_retryPress = true;
         setContinueEnable(false);
         if (null != OnPreRetry)
         {
@@ -841,12 +844,12 @@ public class InGameUIPage : UIPage
             yield return new WaitForEndOfFrame();
         }
 
-        if (www.error == null)
+        string dateStr;
+        System.DateTime curTime;
+        // A missing or unreadable Date header is handled as a network error.
+        if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
+            System.DateTime.TryParse(dateStr, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out curTime))
         {
-            string dateStr = www.responseHeaders["DATE"];
-            // DateTime.Parse throws on a missing or malformed header, which ends this coroutine
-            // with loading still shown.
-            System.DateTime curTime = System.DateTime.Parse(dateStr);
             playerData.useRiceBall(1, curTime);
             playerData.save();
         }

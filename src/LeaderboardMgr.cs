@@ -103,6 +103,10 @@ public class LeaderboardMgr : MonoSingleton<LeaderboardMgr> {
                 Social.LoadScores(LeaderobardKey, onScoreLoaded);
                 #endif
 			}
+		} else {
+			// A failed sign-in, such as one at start-up while offline, is tried again from the
+			// ranking button.
+			m_authenticated = false;
 		}
 		m_init = true;
 	}
@@ -117,9 +121,12 @@ public class LeaderboardMgr : MonoSingleton<LeaderboardMgr> {
 
 	void onScoreLoaded(IScore[] scores) {
 		if(scores.Length > 0) {
+			// The board lists the top players first; only this player's own entry is their high score.
 			foreach (var score in scores) {
-				m_highScore = score.value;
-				break;
+				if (score.userID == Social.localUser.id) {
+					m_highScore = score.value;
+					break;
+				}
 			}
 			PlayerData pd = MonoSingleton<PlayerData>.Instance;
 			long scoreNow = (long)pd.Score;

@@ -419,10 +419,12 @@ public class MenuPage : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		}
 
-		if (www.error == null) {
-			// The server Date header is used as the current time instead of the device clock.
-			var dateStr = (string)www.responseHeaders["DATE"];
-			var curTime = System.DateTime.Parse(dateStr);
+		string dateStr;
+		System.DateTime curTime;
+		// The server Date header is used as the current time instead of the device clock; without
+		// a readable one nothing is used.
+		if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
+			System.DateTime.TryParse(dateStr, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out curTime)) {
 			MonoSingleton<PlayerData>.Instance.useRiceBall(1, curTime);
 		}
 	}
@@ -456,6 +458,10 @@ public class MenuPage : MonoBehaviour
 	/// </summary>
 	void setInputActive (bool active)
 	{
+		// Input stays locked until load() has filled the suit table.
+		if (active && m_suitsMaterialList.Count == 0) {
+			return;
+		}
 		m_inputActive = active;
 		if (m_inputActive) {
 			updateSuitInfo();

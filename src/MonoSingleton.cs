@@ -30,8 +30,8 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
     public virtual void Awake()
     { 
         // Only the first Awake claims the instance and calls Init; later copies are not
-        // registered.
-        if(m_Instance == null)
+        // registered. An instance already found by a scene search is this one, and still inits.
+        if(m_Instance == null || m_Instance == this)
         {
             m_Instance = this as T;
 

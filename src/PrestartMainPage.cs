@@ -293,7 +293,10 @@ public class PrestartMainPage : UIPage
         this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Game_Start);
         // Unsubscribed before leaving the menu so the leaderboard cannot re-enable input on this
         // page during or after the scene change.
-        MonoSingleton<LeaderboardMgr>.Instance.OnBusy -= new Action<bool>(this.onLeaderboardBusy);
+        if (MonoSingleton<LeaderboardMgr>.Instance != null)
+        {
+            MonoSingleton<LeaderboardMgr>.Instance.OnBusy -= new Action<bool>(this.onLeaderboardBusy);
+        }
         // Clearing the back handler stops back from opening the quit dialog during the exit
         // animation.
         MonoSingleton<FlowManager>.Instance.ReturnKeyPress = null;
@@ -390,7 +393,10 @@ public class PrestartMainPage : UIPage
         }
         this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         // No input lock here; the leaderboard's OnBusy callback handles dimming and blocking.
-        MonoSingleton<LeaderboardMgr>.Instance.showLeaderboard();
+        if (MonoSingleton<LeaderboardMgr>.Instance != null)
+        {
+            MonoSingleton<LeaderboardMgr>.Instance.showLeaderboard();
+        }
         MonoSingleton<LogManager>.Instance.leaderboardClick();
     }
 

@@ -193,10 +193,12 @@ public class PrestartUpgradePage : UIPage
         {
             yield return new WaitForEndOfFrame();
         }
-        if (www.error == null)
+        string dateStr;
+        System.DateTime curTime;
+        // A missing or unreadable Date header is handled as a network error.
+        if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
+            System.DateTime.TryParse(dateStr, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out curTime))
         {
-            string dateStr = www.responseHeaders["DATE"];
-            System.DateTime curTime = System.DateTime.Parse(dateStr);
             playerData.useRiceBall(m_riceBallNeedNumber, curTime);
 
             // Achievement credit is the number of levels skipped. From level 3 with a max of 10,
@@ -221,7 +223,6 @@ public class PrestartUpgradePage : UIPage
     IEnumerator upgradeEffect()
     {
         InputActive = false;
-        InputActive = true;
         TweenScale tsUp = TweenScale.Begin(m_levels, 0.1f, new Vector3(1.2f, 1.2f, 1));
         bool finish = false;
         tsUp.AddOnFinished(delegate()
@@ -242,6 +243,7 @@ public class PrestartUpgradePage : UIPage
         {
             yield return 0;
         }
+        InputActive = true;
     }
 
     #region Buttons

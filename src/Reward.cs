@@ -303,21 +303,21 @@ public class Reward : MonoBehaviour {
 
             // Cloned so zeroing weights does not alter the shared drop table.
             var temp = GameData.ChestDropItem.Clone() as float[];
-            // Only the first active double effect has its weight zeroed, so an already active
-            // bonus is not drawn again.
+            // Each active double effect has its weight zeroed, so an already active bonus is not
+            // drawn again.
             if (m_doubleEnable)
             {
                 temp[1] = 0;
             }
-            else if (m_doubleArmorUpEnable)
+            if (m_doubleArmorUpEnable)
             {
                 temp[3] = 0;
             }
-            else if (m_doubleArmorMiddleEnable)
+            if (m_doubleArmorMiddleEnable)
             {
                 temp[4] = 0;
             }
-            else if (m_doubleArmorDownEnable)
+            if (m_doubleArmorDownEnable)
             {
                 temp[5] = 0;
             }

@@ -68,10 +68,12 @@ public class SelectBirdPage : UIPage
         int index = GameData.m_birdStageSceneIndex;
         int riceNeeded = GameData.RiceBallSpend[index];
 
-        if (www.error == null)
+        string dateStr;
+        System.DateTime curTime;
+        // A missing or unreadable Date header is handled as a network error.
+        if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
+            System.DateTime.TryParse(dateStr, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out curTime))
         {
-            string dateStr = www.responseHeaders["DATE"];
-            System.DateTime curTime = System.DateTime.Parse(dateStr);
             m_playerData.useRiceBall(riceNeeded, curTime);
             MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.BirdRush);
         }
@@ -104,9 +106,9 @@ public class SelectBirdPage : UIPage
             loader.searchKey("BirdRushRate");
             m_rateText[i].text = loader.getString().Replace("{n}", rateNumber);
             loader.searchKey("BirdRushSpend");
-            m_spendText[i].text = loader.getString().Replace("{n}", goldNumber);
+            m_spendText[i].text = loader.getString().Replace("{n}", spendNumber);
             loader.searchKey("BirdRushAmount");
-            m_amountText[i].text = loader.getString().Replace("{n}", spendNumber);
+            m_amountText[i].text = loader.getString().Replace("{n}", goldNumber);
         }
         foreach (var curText in m_yesButtonText)
         {

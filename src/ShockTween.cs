@@ -70,7 +70,10 @@ public class ShockTween : MonoBehaviour {
 			// Moving a fixed fraction per frame only approaches the target, so the 0.001 tolerance
 			// above is what ends each step.
 			m_transCache.localPosition = Vector3.Lerp(m_transCache.localPosition, TargetPos, speed);
-			m_transCache.localEulerAngles = Vector3.Lerp(m_transCache.localEulerAngles, TargetAngle, speed);
+			// Angles read back in 0..360, so each axis turns the short way round to its target.
+			Vector3 angle = m_transCache.localEulerAngles;
+			m_transCache.localEulerAngles = new Vector3(Mathf.LerpAngle(angle.x, TargetAngle.x, speed),
+				Mathf.LerpAngle(angle.y, TargetAngle.y, speed), Mathf.LerpAngle(angle.z, TargetAngle.z, speed));
 		}
 	}
 

@@ -376,7 +376,9 @@ public class StageManager : MonoBehaviour{
             BlockData blockData = null;
             // At most one warning block is taken per background. The first warning block drawn
             // sets the flag and is kept. After that, warning blocks are redrawn until a
-            // non-warning block comes up. The flag is cleared again in checkBackground.
+            // non-warning block comes up, when the candidates hold one. The flag is cleared again
+            // in checkBackground.
+            bool onlyWarnings = ((List<IndexFile.BlockIndexData>)result).TrueForAll(x => m_blockDataDict[x.name] == null || m_blockDataDict[x.name].m_warning);
             do
             {
                 blockIndex = result[UnityEngine.Random.Range(0, result.Count)] as IndexFile.BlockIndexData;
@@ -391,7 +393,7 @@ public class StageManager : MonoBehaviour{
                     m_hasDropWarningBlock = true;
                     break;
                 }
-            } while(m_hasDropWarningBlock && blockData.m_warning);
+            } while(m_hasDropWarningBlock && blockData.m_warning && !onlyWarnings);
             // A block without enemies only advances the cursor by its length, with no partition
             // gap.
             if (blockData.m_enemyInfoList.Count == 0)

@@ -80,19 +80,20 @@ public class StartingPage : MonoBehaviour {
 					IDictionary versionDict = platformDict [CurrentBundleVersion.version] as IDictionary;
 					if (versionDict != null) {
 						// a = parse bool(string)
+						// "True" or "False" (any case) or a real boolean is read; any other value
+						// leaves the flag as it is.
+						bool value;
 						string key = "AdColony";
-						if (versionDict.Contains (key)) {
-							// bool.Parse accepts only "True" or "False" (any case). Any other text
-							// throws, which ends this coroutine before m_init is set.
-							GameData.m_adColonyVisiable = bool.Parse (versionDict [key] as string);
+						if (versionDict.Contains (key) && bool.TryParse (System.Convert.ToString (versionDict [key]), out value)) {
+							GameData.m_adColonyVisiable = value;
 						}
 						key = "Bead";
-						if (versionDict.Contains (key)) {
-							GameData.m_interstitialVisiable = bool.Parse (versionDict [key] as string);
+						if (versionDict.Contains (key) && bool.TryParse (System.Convert.ToString (versionDict [key]), out value)) {
+							GameData.m_interstitialVisiable = value;
 						}
 						key = "Banner";
-						if (versionDict.Contains (key)) {
-							GameData.m_bannerVisiable = bool.Parse (versionDict [key] as string);
+						if (versionDict.Contains (key) && bool.TryParse (System.Convert.ToString (versionDict [key]), out value)) {
+							GameData.m_bannerVisiable = value;
 						}
 					} else {
 						Common.sysPrint ("has no version key");

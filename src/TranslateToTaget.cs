@@ -50,8 +50,8 @@ public class TranslateToTaget : MonoBehaviour {
         if (Common.compareVector3(m_trans.position, m_target.position, Offset))
         {
 
-            // Nothing stops this branch after arrival, so OnArrive and the delayed destroy repeat
-            // every frame while in range.
+            // Arrival is handled once; the owner enables the component again for its next move.
+            enabled = false;
             if (OnArrive != null)
             {
                 OnArrive();

@@ -92,12 +92,12 @@ public class UINumber : MonoBehaviour
     /// </summary>
     public void addNumber(int add, bool effectEnable = false)
     {
-        m_targetNumber += add;
-        if(m_targetNumber<0)
+        int target = m_targetNumber + add;
+        if(target<0)
         {
-            m_targetNumber = 0;
+            target = 0;
         }
-        SetNumber(m_targetNumber,false);
+        SetNumber(target,false);
     }
     public void setString(string str)
     {
@@ -144,6 +144,7 @@ public class UINumber : MonoBehaviour
         }
         else if(m_updateNowNumberEnd == false && OnUpdateNumberEnd != null)
         {
+            m_updateNowNumberEnd = true;
             OnUpdateNumberEnd();
         }
     }
@@ -158,12 +159,12 @@ public class UINumber : MonoBehaviour
             return;
         }
 
-        if (m_nowNumber < 0)
+        if (m_nowNumber < 0 && !UseString)
         {
             Debug.LogWarning("no support negative value!\nName: " + gameObject.name + " Value: " + m_nowNumber);
             // Negative values switch the component permanently into string mode.
             UseString = true;
-            setString("-" + m_nowNumber);
+            setString(m_nowNumber.ToString());
             return;
         }
 
@@ -239,9 +240,10 @@ public class UINumber : MonoBehaviour
             for (int index = 0; index < totalDigit; index++)
             {
                 // Characters are read from the end so slot 0 matches the rightmost character, as
-                // in number mode; this indexes past the string start when DigitLength exceeds
-                // InputStr.Length.
-                char c = InputStr[InputStr.Length - index - 1];
+                // in number mode; slots past the string start, when DigitLength exceeds
+                // InputStr.Length, stay empty.
+                int at = InputStr.Length - index - 1;
+                char c = at >= 0 ? InputStr[at] : ' ';
                 int i = Lable.FindIndex(obj => obj == c);
                 if(i != -1)
                 {

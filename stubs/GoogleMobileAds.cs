@@ -54,6 +54,8 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request) { if (AdLoaded != null) AdLoaded(this, EventArgs.Empty); }
 
+        public void Destroy() { }
+
         /// <summary>Opens and closes at once.</summary>
         public void Show()
         {

@@ -168,7 +168,8 @@ public class MenuTests : World
             BootToMenu();
             Tap("BirdRushButton");
             Assert.Equal("倍率 x2.5", Text("Stage2/Rate"));
-            Assert.Equal("米糰 2", Text("Stage2/Amount"));
+            Assert.Equal("米糰 2", Text("Stage2/Spend"));
+            Assert.Equal("珠寶 250", Text("Stage2/Amount"));
             Tap("Stage2");
             Assert.Equal("倍率 x2.5 的小鷲搶米糰", Text("ConfirmPanel/Line1"));
             Tap("ConfirmPanel/Yes");

@@ -116,6 +116,15 @@ namespace UnityEngine
         public static float Clamp01(float value) { return value < 0f ? 0f : value > 1f ? 1f : value; }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
+        // Turns from a toward b the short way round the circle, in degrees.
+        public static float LerpAngle(float a, float b, float t)
+        {
+            float turn = (b - a) % 360f;
+            if (turn > 180f) turn -= 360f;
+            if (turn < -180f) turn += 360f;
+            return a + turn * Clamp01(t);
+        }
+
         public static float InverseLerp(float a, float b, float value)
         {
             if (a == b) return 0f;

@@ -271,7 +271,8 @@ namespace UnityEngine
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
     }
 
-    /// <summary>The sign-in service: signing in succeeds, and each board keeps its best score, in
+    /// <summary>The sign-in service: signing in succeeds with the network and fails without it; its
+    /// one player is this device's, and each board keeps its best score, in
     /// the file that the LEADERBOARD_FILE setting names (leaderboard.json in the working directory
     /// by default), as the service's server keeps it across starts. As with the real service,
     /// answers come in a later frame.</summary>
@@ -280,15 +281,17 @@ namespace UnityEngine
         class LocalUser : ILocalUser
         {
             public bool authenticated { get; private set; }
+            public string id { get { return "local"; } }
             public void Authenticate(Action<bool> callback)
             {
-                Engine.Later(() => { authenticated = true; callback(true); });
+                Engine.Later(() => { authenticated = Application.internetReachability != NetworkReachability.NotReachable; callback(authenticated); });
             }
         }
 
         class Score : IScore
         {
             public long value { get; set; }
+            public string userID { get { return s_user.id; } }
         }
 
         static LocalUser s_user = new LocalUser();
@@ -413,12 +416,14 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         bool authenticated { get; }
+        string id { get; }
         void Authenticate(Action<bool> callback);
     }
 
     public interface IScore
     {
         long value { get; set; }
+        string userID { get; }
     }
 }
 
