@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>The rules of the game's own helper classes that the jobs rest on.</summary>
 public class ClassesTests : World
@@ -169,5 +170,125 @@ public class ClassesTests : World
         Engine.Run(0.2f);
         Assert.False(hop.IsPlaying);
         Assert.Equal(Vector3.zero, hop.transform.localPosition);
+    }
+
+    [Fact]
+    public void CountsAndNumbersStopAtTheirTarget()
+    {
+        // Counting down by a gap too small for one frame's step still moves toward the target.
+        CountingTween count = Make<CountingTween>();
+        count.m_label = count.gameObject.AddComponent<UILabel>();
+        count.setValue(10, false);
+        count.StartCoroutine(count.setValue(9));
+        Engine.Run(0.1f);
+        Assert.Equal("9", count.m_label.text);
+
+        // A rolling number reports its end once; a string shorter than the slots leaves the rest
+        // empty.
+        UINumber number = Make<UINumber>();
+        for (int i = 0; i < 25; i++) number.NumSprite.Add(new Sprite());
+        int ends = 0;
+        number.OnUpdateNumberEnd += () => ends++;
+        number.SetNumber(30, true);
+        Engine.Run(3f);
+        Assert.Equal(1, ends);
+        number.UseString = true;
+        number.DigitLength = 4;
+        number.setString("12");
+        Assert.Equal(4, number.transform.childCount);
+        Assert.NotNull(number.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite);
+        Assert.Null(number.transform.GetChild(3).GetComponent<SpriteRenderer>().sprite);
+    }
+
+    [Fact]
+    public void FallShakeAndFlightEndWhereTheyShould()
+    {
+        // A fall-down effect set up by its player drops onto the object's place, also when the
+        // object is used again.
+        GameObject enemy = new GameObject("enemy");
+        FadeInEffectPlayer player = enemy.AddComponent<FadeInEffectPlayer>();
+        player.m_fadeInType = FadeInEffectPlayer.FadeInType.FallDown;
+        player.init();
+        player.enabled = false;
+        FallDownEffect fall = enemy.GetComponent<FallDownEffect>();
+        Engine.Step(0.02f);
+        Assert.Equal(6f, enemy.transform.position.y, 3);
+        fall.play();
+        Engine.Run(1.1f, 0.02f);
+        Assert.Equal(0f, enemy.transform.position.y, 3);
+        fall.init();
+        fall.play();
+        Engine.Step(0.02f);
+        Assert.True(enemy.transform.position.y > 5f);
+
+        // A shake turning below zero stays within its small angle.
+        GameObject shaken = new GameObject("shaken");
+        shaken.SetActive(false);
+        ShockTween shake = shaken.AddComponent<ShockTween>();
+        shake.HasRandom = false;
+        shake.MaxOnceRange = new Vector3(1, 0, 0);
+        shake.OnceRotate = new Vector3(0, 0, -10);
+        shake.Times = 2;
+        shaken.SetActive(true);
+        for (int i = 0; i < 60; i++)
+        {
+            Engine.Step(0.02f);
+            float z = shaken.transform.localEulerAngles.z;
+            Assert.InRange(z > 180 ? z - 360 : z, -10.01f, 0.01f);
+        }
+
+        // A flight arrives once.
+        TranslateToTaget flight = new GameObject("coin").AddComponent<TranslateToTaget>();
+        flight.Target = new GameObject("icon").transform;
+        int arrivals = 0;
+        flight.OnArrive += () => arrivals++;
+        Engine.Run(0.5f);
+        Assert.Equal(1, arrivals);
+    }
+
+    [Fact]
+    public void AHitEndsALoopingSoundOnTheSharedSource()
+    {
+        FXManager fx = (Object.Instantiate(Resources.Load(GameData.FXManagerPath)) as GameObject).GetComponent<FXManager>();
+        Engine.Step(Host.FrameTime);
+        fx.Enable = true;
+        fx.beginAudioEffect(FXManager.AudioEffectType.Counting);
+        fx.addSpriteEffect(FXManager.SpriteEffectType.DeadStrike, Vector3.zero);
+        Assert.False(fx.audio.loop);
+        fx.beginAudioEffect(FXManager.AudioEffectType.Counting);
+        Assert.True(fx.audio.loop && fx.audio.isPlaying);
+    }
+
+    [Fact]
+    public void TheUICameraKeepsItsSizeOnA9x16Screen()
+    {
+        Camera ui = Make<Camera>();
+        ui.gameObject.AddComponent<FixNGUICamera>();
+        Engine.Step(Host.FrameTime);
+        Assert.Equal(1f, ui.orthographicSize, 3);
+    }
+
+    public sealed class Counted : MonoSingleton<Counted>
+    {
+        public int m_inits;
+        public override void Init() { m_inits++; }
+    }
+
+    public sealed class EarlyReader : MonoBehaviour
+    {
+        public Counted m_found;
+        void Awake() { m_found = Counted.Instance; }
+    }
+
+    [Fact]
+    public void ASingletonReadBeforeItsAwakeStillInitsOnce()
+    {
+        GameObject boot = new GameObject("boot");
+        boot.SetActive(false);
+        EarlyReader reader = boot.AddComponent<EarlyReader>();
+        Counted counted = boot.AddComponent<Counted>();
+        boot.SetActive(true);
+        Assert.Same(counted, reader.m_found);
+        Assert.Equal(1, counted.m_inits);
     }
 }

@@ -30,6 +30,8 @@ public class MenuTests : World
     [Fact]
     public void HeaderCountsCoinsBestScoreAndRiceBallsWithTheRefillTime()
     {
+        // A device whose culture has its own calendar still reads the server's Date header.
+        using (new DeviceCulture("th-TH"))
         using (new LocalServer())
         {
             BootToMenu(pd => { pd.addCoin(340); pd.Score = 1234; pd.addRiceBall(1); pd.useRiceBall(3, DateTime.UtcNow.AddSeconds(-60)); });
@@ -84,6 +86,7 @@ public class MenuTests : World
     [Fact]
     public void MaxASuitWithRiceBallsOrGoToTheStore()
     {
+        using (new DeviceCulture("th-TH"))
         using (new LocalServer())
         {
             BootToMenu(pd => pd.addRiceBall(30));
@@ -163,6 +166,7 @@ public class MenuTests : World
     [Fact]
     public void PayRiceBallsForABirdRushStage()
     {
+        using (new DeviceCulture("th-TH"))
         using (new LocalServer())
         {
             BootToMenu();
@@ -293,6 +297,38 @@ public class MenuTests : World
         Tap("SelectSuitButton", "UpgradeButton1", "RiceBallButton", "RiceBallPanel/Yes");
         Assert.NotNull(Host.Find("Message/Text"));
         Assert.Equal(1, PlayerData.Instance.getSuitLevel(0));
+        Tap("Message/Confirm");
+
+        // A message shown by the confirm of another keeps its own confirm and the back key.
+        FXManager fx = FXManager.Instance;
+        bool again = false;
+        fx.showNetErrorMessage(() => fx.showNetErrorMessage(() => again = true));
+        Tap("Message/Confirm");
+        Assert.NotNull(Host.Find("Message/Text"));
+        Host.Back();
+        Assert.True(again);
+        Assert.Null(Host.Find("Message/Text"));
+    }
+
+    [Fact]
+    public void WithoutTheShopAndLeaderboardManagersTheMenuStillWorks()
+    {
+        using (new LocalServer())
+        {
+            BootToMenu();
+            Object.DestroyImmediate(IAPManager.Instance);
+            Object.DestroyImmediate(LeaderboardMgr.Instance);
+            Tap("StartButton");
+            Engine.Run(1f);
+            Tap("StartButton");
+            Engine.Run(6f);
+            Assert.Equal(FlowManager.Flow.Game, FlowManager.Instance.m_curFlow);
+            Tap("PauseButton", "Pause/Exit");
+            Engine.Run(5f);
+            Tap("IapButton", "Packs/Pack3", "IapPage/Close", "RankingButton");
+            Assert.Equal(0, Engine.ExceptionCount);
+            Assert.NotNull(Host.Find("StartButton"));
+        }
     }
 
     [Fact]

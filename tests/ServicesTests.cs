@@ -40,7 +40,7 @@ public class ServicesTests : World
     [Fact]
     public void RemoteSwitchesTurnTheAdsOnOrOff()
     {
-        using (new LocalServer("{\"android\": {\"2.0.11\": {\"AdColony\": \"False\", \"Bead\": \"True\", \"Banner\": \"True\"}}}"))
+        using (new LocalServer("{\"android\": {\"2.0.11\": {\"AdColony\": \"False\", \"Bead\": \"True\", \"Banner\": true}}}"))
         {
             BootToMenu();
             Assert.False(GameData.m_adColonyVisiable);
@@ -121,6 +121,18 @@ public class ServicesTests : World
             Social.LoadScores("YOUR_LEADERBOARD_ID", scores => best = scores[0].value);
             Engine.Step(Host.FrameTime);
             Assert.True(best > 1200);
+
+            // Signed in before, but offline at the start: the ranking button signs in again.
+            Engine.Reset();
+            string server = Environment.GetEnvironmentVariable("WWW_SERVER");
+            Environment.SetEnvironmentVariable("WWW_SERVER", null);
+            Host.Boot();
+            Engine.Run(5f, Host.FrameTime);
+            Environment.SetEnvironmentVariable("WWW_SERVER", server);
+            int shown = log.Text.Length;
+            Tap("RankingButton");
+            Engine.Run(2f);
+            Assert.Contains("Leaderboard YOUR_LEADERBOARD_ID", log.Text.Substring(shown));
         }
     }
 

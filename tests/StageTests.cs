@@ -60,6 +60,16 @@ public class StageTests : World
         Assert.Equal(((int)r.Score).ToString(), Text("HUD/Score"));
         Assert.Equal(((int)r.Coin).ToString(), Text("HUD/Coin"));
         Assert.Equal(0, Engine.ExceptionCount);
+
+        // The last enemy, deleted and handed out again by the pool, is not linked to itself; a
+        // piece of armour it doesn't wear is not there to remove.
+        EnemyManager enemies = MonoSingleton<EnemyManager>.Instance;
+        Enemy last = enemies.addEnemy(EnemyManager.EnemyType.Bird, Vector3.zero);
+        enemies.deleteEnemy(last);
+        Enemy next = enemies.addEnemy(EnemyManager.EnemyType.Bird, Vector3.zero);
+        Assert.Same(last, next);
+        Assert.NotSame(next, next.Prev);
+        next.removeArmor("head");
     }
 
     [Fact]
@@ -218,6 +228,7 @@ public class StageTests : World
     [Fact]
     public void ARiceBallContinuesTheRun()
     {
+        using (new DeviceCulture("th-TH"))
         using (new LocalServer())
         {
             StageManager stage = BootToGame();
@@ -247,6 +258,9 @@ public class StageTests : World
             Assert.Null(Host.Find("NoContinue"));
             Assert.False((Object.FindObjectOfType(typeof(PlayerCtrl)) as PlayerCtrl).Dead);
             Die(stage);
+            // The first offer has ended: nothing of it hides the second offer's connecting line.
+            Engine.Run(0.5f);
+            Assert.NotNull(Host.Find("Continue/Connecting/m_connectingText"));
             Host.Back();
             Engine.Run(5f);
             Assert.Equal(FlowManager.Flow.Reward, FlowManager.Instance.m_curFlow);

@@ -115,6 +115,14 @@ public abstract class World : IDisposable
         foreach (string name in names) Assert.True(Host.Tap(name), "no " + name);
     }
 
+    /// <summary>The device's culture, until disposed.</summary>
+    protected sealed class DeviceCulture : IDisposable
+    {
+        readonly System.Globalization.CultureInfo m_old = System.Globalization.CultureInfo.CurrentCulture;
+        public DeviceCulture(string name) { System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(name); }
+        public void Dispose() { System.Globalization.CultureInfo.CurrentCulture = m_old; }
+    }
+
     /// <summary>A scene object holding a component, as the boot scene would.</summary>
     protected static T Make<T>() where T : Component
     {
