@@ -91,7 +91,8 @@ public class DropItemManager : MonoSingleton<DropItemManager>
     }
     /// <summary>
     /// Any type other than BodyArmor or LegArmor falls back to the head prefab. The sprite is set
-    /// before activation, and the item isn't added to m_list until it falls, so pause skips worn armour.
+    /// before activation, and the item isn't added to m_list until it falls, so pause skips worn
+    /// armour.
     /// </summary>
     public GameObject addArmor(DropItem.DropItemType armorType, int spriteIndex = 0)
     {

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System.Collections;
+using System.Globalization;
 using System;
 
 /// <summary>
@@ -218,9 +219,9 @@ public class HeadPage : UIPage
             }
             string dateStr;
             DateTime curTime;
-            // A missing or unreadable Date header leaves the refill as it is, like a failed request.
+            // A missing or unreadable Date header leaves the refill as it is.
             if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
-                DateTime.TryParse(dateStr, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out curTime))
+                DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out curTime))
             {
                 TimeSpan deltaTime = curTime - m_playerData.RiceBallUseTime;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// In-game HUD and overlay page. The m_state field gates which input paths are live: the back key,
@@ -407,9 +408,9 @@ public class InGameUIPage : UIPage
     }
 
     /// <summary>
-    /// Continue offer loop, running until m_retryEndPress is set by retry, a watched video or decline. A video is
-    /// offered only while m_videoAdRemind is positive, and each offer uses one up even if no video
-    /// is watched.
+    /// Continue offer loop, running until m_retryEndPress is set by retry, a watched video or
+    /// decline. A video is offered only while m_videoAdRemind is positive, and each offer uses one
+    /// up even if no video is watched.
     /// </summary>
     public IEnumerator continueProc()
     {
@@ -848,7 +849,7 @@ public class InGameUIPage : UIPage
         System.DateTime curTime;
         // A missing or unreadable Date header is handled as a network error.
         if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
-            System.DateTime.TryParse(dateStr, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out curTime))
+            System.DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out curTime))
         {
             playerData.useRiceBall(1, curTime);
             playerData.save();

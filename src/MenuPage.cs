@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 using System.Collections.Generic;
 
 /// <summary>
@@ -424,7 +425,7 @@ public class MenuPage : MonoBehaviour
 		// The server Date header is used as the current time instead of the device clock; without
 		// a readable one nothing is used.
 		if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
-			System.DateTime.TryParse(dateStr, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out curTime)) {
+			System.DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out curTime)) {
 			MonoSingleton<PlayerData>.Instance.useRiceBall(1, curTime);
 		}
 	}

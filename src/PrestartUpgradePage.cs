@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// PrestartUpgradePage.
@@ -197,7 +198,7 @@ public class PrestartUpgradePage : UIPage
         System.DateTime curTime;
         // A missing or unreadable Date header is handled as a network error.
         if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
-            System.DateTime.TryParse(dateStr, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out curTime))
+            System.DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out curTime))
         {
             playerData.useRiceBall(m_riceBallNeedNumber, curTime);
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// SelectBirdPage.
@@ -72,7 +73,7 @@ public class SelectBirdPage : UIPage
         System.DateTime curTime;
         // A missing or unreadable Date header is handled as a network error.
         if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
-            System.DateTime.TryParse(dateStr, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out curTime))
+            System.DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out curTime))
         {
             m_playerData.useRiceBall(riceNeeded, curTime);
             MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.BirdRush);

@@ -164,7 +164,7 @@ public class UINumber : MonoBehaviour
             Debug.LogWarning("no support negative value!\nName: " + gameObject.name + " Value: " + m_nowNumber);
             // Negative values switch the component permanently into string mode.
             UseString = true;
-            setString(m_nowNumber.ToString());
+            setString("-" + (-m_nowNumber));
             return;
         }
 
