@@ -23,6 +23,18 @@ public static class Common
     }
 
     /// <summary>
+    /// The time in a finished request's Date header; false when the request failed or the header
+    /// is missing or unreadable (it is read in the invariant culture, whatever the device's).
+    /// </summary>
+    public static bool tryGetServerTime(WWW www, out DateTime time)
+    {
+        string dateStr;
+        time = DateTime.MinValue;
+        return www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
+            DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out time);
+    }
+
+    /// <summary>
     /// mm:ss, e.g. 125.4 seconds gives "02:05".
     /// </summary>
     public static string TimeStr(float seconds)

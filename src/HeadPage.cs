@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using System.Collections;
-using System.Globalization;
 using System;
 
 /// <summary>
@@ -217,11 +216,9 @@ public class HeadPage : UIPage
             {
                 yield return new WaitForEndOfFrame();
             }
-            string dateStr;
             DateTime curTime;
             // A missing or unreadable Date header leaves the refill as it is.
-            if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
-                DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out curTime))
+            if (Common.tryGetServerTime(www, out curTime))
             {
                 TimeSpan deltaTime = curTime - m_playerData.RiceBallUseTime;
 

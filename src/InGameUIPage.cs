@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Globalization;
 
 /// <summary>
 /// In-game HUD and overlay page. The m_state field gates which input paths are live: the back key,
@@ -845,11 +844,9 @@ public class InGameUIPage : UIPage
             yield return new WaitForEndOfFrame();
         }
 
-        string dateStr;
         System.DateTime curTime;
         // A missing or unreadable Date header is handled as a network error.
-        if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
-            System.DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out curTime))
+        if (Common.tryGetServerTime(www, out curTime))
         {
             playerData.useRiceBall(1, curTime);
             playerData.save();

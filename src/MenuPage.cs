@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Globalization;
 using System.Collections.Generic;
 
 /// <summary>
@@ -420,12 +419,10 @@ public class MenuPage : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		}
 
-		string dateStr;
 		System.DateTime curTime;
 		// The server Date header is used as the current time instead of the device clock; without
 		// a readable one nothing is used.
-		if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
-			System.DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out curTime)) {
+		if (Common.tryGetServerTime(www, out curTime)) {
 			MonoSingleton<PlayerData>.Instance.useRiceBall(1, curTime);
 		}
 	}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Globalization;
 
 /// <summary>
 /// PrestartUpgradePage.
@@ -194,11 +193,9 @@ public class PrestartUpgradePage : UIPage
         {
             yield return new WaitForEndOfFrame();
         }
-        string dateStr;
         System.DateTime curTime;
         // A missing or unreadable Date header is handled as a network error.
-        if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
-            System.DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out curTime))
+        if (Common.tryGetServerTime(www, out curTime))
         {
             playerData.useRiceBall(m_riceBallNeedNumber, curTime);
 

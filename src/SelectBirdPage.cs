@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Globalization;
 
 /// <summary>
 /// SelectBirdPage.
@@ -69,11 +68,9 @@ public class SelectBirdPage : UIPage
         int index = GameData.m_birdStageSceneIndex;
         int riceNeeded = GameData.RiceBallSpend[index];
 
-        string dateStr;
         System.DateTime curTime;
         // A missing or unreadable Date header is handled as a network error.
-        if (www.error == null && www.responseHeaders.TryGetValue("DATE", out dateStr) &&
-            System.DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out curTime))
+        if (Common.tryGetServerTime(www, out curTime))
         {
             m_playerData.useRiceBall(riceNeeded, curTime);
             MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.BirdRush);
