@@ -185,7 +185,7 @@ public class AdManager : MonoSingleton<AdManager>
         {
             return;
         }
-        m_bannerView = new BannerView(adUnitBannerId, AdSize.Banner, AdPosition.TOP_RIGHT);
+        m_bannerView = new BannerView(adUnitBannerId, AdSize.Banner, AdPosition.TopRight);
 
         // Called when an ad request has successfully loaded.
         m_bannerView.AdLoaded += HandleAdLoaded;

@@ -10,7 +10,7 @@ namespace GoogleMobileAds.Api
         public string Message;
     }
 
-    public enum AdPosition { TOP_RIGHT }
+    public enum AdPosition { TopRight }
 
     public enum Gender { Male }
 
