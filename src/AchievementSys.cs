@@ -221,7 +221,7 @@ public class AchievementSys
             return;
         }
         Item item = m_items[index];
-        PlayerData pd = MonoSingleton<PlayerData>.Instance;
+        PlayerData pd = PlayerData.Instance;
         int amount = getRewardAmount(index);
         if (item.rewardType == RiceBallReward)
         {

@@ -45,12 +45,12 @@ public class FlowManager : MonoSingleton<FlowManager>
     /// <summary>
     /// Flows without an entry, such as Starting, run no end step; BirdReward shares Reward_End.
     /// </summary>
-    private Dictionary<Flow, StateStart> m_stateEndDict = new Dictionary<Flow, StateStart>();
+    private Dictionary<Flow, StateEnd> m_stateEndDict = new Dictionary<Flow, StateEnd>();
 
     public override void Awake()
     {
         //起始场景不要被销毁
-        if (MonoSingleton<FlowManager>.m_Instance != null && MonoSingleton<FlowManager>.m_Instance != this)
+        if (m_Instance != null && m_Instance != this)
         {
             // A second copy, such as one made by reloading the start scene, destroys itself so the
             // first manager is kept.
@@ -92,7 +92,7 @@ public class FlowManager : MonoSingleton<FlowManager>
     {
         Time.fixedDeltaTime = GameData.FrameTime;
         Application.targetFrameRate = GameData.TargetFrameRate;
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         GameData.m_musicEanble = PlayerPrefs.GetInt(GameData.MusicKey, 1) == 1;
         GameData.m_soundEnable = PlayerPrefs.GetInt(GameData.SoundKey, 1) == 1;
         // Init must run once only, since Dictionary.Add throws on a repeated key.
@@ -112,7 +112,7 @@ public class FlowManager : MonoSingleton<FlowManager>
         m_stateEndDict.Add(Flow.BirdReward, Reward_End);
 
         AchievementSys.Instance.init(); //初始化成就系统
-        MonoSingleton<PlayerData>.Instance.load();
+        PlayerData.Instance.load();
         GameData.Init();
         AchievementSys.Instance.loadItemName();
         //进入初始状态
@@ -186,8 +186,8 @@ public class FlowManager : MonoSingleton<FlowManager>
 
     private IEnumerator Menu_End()
     {
-        MonoSingleton<FXManager>.Instance.setLoadingEnable(true);
-        yield return StartCoroutine(MonoSingleton<FXManager>.Instance.screenToBlack_p(true, 0.1f, 100));
+        FXManager.Instance.setLoadingEnable(true);
+        yield return StartCoroutine(FXManager.Instance.screenToBlack_p(true, 0.1f, 100));
         // Finds the page by its instantiated clone name, which depends on the prefab's name.
         GameObject go = GameObject.Find("Prestart(Clone)");
         PrestartMainPage page = go.GetComponentInChildren<PrestartMainPage>();
@@ -208,7 +208,7 @@ public class FlowManager : MonoSingleton<FlowManager>
     private IEnumerator Game_End()
     {
         //释放内存
-        MonoSingleton<FXManager>.Instance.releaseForGame();
+        FXManager.Instance.releaseForGame();
 
         //相机复位
         Transform cameraTrans = Camera.main.transform;
@@ -218,7 +218,7 @@ public class FlowManager : MonoSingleton<FlowManager>
         cameraTrans.position = v3Temp;
         cameraTrans.DetachChildren();
         //隐藏Banner广告
-        MonoSingleton<AdManager>.Instance.hideBannerAD();
+        AdManager.Instance.hideBannerAD();
         
         yield break;
     }
@@ -238,10 +238,10 @@ public class FlowManager : MonoSingleton<FlowManager>
 
     private IEnumerator BirdRush_End()
     {
-        yield return StartCoroutine(MonoSingleton<FXManager>.Instance.screenToBlack_p(true, 1f, 100));
-        MonoSingleton<FXManager>.Instance.setLoadingEnable(true);
+        yield return StartCoroutine(FXManager.Instance.screenToBlack_p(true, 1f, 100));
+        FXManager.Instance.setLoadingEnable(true);
         //释放内存
-        MonoSingleton<FXManager>.Instance.releaseForGame();
+        FXManager.Instance.releaseForGame();
         //相机复位
         Transform cameraTrans = Camera.main.transform;
         Vector3 v3Temp = cameraTrans.position;
@@ -250,7 +250,7 @@ public class FlowManager : MonoSingleton<FlowManager>
         cameraTrans.position = v3Temp;
         cameraTrans.DetachChildren();
         //隐藏Banner广告
-        MonoSingleton<AdManager>.Instance.hideBannerAD();
+        AdManager.Instance.hideBannerAD();
         yield break;
     }
 
@@ -270,8 +270,8 @@ public class FlowManager : MonoSingleton<FlowManager>
 
     private IEnumerator Reward_End()
     {
-        MonoSingleton<FXManager>.Instance.setLoadingEnable(true);
-        yield return StartCoroutine(MonoSingleton<FXManager>.Instance.screenToBlack_p(true, 0.1f, 100));
+        FXManager.Instance.setLoadingEnable(true);
+        yield return StartCoroutine(FXManager.Instance.screenToBlack_p(true, 0.1f, 100));
         GameObject go = GameObject.Find("Reward(Clone)");
         RewardScene page = go.GetComponentInChildren<RewardScene>();
         yield return StartCoroutine(page.destroy());
@@ -279,7 +279,7 @@ public class FlowManager : MonoSingleton<FlowManager>
         //尝试播放
         if (Common.random(GameData.InterstitialAdProbability, 1000))
         {
-            MonoSingleton<AdManager>.Instance.showInterstitialAD();
+            AdManager.Instance.showInterstitialAD();
         }
     }
 
@@ -302,15 +302,15 @@ public class FlowManager : MonoSingleton<FlowManager>
         AsyncOperation async = Application.LoadLevelAsync("Tutorial");
         yield return async;
         // The loading overlay is turned off for the tutorial and turned back on in Tutorial_End.
-        MonoSingleton<FXManager>.Instance.setLoadingEnable(false); 
+        FXManager.Instance.setLoadingEnable(false); 
         GameObject obj = Instantiate(Resources.Load(GameData.TutorialPrefabPath)) as GameObject;
         TutorialStage stage = obj.GetComponent<TutorialStage>();
         yield return StartCoroutine(stage.init());
     }
     private IEnumerator Tutorial_End()
     {
-        MonoSingleton<FXManager>.Instance.setLoadingEnable(true);
-        MonoSingleton<FXManager>.Instance.releaseForGame();
+        FXManager.Instance.setLoadingEnable(true);
+        FXManager.Instance.releaseForGame();
         Transform cameraTrans = Camera.main.transform;
         Vector3 v3Temp = cameraTrans.position;
         v3Temp.x = 0;

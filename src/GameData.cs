@@ -474,7 +474,7 @@ public class GameData {
 
 	public static void loadAllText(){
 		// 取得目前token
-		string language = MonoSingleton<PlayerData>.Instance.Language; 
+		string language = PlayerData.Instance.Language; 
 		TextAsset file = Resources.Load( "alltext_" + language ) as TextAsset;
 		m_allTextCSV = new CSVLoader();
 		m_allTextCSV.setAllStr( file.text );
@@ -601,7 +601,7 @@ public class GameData {
 	public static List<bool> getMaterialEnableArray(){
 		int suitSize = GameData.SuitSize;
 		List<bool> enableArray = new List<bool>( suitSize );
-		PlayerData pd = MonoSingleton<PlayerData>.Instance;
+		PlayerData pd = PlayerData.Instance;
 
 		for ( int i = 0; i < suitSize; ++i ) {
 			enableArray.Add( true );	// 目前選單設為可強化

@@ -92,7 +92,7 @@ public class IAPManager : MonoSingleton<IAPManager>
         VirtualCurrencyPack pack = item as VirtualCurrencyPack;
         if (pack != null && pack.CurrencyItemId == SELSATIA_RICEBALL_COIN)
         {
-            MonoSingleton<PlayerData>.Instance.addRiceBall(pack.CurrencyAmount);
+            PlayerData.Instance.addRiceBall(pack.CurrencyAmount);
         }
     }
 }

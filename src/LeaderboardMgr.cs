@@ -8,7 +8,7 @@ public class LeaderboardMgr : MonoSingleton<LeaderboardMgr> {
 	bool				m_loginStatus	= false;
 	bool				m_init			= false;
 	string				AuthenKey 		= "LeaderboardAuthen";
-	string				LeaderobardKey	= "Score";
+	string				LeaderboardKey	= "Score";
 	bool				m_busy			= false;
 	string				m_nextDo		= string.Empty;
 	long				m_highScore		= 0;
@@ -25,7 +25,7 @@ public class LeaderboardMgr : MonoSingleton<LeaderboardMgr> {
 	public void init () {
 		m_display = DebugDisplay.Instance;
 		#if UNITY_ANDROID
-		LeaderobardKey = "YOUR_LEADERBOARD_ID";
+		LeaderboardKey = "YOUR_LEADERBOARD_ID";
 		GooglePlayGames.PlayGamesPlatform.Activate();
 		m_authenticated = PlayerPrefs.GetInt(AuthenKey) == 1;
 		if ( m_authenticated ) {
@@ -66,7 +66,7 @@ public class LeaderboardMgr : MonoSingleton<LeaderboardMgr> {
 		}
 		// 允可且目前無忙碌狀態
 		if ( m_loginStatus && !m_busy ) {
-			Social.ReportScore( score, LeaderobardKey, reportScoreEvent );
+			Social.ReportScore( score, LeaderboardKey, reportScoreEvent );
 			setBusy( true );
 		}
 	}
@@ -79,7 +79,7 @@ public class LeaderboardMgr : MonoSingleton<LeaderboardMgr> {
 		if ( busy == m_busy )
 			return;
 		m_busy = busy;
-		MonoSingleton<FXManager>.Instance.setLoadingEnable(busy);
+		FXManager.Instance.setLoadingEnable(busy);
 		if( OnBusy != null ){
 			OnBusy( busy );
 		}
@@ -97,10 +97,10 @@ public class LeaderboardMgr : MonoSingleton<LeaderboardMgr> {
 				m_nextDo = string.Empty;
 			}else {
                 #if UNITY_ANDROID
-				Social.LoadScores( LeaderobardKey, onScoreLoaded);
+				Social.LoadScores( LeaderboardKey, onScoreLoaded);
                 #elif UNITY_IOS
                 UnityEngine.SocialPlatforms.GameCenter.GameCenterPlatform.ShowDefaultAchievementCompletionBanner(false);
-                Social.LoadScores(LeaderobardKey, onScoreLoaded);
+                Social.LoadScores(LeaderboardKey, onScoreLoaded);
                 #endif
 			}
 		} else {
@@ -128,7 +128,7 @@ public class LeaderboardMgr : MonoSingleton<LeaderboardMgr> {
 					break;
 				}
 			}
-			PlayerData pd = MonoSingleton<PlayerData>.Instance;
+			PlayerData pd = PlayerData.Instance;
 			long scoreNow = (long)pd.Score;
 			if ( scoreNow < m_highScore ) {
 				pd.Score = m_highScore;

@@ -89,7 +89,7 @@ public class LogManager : MonoSingleton<LogManager> {
 			FlurryManager.setUserID( m_deviceID );
 
 		// 現在的裝備狀況
-		PlayerData pd = MonoSingleton<PlayerData>.Instance;
+		PlayerData pd = PlayerData.Instance;
 		Hashtable suitTable = new Hashtable();
 		for ( int i = 0; i < GameData.SuitSize; ++i ){
 			suitTable[ "suit_" + i ] = pd.getSuitLevel( i );

@@ -16,7 +16,7 @@ public class NGUIMakingScene : MonoBehaviour {
 	/// Starts as an empty delegate, so Update can call it before Start has chosen a handler, or
 	/// when no handler is ever added.
 	/// </summary>
-	System.Action OnUpate = () => {};
+	System.Action OnUpdate = () => {};
 	
 	IEnumerator Start () {
 
@@ -25,30 +25,30 @@ public class NGUIMakingScene : MonoBehaviour {
 		} else if (reward.gameObject.activeInHierarchy){
 			// Holds 24 slots. Only the first two get random values in 99..999998, since the int
 			// Random.Range excludes its maximum.
-			GameData.m_rewardItem = new float[24];
+			GameData.m_rewardItem = new float[(int)GameData.Item.Max];
 			GameData.m_rewardItem[0] = Random.Range(99,999999);
 			GameData.m_rewardItem[1] = Random.Range(99,999999);
 
 			yield return StartCoroutine(reward.init(true));
 		} else if (ingame.gameObject.activeInHierarchy) {
 			ingame.pageInit();
-			MonoSingleton<FlowManager>.Instance.ReturnKeyPress = ingame.returnKeyPress;
+			FlowManager.Instance.ReturnKeyPress = ingame.returnKeyPress;
 			// Key handling is hooked up only after pageInit, so the UI is ready before any key is
 			// pressed.
-			OnUpate += inGameUIUpdate;
+			OnUpdate += inGameUIUpdate;
 		} else {
-			fxmgr = MonoSingleton<FXManager>.Instance;
-			OnUpate += fxUpdate;
+			fxmgr = FXManager.Instance;
+			OnUpdate += fxUpdate;
 		}
 	}
 	
 	// Update is called once per frame
 	void Update () {
-		OnUpate.Invoke();
+		OnUpdate.Invoke();
 	}
 
 	void inGameUIUpdate () {
-		var playerData = MonoSingleton<PlayerData>.Instance;
+		var playerData = PlayerData.Instance;
 		ingame.setCoin(playerData.getCoin());
 		ingame.setScore((int)playerData.Score);
 

@@ -108,12 +108,12 @@ public class PlayerData : MonoSingleton<PlayerData>  {
 
     public int getCoin()
     {
-        return (int)m_items[0];
+        return (int)m_items[(int)GameData.Item.Coin];
     }
 
     public void addCoin(int value)
     {
-        m_items[0] += value;
+        m_items[(int)GameData.Item.Coin] += value;
     }
 
     public int getSuitLevel(int suitIndex)
@@ -121,7 +121,7 @@ public class PlayerData : MonoSingleton<PlayerData>  {
 
             // Suit levels start at slot 17, so suit 2 reads slot 19; there is no bounds check
             // here.
-            return (int)m_items[17 + suitIndex];
+            return (int)m_items[(int)GameData.Item.Suit1 + suitIndex];
 
     }
 
@@ -202,7 +202,7 @@ public class PlayerData : MonoSingleton<PlayerData>  {
        
         Common.fromString(this, PlayerPrefs.GetString(Key));
         // A zero level for the first suit marks no saved data, since init always writes 1 there.
-        if (m_items[17] == 0)
+        if (m_items[(int)GameData.Item.Suit1] == 0)
         {
             init();
             versionInit();
@@ -247,7 +247,7 @@ public class PlayerData : MonoSingleton<PlayerData>  {
     void init()
     {
         // Initial suit VIP level stored as 1.
-        m_items[17] = 1; //初始套裝VIP等級存為1
+        m_items[(int)GameData.Item.Suit1] = 1; //初始套裝VIP等級存為1
         HasTutorial = true;
     }
 
@@ -269,7 +269,7 @@ public class PlayerData : MonoSingleton<PlayerData>  {
             // Version 1 levels are scaled by 5 for six suits; the starting level 1 is removed from
             // the total before crediting upgrades, e.g. levels 1,1,0,0,0,0 give 5+5-1 = 9.
             var sum = 0f;
-            for (int i = 17, l = 17 + 6; i < l; i++)
+            for (int i = (int)GameData.Item.Suit1, l = (int)GameData.Item.Suit1 + 6; i < l; i++)
             {
                 m_items[i] *= 5;
                 sum += m_items[i];

@@ -21,26 +21,26 @@ public class StartingPage : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		m_fxMgr = MonoSingleton<FXManager>.Instance;
+		m_fxMgr = FXManager.Instance;
 		// set up data
-		MonoSingleton<FXManager>.Instance.screenToBlack (false, 0.3f, 100);
-		MonoSingleton<FXManager>.Instance.setLoadingEnable (true);
-		LogManager logMgr = MonoSingleton<LogManager>.Instance;
+		FXManager.Instance.screenToBlack (false, 0.3f, 100);
+		FXManager.Instance.setLoadingEnable (true);
+		LogManager logMgr = LogManager.Instance;
 		GameData.setupCamera ();
 		StartCoroutine (logMgr.init ());
 		// init leaderboard
-		MonoSingleton<LeaderboardMgr>.Instance.init ();
+		LeaderboardMgr.Instance.init ();
 		// start init ad, get ad setting online
 		StartCoroutine (init ());
 		// start init IAP
-		MonoSingleton<IAPManager>.Instance.init ();
+		IAPManager.Instance.init ();
 
 		// setup task list
 		m_taskList.Add (enableLoadIconAndBlack);
 		m_taskList.Add (waitBraveNiaIcon);
 		// The language page only appears before the in-game tutorial is finished. This is checked
 		// once at Start, so later changes to the flag do not alter the list.
-		if (!MonoSingleton<PlayerData>.Instance.FinishInGameTutorial) {
+		if (!PlayerData.Instance.FinishInGameTutorial) {
 			m_taskList.Add(waitSelectLanguage);
 		}
 		m_taskList.Add (waitInitFinishAndExit);
@@ -75,7 +75,7 @@ public class StartingPage : MonoBehaviour {
 			IDictionary dict = Common.fromMiniJson (www.text) as IDictionary;
 			if (dict != null) {
 				// find bundle platform from table
-				IDictionary platformDict = dict [CurrentBundleVersion.platfrom] as IDictionary;
+				IDictionary platformDict = dict [CurrentBundleVersion.platform] as IDictionary;
 				if (platformDict != null) {
 					IDictionary versionDict = platformDict [CurrentBundleVersion.version] as IDictionary;
 					if (versionDict != null) {
@@ -109,7 +109,7 @@ public class StartingPage : MonoBehaviour {
 		}
 		// AdManager is set up after the flags are read, so it sees the downloaded values. This
 		// line and m_init also run on every failure path.
-		MonoSingleton<AdManager>.Instance.init ();
+		AdManager.Instance.init ();
 		// waitInitFinishAndExit waits on this flag together with the log and leaderboard managers.
 		m_init = true;
 	}
@@ -125,7 +125,7 @@ public class StartingPage : MonoBehaviour {
 		// the loop below waits out the remaining time.
 		if(Time.timeSinceLevelLoad > GameData.StartPageTime && !m_isTimeToBlack){
 			m_isTimeToBlack = true;
-			MonoSingleton<FXManager>.Instance.screenToBlack (true, 0.3f, 100);
+			FXManager.Instance.screenToBlack (true, 0.3f, 100);
 			m_languagePageGO.SetActive(true);
 		}
 		while (Time.timeSinceLevelLoad < GameData.StartPageTime) {
@@ -148,8 +148,8 @@ public class StartingPage : MonoBehaviour {
 	}
 
 	IEnumerator waitInitFinishAndExit(){
-		LogManager logMgr = MonoSingleton<LogManager>.Instance;
-		LeaderboardMgr leaderBoardMgr = MonoSingleton<LeaderboardMgr>.Instance;
+		LogManager logMgr = LogManager.Instance;
+		LeaderboardMgr leaderBoardMgr = LeaderboardMgr.Instance;
 		while (!logMgr.InitDone 
 		       || !leaderBoardMgr.InitDone
 		       || !m_init) {
@@ -158,10 +158,10 @@ public class StartingPage : MonoBehaviour {
 
 		// Chooses the next flow: a finished tutorial goes to the menu, otherwise the scripted
 		// tutorial starts.
-		if (MonoSingleton<PlayerData>.Instance.FinishInGameTutorial) {
-			MonoSingleton<FlowManager>.Instance.changeFlow (FlowManager.Flow.Menu);
+		if (PlayerData.Instance.FinishInGameTutorial) {
+			FlowManager.Instance.changeFlow (FlowManager.Flow.Menu);
 		} else {
-			MonoSingleton<FlowManager>.Instance.changeFlow (FlowManager.Flow.Tutorial);
+			FlowManager.Instance.changeFlow (FlowManager.Flow.Tutorial);
 		}
 	}
 
@@ -180,8 +180,8 @@ public class StartingPage : MonoBehaviour {
 	/// the new language.
 	/// </summary>
 	public void langeuagePress(string code){
-		MonoSingleton<PlayerData>.Instance.Language = code;
-		MonoSingleton<PlayerData>.Instance.save ();
+		PlayerData.Instance.Language = code;
+		PlayerData.Instance.save ();
 		GameData.Init ();
 		AchievementSys.Instance.loadItemName ();
 		m_languageSelected = true;
