@@ -43,7 +43,7 @@ public class DebugDisplay : MonoSingleton<DebugDisplay>
 	{
 		if (m_dirty == true)
 		{
-			refreshAppendTest();
+			refreshAppendText();
 			m_dirty = false;
 		}
 	}
@@ -53,7 +53,7 @@ public class DebugDisplay : MonoSingleton<DebugDisplay>
 		base.Init();
 	}
 	//when u append the text u can not see it, until u refresh the text in update.
-	public void appendTestWhenUpdate(string text)
+	public void appendTextWhenUpdate(string text)
 	{
 		m_appendTextQue.Enqueue(text);
 		if (m_appendTextQue.Count > AppendQueSize)
@@ -70,7 +70,7 @@ public class DebugDisplay : MonoSingleton<DebugDisplay>
 		{
 			m_appendTextQue.Dequeue();
 		}
-		refreshAppendTest();
+		refreshAppendText();
         Debug.Log(text);
         
 	}
@@ -80,9 +80,8 @@ public class DebugDisplay : MonoSingleton<DebugDisplay>
         m_rewardInfo.text = text;
     }
 
-	private void refreshAppendTest()
+	private void refreshAppendText()
 	{
-		var array = m_appendTextQue.ToArray();
-		m_appendText.text = string.Join("\n", array);
+		m_appendText.text = string.Join("\n", m_appendTextQue.ToArray());
 	}
 }

@@ -40,7 +40,7 @@ public class FXManager : MonoSingleton<FXManager>
 	public GameObject m_dialogGO;
 	public GameObject m_tapGO;
 	public UILabel m_dialogText;
-	AudioSource m_audioSoruce;
+	AudioSource m_audioSource;
 	AudioSource m_coinAudioSource;
 	TweenPosition m_omamoriTweenPos;
 	TweenColor m_omamoriTweenColor;
@@ -123,7 +123,7 @@ public class FXManager : MonoSingleton<FXManager>
 
 	void Start () 
 	{
-		m_audioSoruce = audio;
+		m_audioSource = audio;
 
 		this.m_coinAudioSource = gameObject.AddComponent<AudioSource>();
 		m_coinAudioSource.clip = m_coinAudios;
@@ -195,27 +195,27 @@ public class FXManager : MonoSingleton<FXManager>
 
 	void playHitAudio()
 	{
-		if (m_audioSoruce == null || !m_enable) {
+		if (m_audioSource == null || !m_enable) {
 			return;
 		}
 		// Stopping first makes a rapid hit cut off the previous hit sound instead of overlapping
 		// it; a looping effect on the shared source is ended first.
 		this.endAudioEffect();
-		if (m_audioSoruce.isPlaying) {
-			m_audioSoruce.Stop();
+		if (m_audioSource.isPlaying) {
+			m_audioSource.Stop();
 		}
-		m_audioSoruce.clip = m_hitAudios[UnityEngine.Random.Range(0, m_hitAudios.Length)];
-		m_audioSoruce.Play();
+		m_audioSource.clip = m_hitAudios[UnityEngine.Random.Range(0, m_hitAudios.Length)];
+		m_audioSource.Play();
 	}
 
 	public void playPunch4Audio()
 	{
-		if (m_audioSoruce == null || !m_enable) {
+		if (m_audioSource == null || !m_enable) {
 			return;
 		}
 		this.endAudioEffect();
-		m_audioSoruce.clip = m_hitAudios[3];
-		m_audioSoruce.Play();
+		m_audioSource.clip = m_hitAudios[3];
+		m_audioSource.Play();
 	}
 
 	public void addSpriteEffect(SpriteEffectType type, Vector3 pos, int number = 0)
@@ -317,7 +317,7 @@ public class FXManager : MonoSingleton<FXManager>
 		if (!m_enable) {
 			return;
 		}
-		m_audioSoruce.PlayOneShot(m_audioEffects[(int)type]);
+		m_audioSource.PlayOneShot(m_audioEffects[(int)type]);
 	}
 
 	/// <summary>
@@ -332,9 +332,9 @@ public class FXManager : MonoSingleton<FXManager>
 		// Only one looping effect at a time: a different type first stops the current one.
 		if (type != m_curBeginAudioEffectType) {
 			this.endAudioEffect();
-			m_audioSoruce.clip = this.m_audioEffects[(int)type];
-			m_audioSoruce.loop = true;
-			m_audioSoruce.Play();
+			m_audioSource.clip = this.m_audioEffects[(int)type];
+			m_audioSource.loop = true;
+			m_audioSource.Play();
 			m_curBeginAudioEffectType = type;
 			m_effectBegin = true;
 		}
@@ -348,8 +348,8 @@ public class FXManager : MonoSingleton<FXManager>
 			return;
 		}
 		m_effectBegin = false;
-		m_audioSoruce.Stop();
-		m_audioSoruce.loop = false;
+		m_audioSource.Stop();
+		m_audioSource.loop = false;
 		m_curBeginAudioEffectType = AudioEffectType.Max;
 	}
 
@@ -465,10 +465,10 @@ public class FXManager : MonoSingleton<FXManager>
 	{
 		// The back key is taken over while the message shows and given back on confirm; a second
 		// showMessage before confirm keeps the handler recorded by the first.
-		if (MonoSingleton<FlowManager>.Instance.ReturnKeyPress != (Action)messageConfirm) {
-			m_oldReturnKeyPress = MonoSingleton<FlowManager>.Instance.ReturnKeyPress;
+		if (FlowManager.Instance.ReturnKeyPress != (Action)messageConfirm) {
+			m_oldReturnKeyPress = FlowManager.Instance.ReturnKeyPress;
 		}
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = messageConfirm;
+		FlowManager.Instance.ReturnKeyPress = messageConfirm;
 		this.m_messageText.text = messageStr;
 		this.m_messagePanelGO.SetActive(true);
 		this.m_messageConfirmCallBack = callBack;
@@ -478,7 +478,7 @@ public class FXManager : MonoSingleton<FXManager>
 	{
 		playAudioEffect(AudioEffectType.Button_Down);
 		this.m_messagePanelGO.SetActive(false);
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = m_oldReturnKeyPress;
+		FlowManager.Instance.ReturnKeyPress = m_oldReturnKeyPress;
 		m_oldReturnKeyPress = null;
 		if (this.m_messageConfirmCallBack != null) {
 			// The callback is cleared before it runs, so each message calls it at most once and a
@@ -495,7 +495,7 @@ public class FXManager : MonoSingleton<FXManager>
 		// For example, on an 800x600 screen, (400,300) becomes (0,0).
 		pos.x -= Screen.width / 2;
 		pos.y -= Screen.height / 2;
-		pos *= MonoSingleton<FXManager>.Instance.m_uiRoot.pixelSizeAdjustment;
+		pos *= FXManager.Instance.m_uiRoot.pixelSizeAdjustment;
 		return pos;
 	}
 }

@@ -15,7 +15,7 @@ public class FadeInEffectPlayer : MonoBehaviour
 
     private bool m_playing = false;
     private float m_posX;
-    private float m_arviveRemainTime;
+    private float m_arriveRemainTime;
     /// <summary>
     /// Once set, pause(false) can no longer resume the effect.
     /// </summary>
@@ -43,8 +43,8 @@ public class FadeInEffectPlayer : MonoBehaviour
     {
         // Arrival time is measured from the X position captured in init, so init must run before
         // the first Update or m_source is null.
-        m_arviveRemainTime = GameData.getTimeRemain(m_posX);
-        if (m_arviveRemainTime <= m_startTime && !m_playing)
+        m_arriveRemainTime = GameData.getTimeRemain(m_posX);
+        if (m_arriveRemainTime <= m_startTime && !m_playing)
         {
             m_playing = true;
             m_source.play();
@@ -118,7 +118,7 @@ public class FadeInEffectPlayer : MonoBehaviour
                 e = gameObject.AddComponent<NodeYMoveEffect>();
             }
             // Wave positions come from the FadeInDataCtr singleton, which must exist in the scene.
-            e.Nodes = MonoSingleton<FadeInDataCtr>.Instance.m_waveNodes;
+            e.Nodes = FadeInDataCtr.Instance.m_waveNodes;
             m_source = e;
             m_source.Length = 2f;
             // Starts 4 s before arrival, covering two full 2 s bob cycles.

@@ -46,8 +46,7 @@ public class SuitEffect : MonoSingleton<SuitEffect> {
     /// </summary>
     public float hitEnemyBouns(EnemyManager.EnemyType type, bool strike, float score)
     {
-        int check = 2;
-        if (m_suitIndex == check)
+        if (m_suitIndex == 2)
         {
             if (type == EnemyManager.EnemyType.Bird || type == EnemyManager.EnemyType.GoldBird)
             {
@@ -55,8 +54,7 @@ public class SuitEffect : MonoSingleton<SuitEffect> {
                 score *= (1 + m_effectList[0] / 100f);
             }
         }
-        check = 0;
-        if (m_suitIndex == check)
+        if (m_suitIndex == 0)
         {
             score *= (1 + m_effectList[0] / 100f);
         }
@@ -69,8 +67,7 @@ public class SuitEffect : MonoSingleton<SuitEffect> {
     /// </summary>
     public float newSceneBouns()
     {
-        int check = 1;
-        if (m_suitIndex == check)
+        if (m_suitIndex == 1)
         {
             // Returns a flat score, not a multiplier.
             return m_effectList[0];
@@ -83,8 +80,7 @@ public class SuitEffect : MonoSingleton<SuitEffect> {
     /// </summary>
     public int comboBouns(int score)
     {
-        int check = 3;
-        if (m_suitIndex == check)
+        if (m_suitIndex == 3)
         {
             score = Mathf.FloorToInt(score * (1 + m_effectList[0] / 100f));
         }
@@ -96,8 +92,7 @@ public class SuitEffect : MonoSingleton<SuitEffect> {
     /// </summary>
     public float addGoldenBirdRate()
     {
-        int check = 5;
-        if (m_suitIndex == check)
+        if (m_suitIndex == 5)
         {
             return 1 + m_effectList[0]/100f;
         }
@@ -106,8 +101,7 @@ public class SuitEffect : MonoSingleton<SuitEffect> {
 
     public float addSpeed()
     {
-        int check = 6;
-        if (m_suitIndex == check)
+        if (m_suitIndex == 6)
         {
             return m_effectList[0] / 100f;
         }
@@ -119,8 +113,7 @@ public class SuitEffect : MonoSingleton<SuitEffect> {
     /// </summary>
     public float allScoreBouns()
     {
-        int check = 6;
-        if (m_suitIndex == check)
+        if (m_suitIndex == 6)
         {
             return 1 + m_effectList[1] / 100f;
         }
@@ -129,8 +122,7 @@ public class SuitEffect : MonoSingleton<SuitEffect> {
 
     public float armorBouns()
     {
-        int check = 4;
-        if (m_suitIndex == check)
+        if (m_suitIndex == 4)
         {
             return 1 + m_effectList[1] / 100f;
         }
@@ -139,8 +131,7 @@ public class SuitEffect : MonoSingleton<SuitEffect> {
 
     public float coinBouns()
     {
-        int check = 5;
-        if (m_suitIndex == check)
+        if (m_suitIndex == 5)
         {
             return 1 + m_effectList[1] / 100f;
         }

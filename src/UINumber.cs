@@ -191,12 +191,11 @@ public class UINumber : MonoBehaviour
             m_sr.RemoveRange(totalDigit, m_sr.Count - totalDigit);
         }
 
-        var num = totalDigit;
         // All glyphs are spaced by the width of sprite 0, so every sprite should share that width.
         Bounds b = NumSprite[0].bounds;
         Vector3 size = b.size;
         List<float> posX;
-        CalcDigitPosX(num, size.x, out posX);
+        CalcDigitPosX(totalDigit, size.x, out posX);
 
         //fix pos
         for (int i = 0; i < m_sr.Count; i++)
@@ -206,13 +205,13 @@ public class UINumber : MonoBehaviour
 
         // Missing renderers are created, taking sorting layer, colour, layer and unit scale from
         // this object only when SetSpriteLayer is found.
-        for (int i = m_sr.Count; i < num; i++)
+        for (int i = m_sr.Count; i < totalDigit; i++)
         {
             //add more!!
             var go = new GameObject();
             go.AddComponent<SpriteRenderer>();
             Common.changGOParent(go, this.gameObject, true, true);
-            go.gameObject.transform.localPosition = new Vector3(posX[i], 0, 0);
+            go.transform.localPosition = new Vector3(posX[i], 0, 0);
             if (m_sortingLayer != null)
             {
                 go.renderer.sortingLayerName = m_sortingLayer.SortingLayerName;
@@ -278,12 +277,12 @@ public class UINumber : MonoBehaviour
         {
             initOffset = -width;
         }
-        var sartPos = initOffset + width - (spriteWidth / 2);
+        var startPos = initOffset + width - (spriteWidth / 2);
 
         for (int i = 0; i < len; i++)
         {
-            posX.Add(sartPos);
-            sartPos -= (spriteWidth + DigitMargin);
+            posX.Add(startPos);
+            startPos -= (spriteWidth + DigitMargin);
         }
     }
 
