@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// An armour piece: m_armorType 0 head, 1 body, 2 leg; CurSpirteIndex is the scene variant 0 to 4
+/// An armour piece: m_armorType 0 head, 1 body, 2 leg; CurSpriteIndex is the scene variant 0 to 4
 /// shown by changeSprite.
 /// </summary>
 public class Armor : MonoBehaviour
@@ -9,7 +9,7 @@ public class Armor : MonoBehaviour
     public int m_armorType;
     public Sprite[] m_sprites;
 
-    public int CurSpirteIndex
+    public int CurSpriteIndex
     {
         get;
         private set;
@@ -17,7 +17,7 @@ public class Armor : MonoBehaviour
 
     public void changeSprite(int index)
     {
-        CurSpirteIndex = index;
+        CurSpriteIndex = index;
         SpriteRenderer sr = GetComponent<SpriteRenderer>();
         if (sr != null && m_sprites != null && index < m_sprites.Length)
         {

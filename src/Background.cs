@@ -59,8 +59,7 @@ public class Background : MonoBehaviour
             probs += group[i].m_probability;
         }
 
-        float ret;
-        ret = Random.Range(0.0f, probs);
+        float ret = Random.Range(0.0f, probs);
 
         for (int i = 0; i < length; i++)
         {

@@ -110,15 +110,15 @@ public class BackgroundMgr : MonoBehaviour
     /// <summary>
     /// Giving every track the full world speed makes the background look still.
     /// </summary>
-    public void setBackgroudLookStop()
+    public void setBackgroundLookStop()
     {
         foreach (var tween in m_transTweenDict.Keys)
         {
-            tween.m_velocity.x = (GameData.m_speed);
+            tween.m_velocity.x = GameData.m_speed;
         }
     }
 
-    public void setBackgroudLookNormal()
+    public void setBackgroundLookNormal()
     {
         foreach (var tween in m_transTweenDict.Keys)
         {
@@ -350,8 +350,7 @@ public class BackgroundMgr : MonoBehaviour
             probs += group[i].m_probability;
         }
 
-        float ret;
-        ret = UnityEngine.Random.Range(0.0f, probs);
+        float ret = UnityEngine.Random.Range(0.0f, probs);
 
         for (int i = 0; i < length; i++)
         {
@@ -408,7 +407,7 @@ public class BackgroundMgr : MonoBehaviour
                 pos = sensor.transform.position;
                 // Only a tile that still waits to spawn its successor passes that duty to its
                 // replacement, so no track gets two successors.
-                createTrackGO(root, pos, "_0" + (i + 1), m_tracks[i], false, !(sensor.OnCloseCamera == null));
+                createTrackGO(root, pos, "_0" + (i + 1), m_tracks[i], false, sensor.OnCloseCamera != null);
                 onBackgroundExit(sensor);
             }
         }

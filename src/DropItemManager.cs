@@ -68,7 +68,7 @@ public class DropItemManager : MonoSingleton<DropItemManager>
     }
     void OnDestroy()
     {
-        UnityEngine.Object.Destroy(MonoSingleton<DropItemManager>.m_Instance);
+        Destroy(m_Instance);
     }
     public void setDoubleEanble(bool enable)
     {
@@ -161,7 +161,7 @@ public class DropItemManager : MonoSingleton<DropItemManager>
         di.enabled = true;
         di.enableCollistion(1.0f);
 
-        int spriteIndex = ar.CurSpirteIndex;
+        int spriteIndex = ar.CurSpriteIndex;
         int armorType = ar.m_armorType;
         // Tables are laid out three entries per sprite index, one per armour type. For example,
         // sprite 2 with type 1 gives row 7.
@@ -184,7 +184,7 @@ public class DropItemManager : MonoSingleton<DropItemManager>
     /// Unlike detachArmor, this neither resets the item nor turns its collider back on. It
     /// disappears after destroyTime through destroyLater.
     /// </summary>
-    public void armorImpact(GameObject armorObj, Vector3 initVeloctiy, float destroyTime)
+    public void armorImpact(GameObject armorObj, Vector3 initVelocity, float destroyTime)
     {
         armorObj.transform.parent = null;
         DropItem di = armorObj.GetComponent<DropItem>();

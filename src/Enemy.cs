@@ -156,9 +156,9 @@ public class Enemy : MonoBehaviour
     {
         m_enemyMgr.deleteEnemy(this);
     }
-    public void setShadowFixedHeight(float heigth)
+    public void setShadowFixedHeight(float height)
     {
-        m_shadowFixedHeight = heigth;
+        m_shadowFixedHeight = height;
     }
     public void setShadowHeight(float height)
     {
@@ -179,7 +179,7 @@ public class Enemy : MonoBehaviour
     {
         // Uses the pool when the manager exists; otherwise loads the prefab from Resources, which
         // lets this work without a manager.
-        DropItemManager di = MonoSingleton<DropItemManager>.Instance;
+        DropItemManager di = DropItemManager.Instance;
         if (di != null)
         {
             GameObject go = di.addArmor(armorType, spriteIndex);
@@ -210,22 +210,22 @@ public class Enemy : MonoBehaviour
     }
     public void removeArmor(string name)
     {
-        DropItemManager di = MonoSingleton<DropItemManager>.Instance;
+        DropItemManager di = DropItemManager.Instance;
         if (di != null)
         {
-            GameObject gameObject = Common.deepFind(this.gameObject, name);
-            if (gameObject != null)
+            GameObject armor = Common.deepFind(gameObject, name);
+            if (armor != null)
             {
-                gameObject.transform.parent = null;
-                di.deleteItem(gameObject);
+                armor.transform.parent = null;
+                di.deleteItem(armor);
             }
         }
         else
         {
-            GameObject gameObject = Common.deepFind(this.gameObject, name);
-            if (gameObject != null)
+            GameObject armor = Common.deepFind(gameObject, name);
+            if (armor != null)
             {
-                UnityEngine.Object.DestroyImmediate(gameObject);
+                UnityEngine.Object.DestroyImmediate(armor);
             }
         }
     }
@@ -340,8 +340,7 @@ public class Enemy : MonoBehaviour
             }
         }
 
-        GameObject go = gameObject;
-        DropItem[] allItems = go.GetComponentsInChildren<DropItem>();
+        DropItem[] allItems = GetComponentsInChildren<DropItem>();
         foreach (DropItem di in allItems)
         {
             di.setSpriteLayer(order + 1);

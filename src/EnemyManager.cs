@@ -25,7 +25,7 @@ public class EnemyManager : MonoSingleton<EnemyManager>
 #region member
 
 	public System.Action OnGoldBirdNotify;
-	public System.Action OnWaningNotify;
+	public System.Action OnWarningNotify;
 	private GameObject m_enemyRootGO;
 	private List<Enemy> m_enemyList = new List<Enemy>();
 	private Enemy m_lastEnemy;
@@ -84,7 +84,7 @@ public class EnemyManager : MonoSingleton<EnemyManager>
 		// the scene's children when their counts differ.
 		this.checkEnemyRoot();
 		this.checkEnemyList();
-		if (MonoSingleton<BlockEditorPage>.Instance != null) {
+		if (BlockEditorPage.Instance != null) {
 			updateEnemyTimeText();
 		}
 	}
@@ -295,8 +295,8 @@ public class EnemyManager : MonoSingleton<EnemyManager>
 
 	void warningNotify()
 	{
-		if (OnWaningNotify != null) {
-			OnWaningNotify();
+		if (OnWarningNotify != null) {
+			OnWarningNotify();
 		}
 	}
 #endregion

@@ -295,7 +295,7 @@ public class PlayerCtrl : MonoBehaviour {
         }
     }
 
-    public void setSetFeverEffectEnable(bool enable)
+    public void setFeverEffectEnable(bool enable)
     {
         // Turning the effect off also resets every tween so the colours return to their start.
         for(int i=0, l=m_colorTweens.Length; i<l; i++)

@@ -415,7 +415,7 @@ public class Reward : MonoBehaviour {
     public void getArmor(GameObject armorGO)
     {
         Armor armor = armorGO.GetComponent<Armor>();
-        int suitIndex = armor.CurSpirteIndex;
+        int suitIndex = armor.CurSpriteIndex;
         int itemIndex = armor.m_armorType;
         // Index is 2 + 3 per suit + armor type, e.g. suit 1 and type 2 give slot 7.
         m_items[2+3*suitIndex+itemIndex]++;

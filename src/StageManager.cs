@@ -9,7 +9,7 @@ public class StageManager : MonoBehaviour{
 
     void Start()
     {
-        if (MonoSingleton<BlockEditorPage>.Instance != null)
+        if (BlockEditorPage.Instance != null)
         {
             blockEditorInit();
         }
@@ -77,7 +77,7 @@ public class StageManager : MonoBehaviour{
         m_cameraTrans = mainCamera.transform;
         
         //init main role
-        m_mainRoleGO = Instantiate(Resources.Load(GameData.MainRolePrefabPath[MonoSingleton<PlayerData>.Instance.CurSuit])) as GameObject;
+        m_mainRoleGO = Instantiate(Resources.Load(GameData.MainRolePrefabPath[PlayerData.Instance.CurSuit])) as GameObject;
         m_playerCtrl = m_mainRoleGO.GetComponent<PlayerCtrl>();
         m_playerCtrl.init();
         m_playerCtrl.AttackDelayTime = GameData.AttackDelay;
@@ -92,10 +92,10 @@ public class StageManager : MonoBehaviour{
         GameObject backgroundGO = Instantiate(Resources.Load(GameData.BackgroundPrefabPath)) as GameObject;
         Common.changGOParent(backgroundGO, mainCamera.gameObject, false, true);
         backgroundGO.transform.parent = null;
-        m_blackGround = backgroundGO.GetComponent<BackgroundMgr>();
-        m_blackGround.OnChanged +=OnBackgroundChanged;
+        m_backgroundMgr = backgroundGO.GetComponent<BackgroundMgr>();
+        m_backgroundMgr.OnChanged +=OnBackgroundChanged;
  
-        string dataPath = GameData.StageDataPath + MonoSingleton<FlowManager>.Instance.m_curFlow;
+        string dataPath = GameData.StageDataPath + FlowManager.Instance.m_curFlow;
         m_stageData = Resources.Load(dataPath) as StageData;
         if (m_stageData == null)
         {
@@ -139,7 +139,7 @@ public class StageManager : MonoBehaviour{
         }
         m_audio.enabled = GameData.m_musicEanble;
         
-        m_suitEffect = MonoSingleton<SuitEffect>.Instance;
+        m_suitEffect = SuitEffect.Instance;
 
         //init Hud
         GameObject hudGO = Instantiate(Resources.Load(GameData.InGameUIPath)) as GameObject;
@@ -159,7 +159,7 @@ public class StageManager : MonoBehaviour{
 
         m_ui.setHudEnable(false);
 
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = m_ui.returnKeyPress;
+        FlowManager.Instance.ReturnKeyPress = m_ui.returnKeyPress;
         m_rewardMgr.OnDoubleStateChanged += doubleStateChanged;
         
         //Fade In
@@ -171,14 +171,14 @@ public class StageManager : MonoBehaviour{
         // A beat length in seconds derived from m_bpm.
         GameData.m_partitionTime = 60f / GameData.m_bpm;
 
-        MonoSingleton<EnemyManager>.Instance.OnGoldBirdNotify += OnGoldBirdNotify; 
-        MonoSingleton<EnemyManager>.Instance.OnWaningNotify += OnWarningNotify; 
+        EnemyManager.Instance.OnGoldBirdNotify += OnGoldBirdNotify; 
+        EnemyManager.Instance.OnWarningNotify += OnWarningNotify; 
 
         m_achiSys = AchievementSys.Instance;
         
         m_init = true;
         
-        m_blackGround.init();
+        m_backgroundMgr.init();
 
         //Start
         Invoke("stageStart", GameData.InGameWaitTime);
@@ -224,7 +224,7 @@ public class StageManager : MonoBehaviour{
         }
         Transform posObj = m_trackObjs[pos];
         Transform preObj = m_trackObjs[pos - 1];
-        float ratio = Mathf.InverseLerp(preObj.transform.position.y, posObj.transform.position.y, y);
+        float ratio = Mathf.InverseLerp(preObj.position.y, posObj.position.y, y);
         if (ratio > 0.5)
         {
             return posObj;
@@ -244,7 +244,7 @@ public class StageManager : MonoBehaviour{
 
     private void doubleStateChanged(bool enable)
     {
-        MonoSingleton<FXManager>.Instance.setDoubleEffectEnable(enable);
+        FXManager.Instance.setDoubleEffectEnable(enable);
         m_dropItemMgr.setDoubleEanble(enable);
     }
 
@@ -252,20 +252,20 @@ public class StageManager : MonoBehaviour{
     {
         m_pause = true;
         m_cameraTransTween.enabled = false;
-        m_blackGround.setTweenEnable(false);
+        m_backgroundMgr.setTweenEnable(false);
         m_rewardMgr.pause();
-        MonoSingleton<EnemyManager>.Instance.pause(true);
-        MonoSingleton<FXManager>.Instance.setStrikeEffectEnable(true);
+        EnemyManager.Instance.pause(true);
+        FXManager.Instance.setStrikeEffectEnable(true);
     }
 
     private void strikeResume()
     {
         m_pause = false;
         m_cameraTransTween.enabled = true;
-        m_blackGround.setTweenEnable(true);
+        m_backgroundMgr.setTweenEnable(true);
         m_rewardMgr.resume();
-        MonoSingleton<EnemyManager>.Instance.pause(false);
-        MonoSingleton<FXManager>.Instance.setStrikeEffectEnable(false);
+        EnemyManager.Instance.pause(false);
+        FXManager.Instance.setStrikeEffectEnable(false);
     }
 
     private void stagePause()
@@ -273,7 +273,7 @@ public class StageManager : MonoBehaviour{
         m_pause = true;
         m_cameraTransTween.enabled = false;
         m_audio.Stop();
-        m_blackGround.setTweenEnable(false);
+        m_backgroundMgr.setTweenEnable(false);
         m_rewardMgr.pause();
     }
 
@@ -282,7 +282,7 @@ public class StageManager : MonoBehaviour{
         m_pause = false;
         m_cameraTransTween.enabled = true;
         m_audio.Play();
-        m_blackGround.setTweenEnable(true);
+        m_backgroundMgr.setTweenEnable(true);
         m_rewardMgr.resume();
     }
 
@@ -293,7 +293,7 @@ public class StageManager : MonoBehaviour{
         GameObject deadObj = Common.deepFindS(m_mainRoleGO, "Failed");
 
         SpriteEffect subRoleEffect = deadObj.GetComponentInChildren<SpriteEffect>();
-        subRoleEffect.changeSprite(MonoSingleton<PlayerData>.Instance.CurSuit);
+        subRoleEffect.changeSprite(PlayerData.Instance.CurSuit);
         Common.setChildActive(m_mainRoleGO, "Alive", false);
     }
 
@@ -317,7 +317,7 @@ public class StageManager : MonoBehaviour{
     {
         string message = string.Empty;
         message += "ChangeBack: " + m_backgroundPreChange + "\n";
-        message += "HasEnemy: " + MonoSingleton<EnemyManager>.Instance.HasEnemy + "\n";
+        message += "HasEnemy: " + EnemyManager.Instance.HasEnemy + "\n";
         message += "BackgroundTimer: " + m_backgroundTimer + "\n";
         message += "FPS : " + GameData.culFPS(Time.deltaTime) + "\n";
         float meter = GameData.getTimeFromPosX(m_checkObj.position.x);
@@ -335,8 +335,7 @@ public class StageManager : MonoBehaviour{
         // m_curStageMaxTime is the stage-time cursor up to which blocks are already scheduled. A
         // new block is added only when the cursor is less than GenerateTime (scaled by speed
         // ratio) ahead of the check point.
-        float m_maxTime = m_curStageMaxTime;     
-        if (m_maxTime < GameData.getTimeFromPosX(m_checkObj.position.x) + GameData.GenerateTime * GameData.m_speedRatio)
+        if (m_curStageMaxTime < GameData.getTimeFromPosX(m_checkObj.position.x) + GameData.GenerateTime * GameData.m_speedRatio)
         {
             if (m_stageData.lists.Count <= 0)
             {
@@ -365,7 +364,7 @@ public class StageManager : MonoBehaviour{
                 layers = new List<string>(m_stageData.layers);
             }
 
-            IList result = m_indexFile.lists.FindAll(
+            List<IndexFile.BlockIndexData> result = m_indexFile.lists.FindAll(
                 x => x.difficulty >= nodeData.minLv &&
                     x.difficulty <= nodeData.maxLv &&
                     (!hasLayerCondition || 
@@ -378,10 +377,10 @@ public class StageManager : MonoBehaviour{
             // sets the flag and is kept. After that, warning blocks are redrawn until a
             // non-warning block comes up, when the candidates hold one. The flag is cleared again
             // in checkBackground.
-            bool onlyWarnings = ((List<IndexFile.BlockIndexData>)result).TrueForAll(x => m_blockDataDict[x.name] == null || m_blockDataDict[x.name].m_warning);
+            bool onlyWarnings = result.TrueForAll(x => m_blockDataDict[x.name] == null || m_blockDataDict[x.name].m_warning);
             do
             {
-                blockIndex = result[UnityEngine.Random.Range(0, result.Count)] as IndexFile.BlockIndexData;
+                blockIndex = result[UnityEngine.Random.Range(0, result.Count)];
                 blockData = m_blockDataDict[blockIndex.name];
                 if (blockData == null)
                 {
@@ -421,7 +420,7 @@ public class StageManager : MonoBehaviour{
                 {
                     hasWarning = useWarningSound;
                 }
-                MonoSingleton<EnemyManager>.Instance.addEnemy(node1,
+                EnemyManager.Instance.addEnemy(node1,
                                                               time,
                                                               m_curBackgroundIndex,
                                                               OnEnemyContect,
@@ -462,9 +461,9 @@ public class StageManager : MonoBehaviour{
             // block data.
             dest = new BlockData.Node(node);
             dest.enemyType = (int)EnemyManager.EnemyType.GoldBird;
-            // 128 * 2^k gives 128, 256 or 512 for group 0, 1 or 2. These are the chest type IDs
+            // Chest1 * 2^k gives Chest1, Chest2 or Chest3 for group 0, 1 or 2: the chest type IDs
             // that OnChestContect maps to levels 1 to 3.
-            dest.dropItemFlag = (int)(DropItem.DropItemType)(128 * (int)Mathf.Pow(2, Common.randomGroup(GameData.GoldBridChestRate)));
+            dest.dropItemFlag = (int)DropItem.DropItemType.Chest1 * (int)Mathf.Pow(2, Common.randomGroup(GameData.GoldBridChestRate));
             // Limits gold birds to one per background. checkBackground resets the flag.
             m_hasDropGoldBird = true;
         }
@@ -477,11 +476,11 @@ public class StageManager : MonoBehaviour{
         GameData.m_speedRatio += m_suitEffect.addSpeed();     
         setStageSpeed(GameData.getStageSpeed());
         m_cameraTransTween.enabled = true;
-        m_blackGround.setTweenEnable(true);
-        MonoSingleton<FXManager>.Instance.setLoadingEnable(false);
-        MonoSingleton<FXManager>.Instance.screenToBlack(false, 0.4f, 100);
+        m_backgroundMgr.setTweenEnable(true);
+        FXManager.Instance.setLoadingEnable(false);
+        FXManager.Instance.screenToBlack(false, 0.4f, 100);
         m_audio.Play();
-        MonoSingleton<AdManager>.Instance.showBannerAD();
+        AdManager.Instance.showBannerAD();
         m_ui.setHudEnable(true);
     }
 
@@ -498,8 +497,8 @@ public class StageManager : MonoBehaviour{
         m_rushTimer = GameData.RushTime[chestLevel - 1] - GameData.RushSpeedTimeEndOffset;
         // The shown countdown starts one below the floored full rush time.
         m_ui.setRushTime(Mathf.FloorToInt(GameData.RushTime[chestLevel - 1]) - 1);
-        MonoSingleton<FXManager>.Instance.setRushEffectEnable(true);
-        m_playerCtrl.setSetFeverEffectEnable(true);
+        FXManager.Instance.setRushEffectEnable(true);
+        m_playerCtrl.setFeverEffectEnable(true);
         m_ui.setRushTimeEnable(true);
     }
    
@@ -515,7 +514,7 @@ public class StageManager : MonoBehaviour{
     /// </summary>
     IEnumerator endRushCoroutine()
     {    
-        MonoSingleton<FXManager>.Instance.setRushEffectEnable(false);    
+        FXManager.Instance.setRushEffectEnable(false);    
         float timeMax = GameData.RushSpeedTimeEndOffset;
         float timer = 0;
         float originCameraSpeed = m_cameraTransTween.m_velocity.x;
@@ -538,7 +537,7 @@ public class StageManager : MonoBehaviour{
         
         // Sets the exact target speed, since the lerp may stop just short of it.
         setStageSpeed(GameData.getStageSpeed());     
-        m_playerCtrl.setSetFeverEffectEnable(false);
+        m_playerCtrl.setFeverEffectEnable(false);
         IsRush = false;
         m_suitEffect.IsRush = false;
         m_ui.setRushTimeEnable(false);
@@ -581,7 +580,7 @@ public class StageManager : MonoBehaviour{
             pos.x += UnityEngine.Random.Range(-1f, 1f);
             pos.y += UnityEngine.Random.Range(-2f, 2f) + 3;
             pos = TransWorldPosToNGUI(pos);
-            MonoSingleton<FXManager>.Instance.addSpriteEffect(FXManager.SpriteEffectType.DeadStrike, pos);
+            FXManager.Instance.addSpriteEffect(FXManager.SpriteEffectType.DeadStrike, pos);
             curHit++;
             yield return new WaitForSeconds(0.03f);
         }
@@ -591,15 +590,15 @@ public class StageManager : MonoBehaviour{
     IEnumerator continueCoroutine()
     {
         const float showDimTime = 0.3f;
-        MonoSingleton<FXManager>.Instance.screenToBlack(false, showDimTime, 100);
+        FXManager.Instance.screenToBlack(false, showDimTime, 100);
         yield return new WaitForSeconds(2.0f);  
         enableGrayscale(false);
         yield return StartCoroutine(m_ui.continueProc());
         // If a continue already resumed the stage, the fade to loading is skipped.
         if (!m_pause)
             yield break;
-        yield return StartCoroutine(MonoSingleton<FXManager>.Instance.screenToBlack_p(true, showDimTime, 100));
-        MonoSingleton<FXManager>.Instance.setLoadingEnable(true);
+        yield return StartCoroutine(FXManager.Instance.screenToBlack_p(true, showDimTime, 100));
+        FXManager.Instance.setLoadingEnable(true);
     }
 
     /// <summary>
@@ -610,13 +609,13 @@ public class StageManager : MonoBehaviour{
     {     
         m_ui.State = InGameUIPage.UIState.GameWait;
         
-        MonoSingleton<AdManager>.Instance.hideBannerAD();
+        AdManager.Instance.hideBannerAD();
         m_playerCtrl.Dead = true;
         stagePause();
         m_ui.pauseButtonEnable(false);
-        MonoSingleton<EnemyManager>.Instance.pause(true);
-        MonoSingleton<DropItemManager>.Instance.pause(true);
-        yield return StartCoroutine(MonoSingleton<FXManager>.Instance.screenToBlack_p(true, 0.3f, 0));
+        EnemyManager.Instance.pause(true);
+        DropItemManager.Instance.pause(true);
+        yield return StartCoroutine(FXManager.Instance.screenToBlack_p(true, 0.3f, 0));
         yield return StartCoroutine(deadHitEffect());
         enableGrayscale(true);
         mainRoleToGround();   
@@ -634,24 +633,24 @@ public class StageManager : MonoBehaviour{
     {
         m_ui.State = InGameUIPage.UIState.GameWait;
 
-        MonoSingleton<AdManager>.Instance.hideBannerAD();
+        AdManager.Instance.hideBannerAD();
         m_playerCtrl.Dead = true;
         stagePause();
         m_ui.pauseButtonEnable(false);
-        MonoSingleton<EnemyManager>.Instance.pause(true);
-        MonoSingleton<DropItemManager>.Instance.pause(true);
-        yield return StartCoroutine(MonoSingleton<FXManager>.Instance.screenToBlack_p(true, 0.3f, 100));
-        MonoSingleton<FXManager>.Instance.setOmamoriEnable(true);
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Get_CoinX2);
+        EnemyManager.Instance.pause(true);
+        DropItemManager.Instance.pause(true);
+        yield return StartCoroutine(FXManager.Instance.screenToBlack_p(true, 0.3f, 100));
+        FXManager.Instance.setOmamoriEnable(true);
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Get_CoinX2);
         yield return new WaitForSeconds(2.0f);
-        MonoSingleton<FXManager>.Instance.setOmamoriEnable(false);
+        FXManager.Instance.setOmamoriEnable(false);
         m_playerCtrl.Dead = false;
-        yield return StartCoroutine(MonoSingleton<FXManager>.Instance.screenToBlack_p(false, 0.3f, 100));
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Continue_Confirm);
-        MonoSingleton<DropItemManager>.Instance.pause(false);
-        MonoSingleton<EnemyManager>.Instance.pause(false);
-        MonoSingleton<EnemyManager>.Instance.retry();
-        MonoSingleton<AdManager>.Instance.showBannerAD();
+        yield return StartCoroutine(FXManager.Instance.screenToBlack_p(false, 0.3f, 100));
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Continue_Confirm);
+        DropItemManager.Instance.pause(false);
+        EnemyManager.Instance.pause(false);
+        EnemyManager.Instance.retry();
+        AdManager.Instance.showBannerAD();
         m_ui.pauseButtonEnable(true);
         stageResume();
         m_ui.State = InGameUIPage.UIState.Normal;
@@ -675,10 +674,10 @@ public class StageManager : MonoBehaviour{
         bool strike = Mathf.Abs(enemy.HitTime - GameData.getTimeFromPosX(m_checkObj.position.x)) <= GameData.ExcellentTimeDiff || IsRush;
         int score = (int)m_rewardMgr.hitEnemy(strike, enemy.Type);
     
-        bool hasOmamroi = GameData.hasGameItemFlags(GameData.GameItem.Gloves);
-        enemy.hit(strike, hasOmamroi);
+        bool hasOmamori = GameData.hasGameItemFlags(GameData.GameItem.Gloves);
+        enemy.hit(strike, hasOmamori);
         int dropCoinCount = 0;
-        FXManager fx = MonoSingleton<FXManager>.Instance;
+        FXManager fx = FXManager.Instance;
         if (strike)
         {
             Vector3 pos = TransWorldPosToNGUI(collisionObj.OtherCollider2D.transform.position);
@@ -714,7 +713,7 @@ public class StageManager : MonoBehaviour{
             {
                 dropCoinCount = 3;
             }
-            else if (hasOmamroi)
+            else if (hasOmamori)
                 dropAllArmor(enemy);
             
             m_achiSys.addValue(AchievementSys.Type.Hit, 1);
@@ -758,19 +757,19 @@ public class StageManager : MonoBehaviour{
         if ((enemy.m_dropItemFlag & DropItem.DropItemType.Chest1) != DropItem.DropItemType.Na && !m_rewardMgr.HasChest)
         {
             m_dropItemMgr.addChest1(enemy.gameObject.transform.position, OnChestContect, strong);
-            MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Chest_Apper);
+            FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Chest_Apper);
         }
 
         if ((enemy.m_dropItemFlag & DropItem.DropItemType.Chest2) != DropItem.DropItemType.Na && !m_rewardMgr.HasChest)
         {
             m_dropItemMgr.addChest2(enemy.gameObject.transform.position, OnChestContect);
-            MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Chest_Apper);
+            FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Chest_Apper);
         }
 
         if ((enemy.m_dropItemFlag & DropItem.DropItemType.Chest3) != DropItem.DropItemType.Na && !m_rewardMgr.HasChest)
         {
             m_dropItemMgr.addChest3(enemy.gameObject.transform.position, OnChestContect);
-            MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Chest_Apper);
+            FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Chest_Apper);
         }
 
         // The strike freeze starts last, after all rewards for this hit have been spawned.
@@ -798,10 +797,10 @@ public class StageManager : MonoBehaviour{
         }
         if (m_backgroundPreChange)
         {
-            if (!MonoSingleton<EnemyManager>.Instance.HasEnemy && !m_playerCtrl.Dead)
+            if (!EnemyManager.Instance.HasEnemy && !m_playerCtrl.Dead)
             {
                 m_backgroundChange = true;
-                m_blackGround.changeBackground(m_curBackgroundIndex, m_rewardMgr.HasChest);
+                m_backgroundMgr.changeBackground(m_curBackgroundIndex, m_rewardMgr.HasChest);
                 if (m_rewardMgr.HasChest)
                 {
                     // A held chest opens on the scene switch. The UI animation moves at the stage
@@ -832,7 +831,7 @@ public class StageManager : MonoBehaviour{
     private void setStageSpeed(float speed)
     {
         m_cameraTransTween.m_velocity.x = speed;
-        m_blackGround.setTrackSpeed(0, speed);
+        m_backgroundMgr.setTrackSpeed(0, speed);
     }
 
     /// <summary>
@@ -842,7 +841,7 @@ public class StageManager : MonoBehaviour{
     /// </summary>
     private void submitOnceGameLog()
     { 
-        PlayerData playerData = MonoSingleton<PlayerData>.Instance;
+        PlayerData playerData = PlayerData.Instance;
         float score = m_rewardMgr.Score;
         GameData.m_coinScore = Mathf.RoundToInt(GameData.CoinScore * m_suitEffect.coinBouns() * m_suitEffect.allScoreBouns());
         GameData.m_armorScore = Mathf.RoundToInt(GameData.ArmorScore * m_suitEffect.armorBouns() * m_suitEffect.allScoreBouns());
@@ -850,12 +849,12 @@ public class StageManager : MonoBehaviour{
         // Items entries 2 to 16 hold the 15 armor counts that are scored here.
         for (int i = 0; i < 15; i++)
         {
-            int num = (int)m_rewardMgr.Items[2 + i];
+            int num = (int)m_rewardMgr.Items[(int)GameData.Item.Scene1_head + i];
             score += num * GameData.m_armorScore;
         }
         if (playerData.Score < score)
         {
-            MonoSingleton<LeaderboardMgr>.Instance.updateScore((int)score);
+            LeaderboardMgr.Instance.updateScore((int)score);
         }
 
         GameData.m_rewardItem = m_rewardMgr.Items;
@@ -871,7 +870,7 @@ public class StageManager : MonoBehaviour{
         data.SuitLV = playerData.getCurSuitLeve();
         data.Coin = (int)m_rewardMgr.Coin;
         data.Items = GameData.m_gameItemFlag;
-        MonoSingleton<LogManager>.Instance.onceGame(data);    
+        LogManager.Instance.onceGame(data);    
     }
     
     private void dropAllArmor(Enemy enemy)
@@ -900,7 +899,7 @@ public class StageManager : MonoBehaviour{
             
                 m_rewardMgr.DoubleArmorDownEnable && itemType == DropItem.DropItemType.LegArmor)
             {              
-                int index = dropPart.GetComponent<Armor>().CurSpirteIndex;
+                int index = dropPart.GetComponent<Armor>().CurSpriteIndex;
                 GameObject armorItem = m_dropItemMgr.addArmor(itemType, index);
                 armorItem.transform.position = dropPart.transform.position;
                 m_dropItemMgr.detachArmor(armorItem, OnArmorContect);
@@ -936,7 +935,7 @@ public class StageManager : MonoBehaviour{
             }
             else
             {
-                MonoSingleton<EnemyManager>.Instance.deleteEnemy(enemy);
+                EnemyManager.Instance.deleteEnemy(enemy);
             }
         }
         else if (collisionObj.OtherObj.tag == "col_provider")
@@ -961,8 +960,8 @@ public class StageManager : MonoBehaviour{
             // damages it.
             if (hitByArmor)
             {
-                Vector3 Pos = TransWorldPosToNGUI(player.transform.position);
-                MonoSingleton<FXManager>.Instance.addSpriteEffect(FXManager.SpriteEffectType.HitArmor, Pos);
+                Vector3 pos = TransWorldPosToNGUI(player.transform.position);
+                FXManager.Instance.addSpriteEffect(FXManager.SpriteEffectType.HitArmor, pos);
                 knockBackEnemy(enemy);
             }
             else
@@ -1011,7 +1010,7 @@ public class StageManager : MonoBehaviour{
         {     
             dropItemContectSetting(collisionObj);
             m_rewardMgr.addGold(); 
-            MonoSingleton<FXManager>.Instance.playCoinAudio();
+            FXManager.Instance.playCoinAudio();
         }
     }
 
@@ -1021,7 +1020,7 @@ public class StageManager : MonoBehaviour{
         {
             dropItemContectSetting(collisionObj);
             m_rewardMgr.addDouble(1);
-            MonoSingleton<FXManager>.Instance.playCoinAudio();
+            FXManager.Instance.playCoinAudio();
         }
     }
     
@@ -1031,7 +1030,7 @@ public class StageManager : MonoBehaviour{
         {
             dropItemContectSetting(collisionObj);
             m_rewardMgr.getArmor(collisionObj.gameObject);
-            MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Armor_Apper);
+            FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Armor_Apper);
         }
     }
   
@@ -1041,7 +1040,7 @@ public class StageManager : MonoBehaviour{
         {
             dropItemContectSetting(collisionObj);
             beginRush(1);
-            MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Item_Get);
+            FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Item_Get);
         }
     }
     
@@ -1051,7 +1050,7 @@ public class StageManager : MonoBehaviour{
         {
             dropItemContectSetting(collisionObj);
             m_rewardMgr.addJewel();
-            MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Item_Get);        
+            FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Item_Get);        
         }
     }
     
@@ -1060,17 +1059,17 @@ public class StageManager : MonoBehaviour{
         if (collisionObj.OtherObj.tag == "col_eat")
         {
             dropItemContectSetting(collisionObj);   
-            MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Item_Get);
+            FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Item_Get);
             int level = 1;  // default 
-            if (collisionObj.TypeID == 128)
+            if (collisionObj.TypeID == (int)DropItem.DropItemType.Chest1)
             {
                 level = 1;
             }
-            else if (collisionObj.TypeID == 256)
+            else if (collisionObj.TypeID == (int)DropItem.DropItemType.Chest2)
             {
                 level = 2;
             }
-            else if (collisionObj.TypeID == 512)
+            else if (collisionObj.TypeID == (int)DropItem.DropItemType.Chest3)
             {
                 level = 3;
             }
@@ -1166,12 +1165,12 @@ public class StageManager : MonoBehaviour{
         stageResume();
         enableGrayscale(false);
         mainRoleRebirth();
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Continue_Confirm);
-        MonoSingleton<FXManager>.Instance.screenToValue(false, 0.5f, 0.3f, 100);
-        MonoSingleton<DropItemManager>.Instance.pause(false);
-        MonoSingleton<EnemyManager>.Instance.pause(false);
-        MonoSingleton<EnemyManager>.Instance.retry();
-        MonoSingleton<AdManager>.Instance.showBannerAD();
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Continue_Confirm);
+        FXManager.Instance.screenToValue(false, 0.5f, 0.3f, 100);
+        DropItemManager.Instance.pause(false);
+        EnemyManager.Instance.pause(false);
+        EnemyManager.Instance.retry();
+        AdManager.Instance.showBannerAD();
         m_videoPress++;
     }
 
@@ -1201,11 +1200,11 @@ public class StageManager : MonoBehaviour{
         m_rewardMgr.continuePress();      
         stageResume();
         enableGrayscale(false);
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Continue_Confirm);
-        MonoSingleton<DropItemManager>.Instance.pause(false);
-        MonoSingleton<EnemyManager>.Instance.pause(false);
-        MonoSingleton<EnemyManager>.Instance.retry();
-        MonoSingleton<AdManager>.Instance.showBannerAD();
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Continue_Confirm);
+        DropItemManager.Instance.pause(false);
+        EnemyManager.Instance.pause(false);
+        EnemyManager.Instance.retry();
+        AdManager.Instance.showBannerAD();
         m_onigiriUse++;
     }
 
@@ -1222,16 +1221,16 @@ public class StageManager : MonoBehaviour{
         // Dead is set to true here to stop player input during the pause. OnResumeClick clears it.
         m_playerCtrl.Dead = true;
         m_playerCtrl.pauseAnime();
-        MonoSingleton<EnemyManager>.Instance.pause(true);
-        MonoSingleton<DropItemManager>.Instance.pause(true);      
+        EnemyManager.Instance.pause(true);
+        DropItemManager.Instance.pause(true);      
     }
 
     private void OnResumeClick()
     {
         m_playerCtrl.Dead = false;
         m_playerCtrl.resumeAnime();
-        MonoSingleton<EnemyManager>.Instance.pause(false);
-        MonoSingleton<DropItemManager>.Instance.pause(false);
+        EnemyManager.Instance.pause(false);
+        DropItemManager.Instance.pause(false);
         stageResume();
     }
 
@@ -1244,17 +1243,17 @@ public class StageManager : MonoBehaviour{
         float m = GameData.getTimeFromPosX(m_checkObj.position.x);
         m_achiSys.addValue(AchievementSys.Type.Distance, Mathf.FloorToInt(m));
         enableGrayscale(false);
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = null;   
+        FlowManager.Instance.ReturnKeyPress = null;   
         m_ui.setHudEnable(false);
         m_ui.destroy();
         if (isPause)
         {
-            MonoSingleton<FXManager>.Instance.screenToBlack(true, 1, 100);
-            MonoSingleton<FXManager>.Instance.setLoadingEnable(true);
-            MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.Menu);
+            FXManager.Instance.screenToBlack(true, 1, 100);
+            FXManager.Instance.setLoadingEnable(true);
+            FlowManager.Instance.changeFlow(FlowManager.Flow.Menu);
         }
         else
-            MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.Reward);
+            FlowManager.Instance.changeFlow(FlowManager.Flow.Reward);
     }
 
     private void OnAttack()
@@ -1284,7 +1283,7 @@ public class StageManager : MonoBehaviour{
     private InGameUIPage m_ui;
     private TranslateTween m_cameraTransTween;
     private PlayerCtrl m_playerCtrl;
-    private BackgroundMgr m_blackGround;
+    private BackgroundMgr m_backgroundMgr;
     private SuitEffect m_suitEffect;
     private AchievementSys m_achiSys;
     private Vector3 m_oldLocalPos;
