@@ -27,7 +27,7 @@ public class BirdRushStage : MonoBehaviour
     AudioSource m_audio;
 
     InGameUIPage m_ui;
-    BackgroundMgr m_blackGround;
+    BackgroundMgr m_backgroundMgr;
     
     /// <summary>
     /// Stage time up to which enemy blocks have been scheduled. It grows as each block is appended.
@@ -116,7 +116,7 @@ public class BirdRushStage : MonoBehaviour
 
         yield return new WaitForEndOfFrame();
         GameObject backgroundObj = Instantiate(Resources.Load(GameData.BackgroundPrefabPath)) as GameObject;
-        m_blackGround = backgroundObj.GetComponent<BackgroundMgr>();
+        m_backgroundMgr = backgroundObj.GetComponent<BackgroundMgr>();
 
         yield return new WaitForEndOfFrame();
         string stageDataPath = GameData.StageDataPath + FlowManager.Instance.m_curFlow;
@@ -218,10 +218,10 @@ public class BirdRushStage : MonoBehaviour
 
         m_init = true;
 
-        m_blackGround.CurSceneIndex = GameData.m_birdStageSceneIndex;
-        m_blackGround.init();
-        m_blackGround.OnBirdFadeOutEnd += OnBackgoundFadeOut;
-        m_blackGround.OnChanged += OnBackgroundChanged;
+        m_backgroundMgr.CurSceneIndex = GameData.m_birdStageSceneIndex;
+        m_backgroundMgr.init();
+        m_backgroundMgr.OnBirdFadeOutEnd += OnBackgroundFadeOut;
+        m_backgroundMgr.OnChanged += OnBackgroundChanged;
 
         m_curBackgroundIndex = GameData.m_birdStageSceneIndex;
         m_sceneMax = GameData.BirdStageNumber[GameData.m_birdStageSceneIndex];
@@ -244,7 +244,7 @@ public class BirdRushStage : MonoBehaviour
         // set during init.
         setStageSpeed(GameData.getStageSpeed());
         m_cameraTransTween.enabled = true;
-        m_blackGround.setTweenEnable(true);
+        m_backgroundMgr.setTweenEnable(true);
 
         FXManager.Instance.setLoadingEnable(false);
         FXManager.Instance.screenToBlack(false, 0.4f, 100);
@@ -257,7 +257,7 @@ public class BirdRushStage : MonoBehaviour
     void setStageSpeed(float speed)
     {
         m_cameraTransTween.m_velocity.x = speed;
-        m_blackGround.setTrackSpeed(0, speed);
+        m_backgroundMgr.setTrackSpeed(0, speed);
     }
 
     void checkStage()
@@ -273,16 +273,15 @@ public class BirdRushStage : MonoBehaviour
             if(m_sceneNum == m_sceneMax)
             {
                 m_rewardMgr.clearCombo();
-                m_blackGround.birdStageFadeOut();
+                m_backgroundMgr.birdStageFadeOut();
                 m_backgroundChange = true;
             }
             else
             {
-                bool mEnemy = EnemyManager.Instance.HasEnemy;
-                if(!mEnemy)
+                if(!EnemyManager.Instance.HasEnemy)
                 {
                     m_backgroundChange = true;
-                    m_blackGround.changeBackground(m_curBackgroundIndex, true);
+                    m_backgroundMgr.changeBackground(m_curBackgroundIndex, true);
 
 
                     StartCoroutine(m_ui.birdChangeSceneProc(GameData.getStageSpeed()*-100));
@@ -301,11 +300,9 @@ public class BirdRushStage : MonoBehaviour
             }
         }
 
-        float curTime = m_curStageMaxTime;
-        float pos = m_checkObj.position.x;
         // Schedules one block whenever the horizon is less than GenerateTime * m_speedRatio ahead
         // of the check point's time.
-        if (curTime < GameData.getTimeFromPosX(pos) + (GameData.GenerateTime * GameData.m_speedRatio) && m_stageData.lists.Count > 0)
+        if (m_curStageMaxTime < GameData.getTimeFromPosX(m_checkObj.position.x) + (GameData.GenerateTime * GameData.m_speedRatio) && m_stageData.lists.Count > 0)
         {
             // Uses the last node whose time is before the horizon, or the first node if none is.
             StageData.Node nodeData = m_stageData.lists[0];
@@ -334,13 +331,12 @@ public class BirdRushStage : MonoBehaviour
             conditionFunc =
                 (x) =>
                 {
-                    bool isT = true;
-                    bool layerCheck = !hasLayerCondition || (hasLayerCondition && layers.Contains(x.layer) == isT);
+                    bool layerCheck = !hasLayerCondition || (hasLayerCondition && layers.Contains(x.layer));
                     return x.difficulty >= nodeData.minLv && x.difficulty <= nodeData.maxLv && layerCheck;
                 };
 
             // Each node's difficulty range must match at least one indexed block.
-            IList list = m_indexFile.lists.FindAll(conditionFunc);
+            List<IndexFile.BlockIndexData> list = m_indexFile.lists.FindAll(conditionFunc);
 
             IndexFile.BlockIndexData blockIndexData;
             BlockData blockData = null;
@@ -348,7 +344,7 @@ public class BirdRushStage : MonoBehaviour
             // flag, and later warning blocks are redrawn.
             do
             {
-                blockIndexData = list[Random.Range(0, list.Count)] as IndexFile.BlockIndexData;
+                blockIndexData = list[Random.Range(0, list.Count)];
                 blockData = m_blockDataDict[blockIndexData.name];
                 if (blockData == null)
                 {
@@ -382,7 +378,7 @@ public class BirdRushStage : MonoBehaviour
 
                 BlockData.Node enemyData = goldBirdCheck(info);
 
-                bool isGoldBird = (enemyData.enemyType == 2);
+                bool isGoldBird = enemyData.enemyType == (int)EnemyManager.EnemyType.GoldBird;
 
                 // Only the first enemy of a warning block carries the warning mark.
                 bool markWarning = blockData.m_warning && !addWarning;
@@ -491,7 +487,7 @@ public class BirdRushStage : MonoBehaviour
     {
         m_pause = true;
         m_cameraTransTween.enabled = false;
-        m_blackGround.setTweenEnable(false);
+        m_backgroundMgr.setTweenEnable(false);
         m_rewardMgr.pause();
         EnemyManager.Instance.pause(true);
 
@@ -502,7 +498,7 @@ public class BirdRushStage : MonoBehaviour
     {
         m_pause = false;
         m_cameraTransTween.enabled = true;
-        m_blackGround.setTweenEnable(true);
+        m_backgroundMgr.setTweenEnable(true);
         m_rewardMgr.resume();
         EnemyManager.Instance.pause(false);
 
@@ -514,7 +510,7 @@ public class BirdRushStage : MonoBehaviour
         m_pause = true; 
         m_cameraTransTween.enabled = false;
         m_audio.Stop();
-        m_blackGround.setTweenEnable(false);
+        m_backgroundMgr.setTweenEnable(false);
         m_rewardMgr.pause();
     }
 
@@ -523,7 +519,7 @@ public class BirdRushStage : MonoBehaviour
         m_pause = false;
         m_cameraTransTween.enabled = true;
         m_audio.Play();
-        m_blackGround.setTweenEnable(true);
+        m_backgroundMgr.setTweenEnable(true);
         m_rewardMgr.resume();
     }
 
@@ -544,7 +540,7 @@ public class BirdRushStage : MonoBehaviour
         }
     }
 
-    void OnBackgoundFadeOut()
+    void OnBackgroundFadeOut()
     {
         stagePause();
         m_playerCtrl.Dead = true;

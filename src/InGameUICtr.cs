@@ -349,7 +349,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 		float popcornTimer = 0;
 		// The wait before the video button rises is fixed once at the start; later changes in ad
 		// availability only choose which button rises.
-		float popcornTimeMax = MonoSingleton<AdManager>.Instance.VideoAdAvailable?GameData.HasVideoTime:GameData.NoVideoTime;
+		float popcornTimeMax = AdManager.Instance.VideoAdAvailable?GameData.HasVideoTime:GameData.NoVideoTime;
 		
 		float flashTimer = 0;
 		float flashTimeMax = GameData.ConnectingFlashTime;
@@ -382,7 +382,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 					m_connectingGO.SetActive(false);
 					buttonRiseTimer += Time.deltaTime;
 					m_v3Temp = m_freeVideoTrans.localPosition;
-					Transform moveTrans = MonoSingleton<AdManager>.Instance.VideoAdAvailable?m_freeVideoTrans:m_connectFailedTrans;
+					Transform moveTrans = AdManager.Instance.VideoAdAvailable?m_freeVideoTrans:m_connectFailedTrans;
 					Color color = m_popcorn.color;
 					// After the button has fully risen, the branch falls through to the shared
 					// frame wait, leaving the button at its last lerped height.
@@ -391,7 +391,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 						float ratio = Mathf.InverseLerp(0,buttonRiseTimeMax,buttonRiseTimer);
 						m_v3Temp.y = Mathf.Lerp(GameData.PopcornButtonHideHight,GameData.PopcornButtonShowHight,ratio);
 						moveTrans.localPosition = m_v3Temp;
-						if (MonoSingleton<AdManager>.Instance.VideoAdAvailable)
+						if (AdManager.Instance.VideoAdAvailable)
 						{
 							// The popcorn fades out as the video button rises, and only when an ad
 							// can be shown.
@@ -406,7 +406,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 			yield return new WaitForEndOfFrame();
 		}
 		m_retryEnable = false;
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Game_Over);
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Game_Over);
 		
 		float timer = 2;
 		Transform riceballTrans = m_riceBallAnime.gameObject.transform;
@@ -448,7 +448,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 		float speed = 1000;
 		//奖励显示部分
 		TotalScore = 0;
-		FXManager fxMgr = MonoSingleton<FXManager>.Instance;
+		FXManager fxMgr = FXManager.Instance;
 		{
 			int tar = targetPoint;
 			int cur = 0;
@@ -517,7 +517,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 			// least 17 entries and ArmorGroundAngle at least 15.
 			for (int a = 0,b=15;a < b;a++)
 			{
-				tar = (int)items[a+2];
+				tar = (int)items[(int)GameData.Item.Scene1_head + a];
 				// Armor types with a zero count get no icon, no counting and no score.
 				if (tar == 0)
 					continue;
@@ -563,7 +563,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 		if (targetCoin_1!=0)
 		{
 			fxMgr.beginAudioEffect(FXManager.AudioEffectType.Counting);
-			int headFromCoin = (int)(MonoSingleton<PlayerData>.Instance.getItem(0));
+			int headFromCoin = (int)PlayerData.Instance.getItem((int)GameData.Item.Coin);
 			int headToCoin = headFromCoin + targetCoin_1;
 			
 			int rewardFromCoin = targetCoin_1;
@@ -596,8 +596,8 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 				float ratio = Mathf.InverseLerp(0,timeMax,timer);
 				// The last frame may stop with ratio below 1, so the shown totals can be one short
 				// of the targets because of the FloorToInt.
-				m_totalCoin.setString(Mathf.FloorToInt(Mathf.Lerp((float)headFromCoin,(float)headToCoin,ratio)).ToString());
-				m_coin.setString(Mathf.FloorToInt(Mathf.Lerp((float)rewardFromCoin,(float)rewardToCoin,ratio)).ToString());
+				m_totalCoin.setString(Mathf.FloorToInt(Mathf.Lerp(headFromCoin,headToCoin,ratio)).ToString());
+				m_coin.setString(Mathf.FloorToInt(Mathf.Lerp(rewardFromCoin,rewardToCoin,ratio)).ToString());
 				
 				yield return new WaitForEndOfFrame();
 			}
@@ -633,7 +633,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 		m_state = State.GameWait;
 		yield return new WaitForSeconds(2.8f);
 		
-		FXManager fxMgr = MonoSingleton<FXManager>.Instance;
+		FXManager fxMgr = FXManager.Instance;
 		fxMgr.playAudioEffect(FXManager.AudioEffectType.Keyti_Apper);
 		m_chestRootTranslate.enabled = true;
 		//宝箱钥匙
@@ -667,9 +667,9 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 		{
 			if (chestIndex < 3)
 			{
-				// Chest indices 0 to 2 map to audio types 15 to 17 in order, so the enum must keep
-				// those values next to each other; higher indices share the ArmorX2 sound.
-				fxMgr.playAudioEffect((FXManager.AudioEffectType)(15 + chestIndex));
+				// Chest indices 0 to 2 map to Get_Dash, Get_CoinX2 and Get_Coins in order, so the
+				// enum must keep those values next to each other; higher indices share ArmorX2.
+				fxMgr.playAudioEffect(FXManager.AudioEffectType.Get_Dash + chestIndex);
 			}else{
 				fxMgr.playAudioEffect(FXManager.AudioEffectType.ArmorX2);
 			}
@@ -796,11 +796,11 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 	
 	private void showHead(bool enable)
 	{
-		if (enable && MonoSingleton<PlayerData>.Instance != null)
+		if (enable && PlayerData.Instance != null)
 		{
 			// Refreshes the header coin count from stored player data each time the header is
 			// shown.
-			m_totalCoin.setString(MonoSingleton<PlayerData>.Instance.getItem(0).ToString("f0"));
+			m_totalCoin.setString(PlayerData.Instance.getItem((int)GameData.Item.Coin).ToString("f0"));
 		}
 		m_headGO.SetActive(enable);
 	}
@@ -820,7 +820,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 	
 	
 	//游戏恢复继续
-	private IEnumerator resuemCoroutine()
+	private IEnumerator resumeCoroutine()
 	{
 		
 		pausePageEnable(false);
@@ -834,7 +834,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 			yield return new WaitForEndOfFrame();
 		}
 		m_resumeNumber.gameObject.SetActive(false);
-		MonoSingleton<FXManager>.Instance.screenToValue(false,0.5f,1);
+		FXManager.Instance.screenToValue(false,0.5f,1);
 		if (OnResumeClick != null)
 			OnResumeClick();
 		m_state = State.GamePlaying;
@@ -893,7 +893,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 		// GameWait during the countdown stops a second pause or resume from starting another
 		// countdown.
 		m_state = State.GameWait;
-		StartCoroutine(resuemCoroutine());
+		StartCoroutine(resumeCoroutine());
 		
 	}
 	
@@ -944,7 +944,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 			return;
 		m_state = State.GamePause;
 		pausePageEnable(true);
-		MonoSingleton<FXManager>.Instance.screenToValue(true,0.5f,0.3f);
+		FXManager.Instance.screenToValue(true,0.5f,0.3f);
 		if (OnPauseClick != null)
 			OnPauseClick();
 	}
@@ -964,8 +964,8 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 	//点击弹入视频广告
 	private void freeVideoClick(ClickBehaviour cb)
 	{
-		MonoSingleton<AdManager>.Instance.showVideoAd(onVideoFinished);
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		AdManager.Instance.showVideoAd(onVideoFinished);
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 		m_continueBgmAudio.Stop();
 		if (OnVideoButtonClick!=null)
 		{
@@ -1003,7 +1003,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 	
 	private void initPlayerModel()
 	{
-		int playerIndex = MonoSingleton<PlayerData>.Instance.CurSuit;
+		int playerIndex = PlayerData.Instance.CurSuit;
 		// CurSuit indexes MainRolePrefabPath directly, so it must be a valid index into that
 		// array.
 		m_mainRoleGO = Instantiate(Resources.Load(GameData.MainRolePrefabPath[playerIndex])) as GameObject;
@@ -1025,7 +1025,7 @@ public class InGameUICtr : MonoSingleton<InGameUICtr>
 		while(flashTimes < GameData.NotifyGoldBirdFlashTimes)
 		{
 			notifyObject.SetActive(true);
-			MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Warning);
+			FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Warning);
 			while(timer < GameData.NotifyGoldBirdFlashTime)
 			{
 				timer += Time.deltaTime;

@@ -157,7 +157,7 @@ public class InGameUIPage : UIPage
         GameData.setUILabelTextFromCSV(m_retryButtonText, 0);
 
         m_headPage.pageInit();
-        m_fxMgr = MonoSingleton<FXManager>.Instance;
+        m_fxMgr = FXManager.Instance;
         // Score counts up twice as fast as the coin counter.
         m_scoreText.SpeedRatio = 2;
     }
@@ -295,7 +295,7 @@ public class InGameUIPage : UIPage
         m_state = UIState.GameWait;
 
         yield return new WaitForSeconds(2.8f);
-        FXManager fxMgr = MonoSingleton<FXManager>.Instance;
+        FXManager fxMgr = FXManager.Instance;
         fxMgr.playAudioEffect(FXManager.AudioEffectType.Keyti_Apper);
 
         m_chestRootTranslate.enabled = true;
@@ -363,7 +363,7 @@ public class InGameUIPage : UIPage
         m_state = UIState.GameWait;
 
         yield return new WaitForSeconds(2.8f);
-        FXManager fxMgr = MonoSingleton<FXManager>.Instance;
+        FXManager fxMgr = FXManager.Instance;
         fxMgr.playAudioEffect(FXManager.AudioEffectType.Keyti_Apper);
 
         m_chestRootTranslate.enabled = true;
@@ -437,7 +437,7 @@ public class InGameUIPage : UIPage
         float popcornTimer = 0.0f;
         // The connecting flash lasts HasVideoTime or NoVideoTime depending on ad availability at
         // the start; the button chosen after it is read again every frame.
-        float popcornTimeMax = MonoSingleton<AdManager>.Instance.VideoAdAvailable ? GameData.HasVideoTime : GameData.NoVideoTime;
+        float popcornTimeMax = AdManager.Instance.VideoAdAvailable ? GameData.HasVideoTime : GameData.NoVideoTime;
         float flashTimer = 0.0f;
         float flashTimeMax = GameData.ConnectingFlashTime;
 
@@ -464,7 +464,7 @@ public class InGameUIPage : UIPage
                     m_connectingGO.SetActive(false);
                     buttonRiseTimer += Time.deltaTime;
                     m_v3Temp = m_freeVideoTrans.localPosition;
-                    Transform moveTrans = MonoSingleton<AdManager>.Instance.VideoAdAvailable ? m_freeVideoTrans : m_connectFailedTrans;
+                    Transform moveTrans = AdManager.Instance.VideoAdAvailable ? m_freeVideoTrans : m_connectFailedTrans;
                     Color color = m_popcorn.color;
 
                     if (buttonRiseTimer < buttonRiseTimeMax)
@@ -473,7 +473,7 @@ public class InGameUIPage : UIPage
                
                         m_v3Temp.y = Mathf.Lerp(GameData.PopcornButtonHideHight, GameData.PopcornButtonShowHight, ratio);
                         moveTrans.localPosition = m_v3Temp;
-                        if (MonoSingleton<AdManager>.Instance.VideoAdAvailable)
+                        if (AdManager.Instance.VideoAdAvailable)
                         {
                             // The popcorn fades out as the video button rises; with no video the
                             // failure panel rises and the popcorn stays opaque.
@@ -501,7 +501,7 @@ public class InGameUIPage : UIPage
             yield break;
         }
 
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Game_Over);
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Game_Over);
        
         // Turning off kinematic lets physics drop the rice ball while it tips toward -45 degrees
         // over 2 seconds.
@@ -641,7 +641,7 @@ public class InGameUIPage : UIPage
             return;
         }
         m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
-        StartCoroutine(resuemCoroutine());      
+        StartCoroutine(resumeCoroutine());      
     }
 
     public void exitPress()
@@ -669,8 +669,8 @@ public class InGameUIPage : UIPage
 
     public void videoPress()
     {
-        MonoSingleton<AdManager>.Instance.showVideoAd(onVideoFinished);
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        AdManager.Instance.showVideoAd(onVideoFinished);
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         m_continueBgmAudio.Stop();
         if (null != OnVideoButtonClick)
         {
@@ -694,7 +694,7 @@ public class InGameUIPage : UIPage
     /// Counts 3, 2, 1 on screen before resuming; the label shows the integer part plus one, so 2.4
     /// s left shows 3.
     /// </summary>
-    private IEnumerator resuemCoroutine()
+    private IEnumerator resumeCoroutine()
     {
         m_state = UIState.PauseResume;
 
@@ -709,7 +709,7 @@ public class InGameUIPage : UIPage
             yield return new WaitForEndOfFrame();
         }      
         m_resumeTime.gameObject.SetActive(false);
-        MonoSingleton<FXManager>.Instance.screenToValue(false, 0.5f, 1.0f);
+        FXManager.Instance.screenToValue(false, 0.5f, 1.0f);
         if (null != OnResumeClick)
         {
             OnResumeClick();
@@ -749,7 +749,7 @@ public class InGameUIPage : UIPage
         while (flashTimes < GameData.NotifyGoldBirdFlashTimes)
         {
             notifyObject.SetActive(true);
-            MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Warning);
+            FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Warning);
             while (timer < GameData.NotifyGoldBirdFlashTime)
             {
                 timer += Time.deltaTime;
@@ -812,7 +812,7 @@ public class InGameUIPage : UIPage
             OnPreRetry();
         }
         m_black.SetActive(true);
-        yield return StartCoroutine(resuemCoroutine());
+        yield return StartCoroutine(resumeCoroutine());
         if (null != OnVideoRetry)
         {
             OnVideoRetry();
@@ -827,7 +827,7 @@ public class InGameUIPage : UIPage
     /// </summary>
     private IEnumerator retryPressCorotine()
     {
-        PlayerData playerData = MonoSingleton<PlayerData>.Instance;
+        PlayerData playerData = PlayerData.Instance;
 
         if (!Common.hasInternet() ||
             playerData.CurRiceBallNumber < 1)
@@ -871,7 +871,7 @@ public class InGameUIPage : UIPage
         {
             OnPreRetry();
         }
-        yield return StartCoroutine(resuemCoroutine());
+        yield return StartCoroutine(resumeCoroutine());
         if (null != OnRetryClick)
         {
             OnRetryClick();

@@ -83,7 +83,7 @@ public class Reward : MonoBehaviour {
     /// <summary>
     /// Slot 0 holds coins, slot 1 score, and from slot 2 three armor counts per suit.
     /// </summary>
-    float[] m_items = new float[24];
+    float[] m_items = new float[(int)GameData.Item.Max];
 
     public int Combo
     {
@@ -158,12 +158,12 @@ public class Reward : MonoBehaviour {
 
     public float Coin
     {
-        get { return m_items[0]; }
+        get { return m_items[(int)GameData.Item.Coin]; }
     }
 
     public float Score
     {
-        get { return m_items[1]; }
+        get { return m_items[(int)GameData.Item.Score]; }
     }
 
     public float[] Items
@@ -193,7 +193,7 @@ public class Reward : MonoBehaviour {
 
     public void addScore(float score)
     {
-        m_items[1] += score;
+        m_items[(int)GameData.Item.Score] += score;
     }
 
     public int addCombo(int combo = 1)
@@ -261,10 +261,10 @@ public class Reward : MonoBehaviour {
 
     public void addGold()
     {
-        m_items[0] += GameData.GoldCoin;
+        m_items[(int)GameData.Item.Coin] += GameData.GoldCoin;
         if (m_doubleEnable)
         {
-            m_items[0] += GameData.GoldCoin;
+            m_items[(int)GameData.Item.Coin] += GameData.GoldCoin;
         }
     }
 
@@ -327,27 +327,27 @@ public class Reward : MonoBehaviour {
             // Maps the drawn slot to an item flag; returns -1 while the chest is still locked.
             if (index == 0)
             {
-                m_chestItem = 16;
+                m_chestItem = (int)DropItem.DropItemType.Rush;
             }
             else if (index == 1)
             {
-                m_chestItem = 32;
+                m_chestItem = (int)DropItem.DropItemType.DoubleMoney;
             }
             else if (index == 2)
             {
-                m_chestItem = 8;
+                m_chestItem = (int)DropItem.DropItemType.MoneyPackage;
             }
             else if (index == 3)
             {
-                m_chestItem = 1024;
+                m_chestItem = (int)DropItem.DropItemType.DoubleArmorUp;
             }
             else if (index == 4)
             {
-                m_chestItem = 2048;
+                m_chestItem = (int)DropItem.DropItemType.DoubleArmorMiddle;
             }
             else if (index == 5)
             {
-                m_chestItem = 4096;
+                m_chestItem = (int)DropItem.DropItemType.DoubleArmorDown;
             }
             else
             {
@@ -418,7 +418,7 @@ public class Reward : MonoBehaviour {
         int suitIndex = armor.CurSpriteIndex;
         int itemIndex = armor.m_armorType;
         // Index is 2 + 3 per suit + armor type, e.g. suit 1 and type 2 give slot 7.
-        m_items[2+3*suitIndex+itemIndex]++;
+        m_items[(int)GameData.Item.Scene1_head + 3 * suitIndex + itemIndex]++;
     }
 
     public void sceneChanged()

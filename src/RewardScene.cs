@@ -80,7 +80,7 @@ public class RewardScene : MonoBehaviour
 	{
 		m_iapButton.isEnabled = false;
 		m_isNormal = isNormal;
-		m_fxMgr = MonoSingleton<FXManager>.Instance;
+		m_fxMgr = FXManager.Instance;
 
 		m_audio = this.gameObject.audio;
 		m_audio.Play();
@@ -92,7 +92,7 @@ public class RewardScene : MonoBehaviour
 		// itself from player data meanwhile.
 		m_headPage.AutoUpdateCoin = false;
 		m_headPage.pageInit();
-		m_playerData = MonoSingleton<PlayerData>.Instance;
+		m_playerData = PlayerData.Instance;
 		m_headCoin.setValue(m_playerData.getCoin(), false);
 
 		m_achiPage.pageInit();
@@ -100,22 +100,22 @@ public class RewardScene : MonoBehaviour
 		GameData.setUILabelTextFromCSV(m_nextText);
 		GameData.setUILabelTextFromCSV(m_menuText);
 
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = returnKeyPress;
+		FlowManager.Instance.ReturnKeyPress = returnKeyPress;
 
 		if(isNormal)
 		{
 			normalInit();
-			MonoSingleton<FXManager>.Instance.setLoadingEnable(false);
+			FXManager.Instance.setLoadingEnable(false);
 			// Fade in from black only after the panels and model are set up, so the set-up is
 			// never seen.
-			yield return StartCoroutine(MonoSingleton<FXManager>.Instance.screenToBlack_p(false, 0.1f));
+			yield return StartCoroutine(FXManager.Instance.screenToBlack_p(false, 0.1f));
 			yield return StartCoroutine(procNormal());
 		}
 		else
 		{
 			birdInit();
-			MonoSingleton<FXManager>.Instance.setLoadingEnable(false);
-			yield return StartCoroutine(MonoSingleton<FXManager>.Instance.screenToBlack_p(false, 0.1f));
+			FXManager.Instance.setLoadingEnable(false);
+			yield return StartCoroutine(FXManager.Instance.screenToBlack_p(false, 0.1f));
 			yield return StartCoroutine(procBird());
 		}
 	}
@@ -168,7 +168,7 @@ public class RewardScene : MonoBehaviour
 
 	private void loadModel()
 	{
-		int index = MonoSingleton<PlayerData>.Instance.CurSuit;
+		int index = PlayerData.Instance.CurSuit;
 		// CurSuit indexes MainRolePrefabPath directly, so it must be a valid index into that
 		// array.
 		GameObject go = Instantiate(Resources.Load(GameData.MainRolePrefabPath[index])) as GameObject;	
@@ -187,7 +187,7 @@ public class RewardScene : MonoBehaviour
 	{	
 		// Reward layout as read here: index 0 is the kill count (coins), 1 is the base score, 2 to
 		// 16 are armour counts, and 17 to 19 are the bird-stage goal counts.
-		float tar = GameData.m_rewardItem[1];
+		float tar = GameData.m_rewardItem[(int)GameData.Item.Score];
 		float totalScore = tar;
 
 		// 연승
@@ -202,7 +202,7 @@ public class RewardScene : MonoBehaviour
 		// 킬카운트 > 코인
 		m_coinIconGO.SetActive(true);
 		m_coin.gameObject.SetActive(true);
-		tar = GameData.m_rewardItem[0];
+		tar = GameData.m_rewardItem[(int)GameData.Item.Coin];
 		m_coin.SpeedRatio = 2;
 		m_fxMgr.beginAudioEffect(FXManager.AudioEffectType.Counting);
 		yield return StartCoroutine(m_coin.setValue((int)tar));
@@ -224,7 +224,7 @@ public class RewardScene : MonoBehaviour
 		// whose name is i+1 is the only one shown while its count runs.
 		for(int i=0; i<15; i++)
 		{
-			tar = GameData.m_rewardItem[i+2];
+			tar = GameData.m_rewardItem[(int)GameData.Item.Scene1_head + i];
 			if(tar == 0)
 				continue;
 			
@@ -248,13 +248,13 @@ public class RewardScene : MonoBehaviour
 		totalScore += (int)suitScore; 
 		yield return new WaitForSeconds(0.1f);
 		
-		m_totalScore.gameObject.SetActive(true);;
+		m_totalScore.gameObject.SetActive(true);
 		m_rewardTotalScoreText.gameObject.SetActive(true);
 		m_totalScore.text = totalScore.ToString("f0");
 		yield return new WaitForSeconds(0.1f);
 		
 		//////////// coin ////////////
-		int coin = (int)GameData.m_rewardItem[0];
+		int coin = (int)GameData.m_rewardItem[(int)GameData.Item.Coin];
 		if(coin > 0)
 		{
 			m_fxMgr.beginAudioEffect(FXManager.AudioEffectType.Counting);
@@ -310,10 +310,9 @@ public class RewardScene : MonoBehaviour
 		
 		// 보상 아이템 추가
 		float[] rewardItem = GameData.m_rewardItem;
-		int size = 17;
 		// Indexes 2 to 16 match the armour slots counted above. The bird goal entries from 17
 		// onward are not added as items.
-		for(int i = 2; i < size ; i++)
+		for(int i = (int)GameData.Item.Scene1_head; i < (int)GameData.Item.Suit1; i++)
 		{
 			m_playerData.addItem(i, rewardItem[i]);
 		}
@@ -326,7 +325,7 @@ public class RewardScene : MonoBehaviour
 		if(newScore)
 		{
 			m_fxMgr.playAudioEffect(FXManager.AudioEffectType.New_Record);
-			m_newScoreText.gameObject.SetActive(true);;
+			m_newScoreText.gameObject.SetActive(true);
 		}
 		yield return new WaitForSeconds(0.5f);
 		m_nextStepButtonGO.SetActive(true);	
@@ -335,7 +334,7 @@ public class RewardScene : MonoBehaviour
 	private IEnumerator procBird()
 	{
 		m_birdCoin.gameObject.SetActive(true);
-		float tar = GameData.m_rewardItem[0]; // 킬 카운트		
+		float tar = GameData.m_rewardItem[(int)GameData.Item.Coin]; // 킬 카운트		
 		int coin = (int)tar;
 
 		// 카운팅
@@ -423,11 +422,11 @@ public class RewardScene : MonoBehaviour
 		yield return new WaitForSeconds(0.2f);
 		
 		// 최종 코인
-		m_birdTotalCoinText.gameObject.SetActive(true);;
-		m_birdTotalCoin.gameObject.SetActive(true);;
+		m_birdTotalCoinText.gameObject.SetActive(true);
+		m_birdTotalCoin.gameObject.SetActive(true);
 		// The rate multiplies kills plus bonuses, rounded up; for example 45 coins at a rate of
 		// 1.5 gives 67.5, shown as 68.
-		float totalCoin = (float)coin * rate;
+		float totalCoin = coin * rate;
 		m_birdTotalCoin.text = Mathf.CeilToInt(totalCoin).ToString();
 		yield return new WaitForSeconds(0.2f);
 		
@@ -526,6 +525,6 @@ public class RewardScene : MonoBehaviour
 		{
 			GameData.m_playPrestartTutorial = true;
 		}
-		MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.Menu);
+		FlowManager.Instance.changeFlow(FlowManager.Flow.Menu);
 	}
 }

@@ -30,7 +30,7 @@ public class RewardTest : MonoBehaviour
 		m_start = true;
 		int targetPoint = Random.Range(99, 999999);
 		int targetCoin_1 = Random.Range(99, 9999);
-		float[] items = new float[24];
+		float[] items = new float[(int)GameData.Item.Max];
 		for(int i = 0; i < items.Length; i++)
 			items[i] = 0f;
 		yield return StartCoroutine(ui.rewardProc(targetPoint, targetCoin_1, items));

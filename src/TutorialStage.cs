@@ -10,7 +10,7 @@ public class TutorialStage : MonoBehaviour {
 	/// </summary>
 	private class Node{
 		public string TaskName;
-		public bool Boolen1;
+		public bool Boolean1;
 		public int Int1;public int Int2;public float Float1;public float Float2;
 		public float FinishFloat1;
 		public string String1;
@@ -20,7 +20,7 @@ public class TutorialStage : MonoBehaviour {
 	private Vector3 m_v3Temp = new Vector3 (0, 0, 0);
 
 	// flow data
-	private List<Node> m_nodelList = new List<Node> ();
+	private List<Node> m_nodeList = new List<Node> ();
 
 	// Object
 	public Transform m_checkObj;
@@ -59,9 +59,9 @@ public class TutorialStage : MonoBehaviour {
 
 	// Use this for initialization
 	public IEnumerator init () {
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new System.Action (returnKeyPress);
-		yield return StartCoroutine (MonoSingleton<FXManager>.Instance.screenToBlack_p (true, 1.0f, 100));
-		m_playerData = MonoSingleton<PlayerData>.Instance;
+		FlowManager.Instance.ReturnKeyPress = returnKeyPress;
+		yield return StartCoroutine (FXManager.Instance.screenToBlack_p (true, 1.0f, 100));
+		m_playerData = PlayerData.Instance;
 		float speed = 5.0f;
 		// setup map data
 		GameData.resetVariable ();
@@ -72,9 +72,9 @@ public class TutorialStage : MonoBehaviour {
 		m_playerCtrl = m_mainRoleGO.GetComponent<PlayerCtrl> ();
 		m_playerCtrl.AttackDelayTime = GameData.AttackDelay;
 		// enable attack
-		m_playerCtrl.OnHead += new System.Action (OnHeadAttack);
-		m_playerCtrl.OnPunch += new System.Action (OnPunchAttack);
-		m_playerCtrl.OnKick += new System.Action (OnKickAttack);
+		m_playerCtrl.OnHead += OnHeadAttack;
+		m_playerCtrl.OnPunch += OnPunchAttack;
+		m_playerCtrl.OnKick += OnKickAttack;
 		yield return new WaitForEndOfFrame();
 		// load and instaniate background
 		GameObject backgroundObj = Instantiate (Resources.Load (GameData.BackgroundPrefabPath)) as GameObject;
@@ -114,7 +114,7 @@ public class TutorialStage : MonoBehaviour {
 		m_ui.setHudEnable (false);
 		yield return new WaitForEndOfFrame();
 		// get FX manager
-		m_fxMgr = MonoSingleton<FXManager>.Instance;
+		m_fxMgr = FXManager.Instance;
 		Instantiate (Resources.Load(GameData.FadeInDataPath));
 		yield return new WaitForEndOfFrame();
 		GameData.m_checkPointTrans = m_checkObj;
@@ -124,14 +124,14 @@ public class TutorialStage : MonoBehaviour {
 		GameData.m_partitionTime = 60.0f / GameData.m_bpm;
 		// get dialog from csv
 		loadNodeList();
-		m_enemyMgr = MonoSingleton<EnemyManager>.Instance;
+		m_enemyMgr = EnemyManager.Instance;
 		m_background.init ();
 		setStageSpeed (speed);
 		// The camera and background start moving only after the nodes and enemy manager are ready.
 		m_cameraTransTween.enabled = true;
 		m_background.setTweenEnable (true);
 		m_background.setTrackEnable (3, false);
-		StartCoroutine (tutorialaFlowProc ());
+		StartCoroutine (tutorialFlowProc ());
 	}
 
 	private void setStageSpeed(float speed){
@@ -139,16 +139,16 @@ public class TutorialStage : MonoBehaviour {
 		m_background.setTrackSpeed (0, speed);
 	}
 
-	private IEnumerator tutorialaFlowProc(){
+	private IEnumerator tutorialFlowProc(){
 		int i = 0;
-		int size = m_nodelList.Count;
+		int size = m_nodeList.Count;
 		// Steps run strictly one after another. Each step's action and finish wait complete before
 		// the next one starts.
 		while (i < size) {
-			yield return StartCoroutine(nodeProc(m_nodelList[i]));
+			yield return StartCoroutine(nodeProc(m_nodeList[i]));
 			i++;
 		}
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = null;
+		FlowManager.Instance.ReturnKeyPress = null;
 	}
 
 	private IEnumerator nodeProc(Node node){
@@ -156,27 +156,27 @@ public class TutorialStage : MonoBehaviour {
 		// Float1 is used as a flag: 0.5 or above fades to black, lower fades back in.
 		case "ScreenBlack" : yield return StartCoroutine(m_fxMgr.screenToBlack_p(node.Float1 >= 0.5f, node.Float2, 100)); break;
 		case "Dialog" : m_fxMgr.showFelisDialog(node.Int1, node.Int2, node.String1); yield return new WaitForSeconds(0.2f); break;// to let NGUI wake up, else it will flicker
-		// Sets every attack flag as one step. showAttackToturial later clears two of them, leaving
+		// Sets every attack flag as one step. showAttackTutorial later clears two of them, leaving
 		// a single attack type.
 		case "LockAttack" : m_playerCtrl.Dead = true; m_playerCtrl.HeadAttack = true; m_playerCtrl.PunchAttack = true; m_playerCtrl.KickAttack = true; break;
 		case "UnlockAttack" : m_playerCtrl.Dead = false; break;
 		case "TapIcon" : m_v3Temp.x = node.Float1; m_v3Temp.y = node.Float2;
-			if(node.Boolen1){
+			if(node.Boolean1){
 				m_fxMgr.showTap(m_v3Temp);
 			}else{
 				m_fxMgr.hideTap();
 			}
 			break;
-		case "ShowAttackTutorial" : showAttackToturial(node.Int1); break;
-		case "HideAttackTutorial" : hideAttackToturial (); break;
+		case "ShowAttackTutorial" : showAttackTutorial(node.Int1); break;
+		case "HideAttackTutorial" : hideAttackTutorial (); break;
 		case "DropEnemy" : dropEnemy(node.Int1, node.Int2, node.String1); break;
 		case "Wait" : yield return new WaitForSeconds(node.Float1); break;
-		case "Pause" : pause(node.Boolen1); break;
-		case "End" : MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.Menu);
+		case "Pause" : pause(node.Boolean1); break;
+		case "End" : FlowManager.Instance.changeFlow(FlowManager.Flow.Menu);
 			m_playerData.FinishInGameTutorial = true; m_playerData.save(); break;
 		case "HideDialog" : m_fxMgr.hideFelisDialog(); break;
 		case "ShowStrike" :
-			m_strikeDemo.SetActive(node.Boolen1);
+			m_strikeDemo.SetActive(node.Boolean1);
 			break;
 		// The name must come from an earlier DropEnemy, or the dictionary lookup throws.
 		case "WaitBeAttack" : yield return StartCoroutine(attackableWaiting(node.String1));
@@ -257,12 +257,12 @@ public class TutorialStage : MonoBehaviour {
 				}
 				node.Int1 = csv.getInt(); node.Int2 = csv.getInt();
 				break;
-			case "TapIcon": node.Boolen1 = bool.Parse(csv.getString()); node.Float1 = csv.getFloat(); node.Float2 = csv.getFloat(); break;
+			case "TapIcon": node.Boolean1 = bool.Parse(csv.getString()); node.Float1 = csv.getFloat(); node.Float2 = csv.getFloat(); break;
 			case "ShowAttackTutorial": node.Int1 = csv.getInt(); break;
 			case "DropEnemy": node.Int1 = csv.getInt(); node.Int2 = csv.getInt(); node.String1 = csv.getString(); break;
 			case "Wait": node.Float1 = csv.getFloat(); break;
-			case "Pause": node.Boolen1 = bool.Parse(csv.getString()); break;
-			case "ShowStrike": node.Boolen1 = bool.Parse(csv.getString()); break;
+			case "Pause": node.Boolean1 = bool.Parse(csv.getString()); break;
+			case "ShowStrike": node.Boolean1 = bool.Parse(csv.getString()); break;
 			case "WaitBeAttack": node.String1 = csv.getString(); break;
 			}
 			node.FinishType = csv.getString();
@@ -270,11 +270,11 @@ public class TutorialStage : MonoBehaviour {
 			case "Wait": node.FinishFloat1 = csv.getFloat(); break;
 			}
 			i++;
-			m_nodelList.Add(node);
+			m_nodeList.Add(node);
 		}
 	}
 
-	private void showAttackToturial(int type){
+	private void showAttackTutorial(int type){
 		// Type 0 leaves the head attack, type 2 the kick, and any other type the punch. Type must
 		// also index m_attackBlack.
 		if (type == 0) {
@@ -290,7 +290,7 @@ public class TutorialStage : MonoBehaviour {
 		m_attackBlack [type].SetActive (true);
 	}
 
-	private void hideAttackToturial(){
+	private void hideAttackTutorial(){
 		foreach (GameObject go in m_attackBlack) {
 			go.SetActive(false);
 		}
@@ -362,7 +362,7 @@ public class TutorialStage : MonoBehaviour {
 	private void OnCoinContect(CollisionBehaviour collisionObj){
 		if (collisionObj.OtherObj.tag == "col_eat") {
 			dropItemContectSetting (collisionObj);
-			MonoSingleton<FXManager>.Instance.playCoinAudio();
+			FXManager.Instance.playCoinAudio();
 		}
 	}
 
