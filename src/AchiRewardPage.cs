@@ -41,7 +41,7 @@ public class AchiRewardPage : UIPage {
 
 	public override void pageShow(){
 		base.pageShow ();
-		MonoSingleton<FXManager>.Instance.playAudioEffect (FXManager.AudioEffectType.Chest_Apper);
+		FXManager.Instance.playAudioEffect (FXManager.AudioEffectType.Chest_Apper);
 	}
 
 	public override void pageHide (){

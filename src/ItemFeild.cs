@@ -39,7 +39,7 @@ public class ItemFeild : MonoBehaviour
 
         m_price = GameData.ItemPrice[m_index];
         m_priceText.text = m_price.ToString();
-        m_playerData = MonoSingleton<PlayerData>.Instance;
+        m_playerData = PlayerData.Instance;
 
         m_iconSprite.color = Color.gray;
         m_nameSprite.color = Color.gray;
@@ -94,9 +94,9 @@ public class ItemFeild : MonoBehaviour
             m_priceText.color = Color.black;
             m_playerData.addCoin(m_price);
             GameData.removeGameItemFlags((GameData.GameItem)m_index);
-            if (MonoSingleton<FXManager>.Instance != null)
+            if (FXManager.Instance != null)
             {
-                MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+                FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
             }
         }       
         else if (!m_pressed && m_toggle.value)
@@ -117,9 +117,9 @@ public class ItemFeild : MonoBehaviour
             m_nameSprite.color = Color.white;
             m_priceText.color = Color.yellow;
             GameData.addGameItemFlags((GameData.GameItem)m_index);
-            if (MonoSingleton<FXManager>.Instance != null)
+            if (FXManager.Instance != null)
             {
-                MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+                FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
             }                   
         }
     }

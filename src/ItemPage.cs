@@ -69,7 +69,7 @@ public class ItemPage : UIPage {
 
     public void closePress()
     {
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         pageHide();
     }
 }

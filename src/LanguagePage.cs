@@ -8,17 +8,17 @@ public class LanguagePage :UIPage
     /// </summary>
     public void languagePress(string code)
     {
-        MonoSingleton<FXManager>.Instance.playAudioEffect( FXManager.AudioEffectType.Button_Down);
-        MonoSingleton<PlayerData>.Instance.Language = code;
-        MonoSingleton<PlayerData>.Instance.save();
+        FXManager.Instance.playAudioEffect( FXManager.AudioEffectType.Button_Down);
+        PlayerData.Instance.Language = code;
+        PlayerData.Instance.save();
         GameData.Init();
         AchievementSys.Instance.loadItemName();
-        MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.Menu);
+        FlowManager.Instance.changeFlow(FlowManager.Flow.Menu);
     }
 
     public void closePress()
     {
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         pageHide();
         OnPageClose();
     }
@@ -26,7 +26,7 @@ public class LanguagePage :UIPage
     public override void returnKeyPress()
     {
         base.returnKeyPress();
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         pageHide();
         OnPageClose();
     }

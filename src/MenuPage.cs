@@ -83,8 +83,8 @@ public class MenuPage : MonoBehaviour
 
 		// The back key toggles the quit dialog. Sub-pages take over this hook while open, and
 		// inputActive() gives it back.
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = returnKeyPress;
-		MonoSingleton<LeaderboardMgr>.Instance.OnBusy += onLeaderboardBusy;
+		FlowManager.Instance.ReturnKeyPress = returnKeyPress;
+		LeaderboardMgr.Instance.OnBusy += onLeaderboardBusy;
 		m_headPage.pageInit();
 		m_storePage.pageInit();
 		m_storePage.OnPageClose += inputActive;
@@ -96,7 +96,7 @@ public class MenuPage : MonoBehaviour
 
 	public void updatePlayerModel() {
 		for (int i=0; i<m_players.Length; ++i) {
-			m_players[i].gameObject.SetActive(i == MonoSingleton<PlayerData>.Instance.CurSuit);
+			m_players[i].gameObject.SetActive(i == PlayerData.Instance.CurSuit);
 		}
 	}
 
@@ -117,7 +117,7 @@ public class MenuPage : MonoBehaviour
 		var length = GameData.SuitSize;
 		var toret = new List<bool>(length);
 
-		var playerData = MonoSingleton<PlayerData>.Instance;
+		var playerData = PlayerData.Instance;
 		for (int i=0;i<length;++i) {
 			toret.Add(true);
 			var curLevel = (int)playerData.getItem((int)GameData.Item.Suit1 + i);
@@ -141,7 +141,7 @@ public class MenuPage : MonoBehaviour
 	// Event
 	void exitYesPress (ClickBehaviour cb)
 	{
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 		Application.Quit();
 	}
 
@@ -151,7 +151,7 @@ public class MenuPage : MonoBehaviour
 	}
 
 	private void setCheckExitPageEnable(bool enable) {
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 		m_exitPageEanble = enable;
 		m_exitPageGO.SetActive (enable);
 		// Showing the quit dialog locks menu input and hiding it unlocks it, so both always change
@@ -177,7 +177,7 @@ public class MenuPage : MonoBehaviour
 
 	void suitUI() {
 		GUILayout.Space(25);
-		var playerData = MonoSingleton<PlayerData>.Instance;
+		var playerData = PlayerData.Instance;
 		for (int i=0, loopEnd=6; i < loopEnd; ++i) {
 			GUILayout.BeginHorizontal();		
 
@@ -308,14 +308,14 @@ public class MenuPage : MonoBehaviour
 		// only after parsing finishes.
 		updateSuitInfo();
 
-		MonoSingleton<FXManager>.Instance.setLoadingEnable(false);
+		FXManager.Instance.setLoadingEnable(false);
 		// The screen fades in before input is unlocked, so clicks during the fade are ignored.
-		yield return StartCoroutine(MonoSingleton<FXManager>.Instance.screenToBlack_p(false, 0.1f, 100));
+		yield return StartCoroutine(FXManager.Instance.screenToBlack_p(false, 0.1f, 100));
 		m_inputActive = true;
 	}
 
 	void updateSuitInfo () {
-		var playerData = MonoSingleton<PlayerData>.Instance;
+		var playerData = PlayerData.Instance;
 		// If player data is missing, the suit display is simply left unchanged.
 		if (playerData == null) {
 			return;
@@ -343,20 +343,20 @@ public class MenuPage : MonoBehaviour
 	{
 		// The menu unsubscribes before changing flow, so leaderboard busy events no longer reach
 		// it after it is left.
-		MonoSingleton<LeaderboardMgr>.Instance.OnBusy -= onLeaderboardBusy;
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Game_Start);
+		LeaderboardMgr.Instance.OnBusy -= onLeaderboardBusy;
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Game_Start);
 
-		if (MonoSingleton<PlayerData>.Instance.HasTutorial) {
-			MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.Tutorial);
+		if (PlayerData.Instance.HasTutorial) {
+			FlowManager.Instance.changeFlow(FlowManager.Flow.Tutorial);
 		} else {
-			MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.Game);
+			FlowManager.Instance.changeFlow(FlowManager.Flow.Game);
 		}
 
 		m_exit = true;
 		m_bgmAudio.Stop();
 		// Clearing the hook keeps the back key from reopening the quit dialog while the game flow
 		// starts.
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = null;
+		FlowManager.Instance.ReturnKeyPress = null;
 	}
 
 	void goldPress (ClickBehaviour cb)
@@ -365,7 +365,7 @@ public class MenuPage : MonoBehaviour
 			return;
 		}
 
-		MonoSingleton<FXManager>.Instance.playAudioEffect (FXManager.AudioEffectType.Button_Down);
+		FXManager.Instance.playAudioEffect (FXManager.AudioEffectType.Button_Down);
 	}
 
 	void settingPress (ClickBehaviour cb)
@@ -375,9 +375,9 @@ public class MenuPage : MonoBehaviour
 		}
 		m_settingPage.show(true);
 		// The back key goes to the settings page until its OnExit calls inputActive().
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = m_settingPage.returnKeyPress;
+		FlowManager.Instance.ReturnKeyPress = m_settingPage.returnKeyPress;
 		setInputActive (false);
-		MonoSingleton<FXManager>.Instance.playAudioEffect (FXManager.AudioEffectType.Button_Down);
+		FXManager.Instance.playAudioEffect (FXManager.AudioEffectType.Button_Down);
 	}
 
 	void rankingPress (ClickBehaviour cb)
@@ -386,9 +386,9 @@ public class MenuPage : MonoBehaviour
 			return;
 		}
 
-		MonoSingleton<LeaderboardMgr>.Instance.showLeaderboard();
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
-		MonoSingleton<LogManager>.Instance.leaderboardClick();
+		LeaderboardMgr.Instance.showLeaderboard();
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		LogManager.Instance.leaderboardClick();
 	}
 
 	void startPress (ClickBehaviour cb)
@@ -406,8 +406,8 @@ public class MenuPage : MonoBehaviour
 		if (m_exit || !m_inputActive) {
 			return;
 		}
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = m_selectSuitPage.returnKeyPress;
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		FlowManager.Instance.ReturnKeyPress = m_selectSuitPage.returnKeyPress;
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 		setInputActive (false);
 		m_selectSuitPage.show ();
 	}
@@ -423,7 +423,7 @@ public class MenuPage : MonoBehaviour
 		// The server Date header is used as the current time instead of the device clock; without
 		// a readable one nothing is used.
 		if (Common.tryGetServerTime(www, out curTime)) {
-			MonoSingleton<PlayerData>.Instance.useRiceBall(1, curTime);
+			PlayerData.Instance.useRiceBall(1, curTime);
 		}
 	}
 
@@ -432,8 +432,8 @@ public class MenuPage : MonoBehaviour
 			return;
 		}
 
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
-		MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.BirdRush);
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		FlowManager.Instance.changeFlow(FlowManager.Flow.BirdRush);
 	}
 
 	void iapPress() {
@@ -441,8 +441,8 @@ public class MenuPage : MonoBehaviour
 			return;
 		}
 		setInputActive(false);
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = m_storePage.returnKeyPress;
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		FlowManager.Instance.ReturnKeyPress = m_storePage.returnKeyPress;
 		m_storePage.pageShow();
 	}
 
@@ -463,15 +463,15 @@ public class MenuPage : MonoBehaviour
 		m_inputActive = active;
 		if (m_inputActive) {
 			updateSuitInfo();
-			MonoSingleton<FXManager>.Instance.screenToValue (false, 0.0f, 1.0f, 100);
+			FXManager.Instance.screenToValue (false, 0.0f, 1.0f, 100);
 		} else {
-			MonoSingleton<FXManager>.Instance.screenToValue (true, 0.8f, 1.0f, 6);
+			FXManager.Instance.screenToValue (true, 0.8f, 1.0f, 6);
 		}
 	}
 
 	void inputActive ()
 	{
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = returnKeyPress;
+		FlowManager.Instance.ReturnKeyPress = returnKeyPress;
 		setInputActive (true);
 	}
 

@@ -15,7 +15,7 @@ public class PrestartAllItemPage : UIPage
 		// Fifteen labels are filled from item slots 2 through 16; m_itemTexts must hold at least
 		// 15 entries or the loop throws.
 		int num = 15;
-		PlayerData instance = MonoSingleton<PlayerData>.Instance;
+		PlayerData instance = PlayerData.Instance;
 		for (int i = 0; i < num; i++)
 		{
 			this.m_itemTexts[i].text = instance.getItem(2 + i).ToString();
@@ -25,7 +25,7 @@ public class PrestartAllItemPage : UIPage
 	public override void pageHide()
 	{
 		base.pageHide();
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 		this.OnPageClose();
 	}
 

@@ -115,24 +115,20 @@ public class PrestartMainPage : UIPage
         {
             this.m_returnKeyEnable = true;
         }
-        yield break;
     }
 
     public IEnumerator destroy()
     {
         // Textures are unloaded one per frame to spread the cost; sprites with no texture are
         // skipped and cost no frame.
-        UISprite[] array = this.m_unloadSprites;
-        for (int i = 0; i < array.Length; i++)
+        foreach (UISprite sprite in this.m_unloadSprites)
         {
-            UISprite sprite = array[i];
             if (sprite.mainTexture)
             {
                 Resources.UnloadAsset(sprite.mainTexture);
                 yield return 0;
             }
         }
-        yield break;
     }
 
     public void setBGMEnable(bool enable)
@@ -148,8 +144,8 @@ public class PrestartMainPage : UIPage
 
     public override void pageInit()
     {
-        this.m_fxMgr = MonoSingleton<FXManager>.Instance;
-        this.m_playerData = MonoSingleton<PlayerData>.Instance;
+        this.m_fxMgr = FXManager.Instance;
+        this.m_playerData = PlayerData.Instance;
         this.m_achiSys = AchievementSys.Instance;
         this.m_allTextCSV = GameData.m_allTextCSV;
         this.updateSuitInfo();
@@ -158,13 +154,13 @@ public class PrestartMainPage : UIPage
         GameData.setUILabelTextFromCSV(this.m_startButtonText, 0, string.Empty);
         // Handlers are added with +=, so calling pageInit a second time would register each click
         // handler twice.
-        UIEventListener.Get(this.m_iapButton).onClick += new UIEventListener.VoidDelegate(this.iapPress);
-        UIEventListener.Get(this.m_settingButton).onClick += new UIEventListener.VoidDelegate(this.settingPress);
-        UIEventListener.Get(this.m_rankingButton).onClick += new UIEventListener.VoidDelegate(this.rankingPress);
-        UIEventListener.Get(this.m_selectSuitButton).onClick += new UIEventListener.VoidDelegate(this.selectSuitPress);
-        UIEventListener.Get(this.m_birdRushButtonGO).onClick += new UIEventListener.VoidDelegate(this.birdRushPress);
-        UIEventListener.Get(this.m_startButtonGO).onClick += new UIEventListener.VoidDelegate(this.startPress);
-        UIEventListener.Get(this.m_achievementButton).onClick += new UIEventListener.VoidDelegate(this.achievementPress);
+        UIEventListener.Get(this.m_iapButton).onClick += this.iapPress;
+        UIEventListener.Get(this.m_settingButton).onClick += this.settingPress;
+        UIEventListener.Get(this.m_rankingButton).onClick += this.rankingPress;
+        UIEventListener.Get(this.m_selectSuitButton).onClick += this.selectSuitPress;
+        UIEventListener.Get(this.m_birdRushButtonGO).onClick += this.birdRushPress;
+        UIEventListener.Get(this.m_startButtonGO).onClick += this.startPress;
+        UIEventListener.Get(this.m_achievementButton).onClick += this.achievementPress;
         this.m_selectSuitPage.pageInit();
         this.m_quitPage.pageInit();
         this.m_iapPage.pageInit();
@@ -175,23 +171,23 @@ public class PrestartMainPage : UIPage
         this.m_achievementPage.pageInit();
         // The item page is wired to its own close handler because it keeps the main page visible
         // and reverses the start button changes.
-        this.m_selectSuitPage.OnPageClose += new Action(this.subPageClose);
-        this.m_quitPage.OnPageClose += new Action(this.subPageClose);
-        this.m_iapPage.OnPageClose += new Action(this.subPageClose);
-        this.m_selectBirdPage.OnPageClose += new Action(this.subPageClose);
-        this.m_settingPage.OnPageClose += new Action(this.subPageClose);
-        this.m_achievementPage.OnPageClose += new Action(this.subPageClose);
-        this.m_itemPage.OnPageClose += new Action(this.itemPageClose);
+        this.m_selectSuitPage.OnPageClose += this.subPageClose;
+        this.m_quitPage.OnPageClose += this.subPageClose;
+        this.m_iapPage.OnPageClose += this.subPageClose;
+        this.m_selectBirdPage.OnPageClose += this.subPageClose;
+        this.m_settingPage.OnPageClose += this.subPageClose;
+        this.m_achievementPage.OnPageClose += this.subPageClose;
+        this.m_itemPage.OnPageClose += this.itemPageClose;
         // Ranking may be absent; only then is the busy callback left unsubscribed.
-        if (MonoSingleton<LeaderboardMgr>.Instance != null)
+        if (LeaderboardMgr.Instance != null)
         {
-            MonoSingleton<LeaderboardMgr>.Instance.OnBusy += new Action<bool>(this.onLeaderboardBusy);
+            LeaderboardMgr.Instance.OnBusy += this.onLeaderboardBusy;
         }
         // The red notify dot shows when any suit has its material flag set.
         this.m_notifyGO.SetActive(GameData.getMaterialEnableArray().Contains(true));
         // The back key is routed to this page; every sub page that opens replaces this handler and
         // subPageClose restores it.
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = this.returnKeyPress;
         this.setBGMEnable(GameData.m_musicEanble);
         // Every string in the text table is rasterised into the font now, so later label changes
         // do not stall on glyph generation.
@@ -212,7 +208,7 @@ public class PrestartMainPage : UIPage
             base.InputActive = false;
             this.m_quitPage.pageShow();
             this.m_helfBlack.SetActive(true);
-            MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.m_quitPage.returnKeyPress);
+            FlowManager.Instance.ReturnKeyPress = this.m_quitPage.returnKeyPress;
             this.m_mainRoleRoot.SetActive(false);
         }
         else
@@ -227,43 +223,43 @@ public class PrestartMainPage : UIPage
         int curSuit = this.m_playerData.CurSuit;
         // Level is used as a 1-based index into m_suitEffectList, so a level of 0 would index -1
         // and throw.
-        int num = this.m_playerData.getCurSuitLeve();
-        this.m_levelText.text = num.ToString();
+        int level = this.m_playerData.getCurSuitLeve();
+        this.m_levelText.text = level.ToString();
         GameData.setUILabelTextFromCSV(this.m_suitNameText, curSuit, string.Empty);
-        // Description keys are the label's object name plus the 1-based suit number, e.g. suit 2
-        // looks up name + "3"? No: suit index 2 looks up name + "3".
+        // Description keys are the label's object name plus the 1-based suit number, e.g. suit
+        // index 2 looks up name + "3".
         if (this.m_allTextCSV.searchKey(this.m_suitDescriptionText.gameObject.name + (curSuit + 1)))
         {
             string text = this.m_allTextCSV.getString().Replace("\\n", "\n");
             List<List<List<int>>> suitEffectList = GameData.m_suitEffectList;
-            for (int i = 0; i < suitEffectList[num - 1][curSuit].Count; i++)
+            for (int i = 0; i < suitEffectList[level - 1][curSuit].Count; i++)
             {
                 // Placeholders {n0}, {n1}, ... are replaced with the effect values for this level
                 // and suit, in list order.
-                text = text.Replace("{n" + i.ToString() + "}", suitEffectList[num - 1][curSuit][i].ToString());
+                text = text.Replace("{n" + i.ToString() + "}", suitEffectList[level - 1][curSuit][i].ToString());
             }
             this.m_suitDescriptionText.text = text;
         }
         Common.setChildInaciveButThis(this.m_suitIamgeRoot, (this.m_playerData.CurSuit + 1).ToString());
         // Integer division picks the level badge: level 0-9 shows child "1", 10-19 shows "2", and
         // so on.
-        string name = (Mathf.FloorToInt((float)(this.m_playerData.getCurSuitLeve() / 10)) + 1).ToString();
+        string name = (this.m_playerData.getCurSuitLeve() / 10 + 1).ToString();
         Common.setChildInaciveButThis(this.m_suitLevelIconRoot, name);
         // The role preview is drawn as a uniform dark grey silhouette.
         float gray = 0.12941177f;
         Color roleColor = new Color(gray, gray, gray);
         foreach (Transform transform in this.m_mainRoleRoot.transform)
         {
-            bool flag = transform.name == (this.m_playerData.CurSuit + 1).ToString();
-            transform.gameObject.SetActive(flag);
-            if (flag)
+            bool isCurSuit = transform.name == (this.m_playerData.CurSuit + 1).ToString();
+            transform.gameObject.SetActive(isCurSuit);
+            if (isCurSuit)
             {
-                PlayerCtrl component = transform.gameObject.GetComponent<PlayerCtrl>();
-                component.init();
+                PlayerCtrl player = transform.gameObject.GetComponent<PlayerCtrl>();
+                player.init();
                 // Marking the preview character dead keeps it from running its in-game behaviour
                 // on the menu.
-                component.Dead = true;
-                component.setColor(roleColor);
+                player.Dead = true;
+                player.setColor(roleColor);
             }
         }
     }
@@ -278,9 +274,9 @@ public class PrestartMainPage : UIPage
     private void OnDestroy()
     {
         // Every way out of the menu destroys this page; the leaderboard outlives it.
-        if (MonoSingleton<LeaderboardMgr>.Instance != null)
+        if (LeaderboardMgr.Instance != null)
         {
-            MonoSingleton<LeaderboardMgr>.Instance.OnBusy -= new Action<bool>(this.onLeaderboardBusy);
+            LeaderboardMgr.Instance.OnBusy -= this.onLeaderboardBusy;
         }
     }
 
@@ -293,13 +289,13 @@ public class PrestartMainPage : UIPage
         this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Game_Start);
         // Unsubscribed before leaving the menu so the leaderboard cannot re-enable input on this
         // page during or after the scene change.
-        if (MonoSingleton<LeaderboardMgr>.Instance != null)
+        if (LeaderboardMgr.Instance != null)
         {
-            MonoSingleton<LeaderboardMgr>.Instance.OnBusy -= new Action<bool>(this.onLeaderboardBusy);
+            LeaderboardMgr.Instance.OnBusy -= this.onLeaderboardBusy;
         }
         // Clearing the back handler stops back from opening the quit dialog during the exit
         // animation.
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = null;
+        FlowManager.Instance.ReturnKeyPress = null;
         // The hero first hops 50 units up over 0.25 s, then slides 300 units right over 0.5 s; the
         // flow changes only after both finish.
         JumpTween jt = this.m_mainRoleRoot.AddComponent<JumpTween>();
@@ -321,8 +317,7 @@ public class PrestartMainPage : UIPage
         {
             yield return 0;
         }
-        MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.Game);
-        yield break;
+        FlowManager.Instance.changeFlow(FlowManager.Flow.Game);
     }
 
     public void itemPageClose()
@@ -353,7 +348,7 @@ public class PrestartMainPage : UIPage
         base.InputActive = true;
         this.m_mainRoleRoot.SetActive(true);
         this.m_helfBlack.SetActive(false);
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = this.returnKeyPress;
         this.updateSuitInfo();
     }
 
@@ -367,7 +362,7 @@ public class PrestartMainPage : UIPage
         base.InputActive = false;
         this.m_mainRoleRoot.SetActive(false);
         this.m_helfBlack.SetActive(true);
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.m_iapPage.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = this.m_iapPage.returnKeyPress;
         this.m_iapPage.pageShow();
     }
 
@@ -382,7 +377,7 @@ public class PrestartMainPage : UIPage
         this.m_settingPage.pageShow();
         this.m_mainRoleRoot.SetActive(false);
         this.m_helfBlack.SetActive(true);
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.m_settingPage.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = this.m_settingPage.returnKeyPress;
     }
 
     public void rankingPress(GameObject go)
@@ -393,11 +388,11 @@ public class PrestartMainPage : UIPage
         }
         this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         // No input lock here; the leaderboard's OnBusy callback handles dimming and blocking.
-        if (MonoSingleton<LeaderboardMgr>.Instance != null)
+        if (LeaderboardMgr.Instance != null)
         {
-            MonoSingleton<LeaderboardMgr>.Instance.showLeaderboard();
+            LeaderboardMgr.Instance.showLeaderboard();
         }
-        MonoSingleton<LogManager>.Instance.leaderboardClick();
+        LogManager.Instance.leaderboardClick();
     }
 
     public void achievementPress(GameObject go)
@@ -410,7 +405,7 @@ public class PrestartMainPage : UIPage
         base.InputActive = false;
         this.m_achievementPage.pageShow();
         this.m_helfBlack.SetActive(true);
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.m_achievementPage.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = this.m_achievementPage.returnKeyPress;
     }
 
     public void selectSuitPress(GameObject go)
@@ -424,7 +419,7 @@ public class PrestartMainPage : UIPage
         this.m_selectSuitPage.pageShow();
         this.m_mainRoleRoot.SetActive(false);
         this.m_helfBlack.SetActive(true);
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.m_selectSuitPage.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = this.m_selectSuitPage.returnKeyPress;
     }
 
     public void birdRushPress(GameObject go)
@@ -438,7 +433,7 @@ public class PrestartMainPage : UIPage
         this.m_selectBirdPage.pageShow();
         this.m_mainRoleRoot.SetActive(false);
         this.m_helfBlack.SetActive(true);
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.m_selectBirdPage.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = this.m_selectBirdPage.returnKeyPress;
     }
 
     public void startPress(GameObject go)
@@ -539,7 +534,6 @@ public class PrestartMainPage : UIPage
         GameData.m_playPrestartTutorial = false;
         this.m_returnKeyEnable = true;
         this.m_tutorialBusy = false;
-        yield break;
     }
 
     private IEnumerator anyTapWaiting()
@@ -553,20 +547,17 @@ public class PrestartMainPage : UIPage
             yield return 0;
         }
         yield return new WaitForSeconds(0.1f);
-        yield break;
     }
 
     private void addObjectSpriteOrder(GameObject go, int depth)
     {
-        UISprite[] componentsInChildren = go.GetComponentsInChildren<UISprite>();
-        foreach (UISprite uisprite in componentsInChildren)
+        foreach (UISprite uisprite in go.GetComponentsInChildren<UISprite>())
         {
             // Depth is shifted on every child sprite and label so the whole button moves together
             // in draw order.
             uisprite.depth += depth;
         }
-        UILabel[] componentsInChildren2 = go.GetComponentsInChildren<UILabel>();
-        foreach (UILabel uilabel in componentsInChildren2)
+        foreach (UILabel uilabel in go.GetComponentsInChildren<UILabel>())
         {
             uilabel.depth += depth;
         }

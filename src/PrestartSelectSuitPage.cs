@@ -62,8 +62,8 @@ public class PrestartSelectSuitPage : UIPage
         // at the end of pageInit.
         base.gameObject.SetActive(true);
         base.pageInit();
-        this.m_playerData = MonoSingleton<PlayerData>.Instance;
-        this.m_fxMgr = MonoSingleton<FXManager>.Instance;
+        this.m_playerData = PlayerData.Instance;
+        this.m_fxMgr = FXManager.Instance;
         this.m_allText = GameData.m_allTextCSV;
         GameData.setUILabelTextFromCSV(this.m_allItemButtonText, 0, string.Empty);
         GameData.setUILabelTextFromCSV(this.m_rocketConditionText, 0, string.Empty);
@@ -190,7 +190,7 @@ public class PrestartSelectSuitPage : UIPage
     public void subPageClose()
     {
         base.InputActive = true;
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = new Action(this.returnKeyPress);
         this.updateSuitInfo();
     }
 
@@ -232,7 +232,7 @@ public class PrestartSelectSuitPage : UIPage
         this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         this.m_upgradePage.pageShow();
         this.m_upgradePage.refreshPage(suit);
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.m_upgradePage.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = new Action(this.m_upgradePage.returnKeyPress);
     }
 
     public void allItemPress()
@@ -243,6 +243,6 @@ public class PrestartSelectSuitPage : UIPage
         }
         this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         this.m_allItemPage.pageShow();
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.m_allItemPage.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = new Action(this.m_allItemPage.returnKeyPress);
     }
 }

@@ -31,7 +31,7 @@ public class PrestartSettingPage : UIPage
 		// values already match.
 		this.m_musicButton.value = GameData.m_musicEanble;
 		this.m_fxButton.value = GameData.m_soundEnable;
-		this.m_fxMgr = MonoSingleton<FXManager>.Instance;
+		this.m_fxMgr = FXManager.Instance;
 		this.m_languagePage.pageInit();
 		this.m_languagePage.OnPageClose += new Action(this.subPageClose);
 		this.m_versionText.text = CurrentBundleVersion.version;
@@ -45,7 +45,7 @@ public class PrestartSettingPage : UIPage
 
 	public void subPageClose()
 	{
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.returnKeyPress);
+		FlowManager.Instance.ReturnKeyPress = new Action(this.returnKeyPress);
 	}
 
 	public void closePress()
@@ -95,6 +95,6 @@ public class PrestartSettingPage : UIPage
 	{
 		this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 		this.m_languagePage.pageShow();
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new Action(this.m_languagePage.returnKeyPress);
+		FlowManager.Instance.ReturnKeyPress = new Action(this.m_languagePage.returnKeyPress);
 	}
 }

@@ -43,8 +43,8 @@ public class PrestartUpgradePage : UIPage
     public override void pageInit()
     {
         base.pageInit();
-        m_fxMgr = MonoSingleton<FXManager>.Instance;
-        m_playerData = MonoSingleton<PlayerData>.Instance;
+        m_fxMgr = FXManager.Instance;
+        m_playerData = PlayerData.Instance;
         GameData.setUILabelTextFromCSV(m_materialText, 0);
         GameData.setUILabelTextFromCSV(m_yesText, 0);
         GameData.setUILabelTextFromCSV(m_noText, 0);
@@ -177,7 +177,7 @@ public class PrestartUpgradePage : UIPage
     /// </summary>
     IEnumerator useRiceBall()
     {
-        PlayerData playerData = MonoSingleton<PlayerData>.Instance;
+        PlayerData playerData = PlayerData.Instance;
         // This early exit has not yet enabled the loading overlay, so there is nothing to undo.
         if (!Common.hasInternet() || playerData.CurRiceBallNumber < 1)
         {
@@ -292,14 +292,14 @@ public class PrestartUpgradePage : UIPage
                 // upgrade.
                 refreshPage(m_suitIndex);
                 m_playerData.save();
-                MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Suit_Make);
+                FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Suit_Make);
                 AchievementSys.Instance.addValue(AchievementSys.Type.Upgrade, 1);
                 StartCoroutine(upgradeEffect());
             }
         }
         else
         {
-            MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.No_Function);
+            FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.No_Function);
         }
     }
 
@@ -308,9 +308,9 @@ public class PrestartUpgradePage : UIPage
     /// </summary>
     public void riceBallPress()
     {
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         CSVLoader loader = GameData.m_allTextCSV;
-        PlayerData playerData = MonoSingleton<PlayerData>.Instance;
+        PlayerData playerData = PlayerData.Instance;
 
         // Get need riceball amount.
         m_riceBallNeedNumber = GameData.getSuitNeedRiceBall(m_suitIndex, m_curLevel);
@@ -335,7 +335,7 @@ public class PrestartUpgradePage : UIPage
     {
         if (m_riceballEnough)
         {
-            MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+            FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
             StartCoroutine(useRiceBall());
         }
         else
@@ -354,7 +354,7 @@ public class PrestartUpgradePage : UIPage
     /// </summary>
     public void noPress()
     {
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         m_riceballPanel.SetActive(false);
     }
     #endregion

@@ -45,7 +45,7 @@ public class QuitPage : UIPage
     public void onYesPress()
     {
         Application.Quit();
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ public class QuitPage : UIPage
     /// </summary>
     public void onNoPress()
     {
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         // Hides the page and notifies listeners of the close.
         pageHide();
         OnPageClose();

@@ -73,7 +73,7 @@ public class SelectBirdPage : UIPage
         if (Common.tryGetServerTime(www, out curTime))
         {
             m_playerData.useRiceBall(riceNeeded, curTime);
-            MonoSingleton<FlowManager>.Instance.changeFlow(FlowManager.Flow.BirdRush);
+            FlowManager.Instance.changeFlow(FlowManager.Flow.BirdRush);
         }
         else
         {
@@ -93,7 +93,7 @@ public class SelectBirdPage : UIPage
     public override void pageInit()
     {
         base.pageInit();
-        m_fxMgr = MonoSingleton<FXManager>.Instance;
+        m_fxMgr = FXManager.Instance;
         CSVLoader loader = GameData.m_allTextCSV;
         for (int i = 0; i < GameData.BirdStageMax; i++)
         {
@@ -120,7 +120,7 @@ public class SelectBirdPage : UIPage
         m_noriceballText1.text = loader.getString();
         loader.searchKey("BirdRushNoRiceBallText2");
         m_noriceballText2.text = loader.getString();
-        m_playerData = MonoSingleton<PlayerData>.Instance;
+        m_playerData = PlayerData.Instance;
         // Stage presses are ignored until this runs.
         m_init = true;
     }

@@ -53,7 +53,7 @@ public class SelectSuitPage : MonoBehaviour
     // Use this for initialization
     void Awake()
     {
-        m_playerData = MonoSingleton<PlayerData>.Instance;
+        m_playerData = PlayerData.Instance;
         int suitCount = m_checkClick.Length;
         // m_buttonClick must be at least as long as m_checkClick.
         for (int i = 0; i < suitCount; i++)
@@ -132,7 +132,7 @@ public class SelectSuitPage : MonoBehaviour
         {
             if (m_lastMousePress)
             {
-                MonoSingleton<FXManager>.Instance.endAudioEffect();
+                FXManager.Instance.endAudioEffect();
             }
         }
 
@@ -158,7 +158,7 @@ public class SelectSuitPage : MonoBehaviour
             // bar 0.5 units.
             float deltaPos = (mousePos.x - m_lastMousePos.x) * 0.01f * rate;
             m_suitsBarRoot.Translate(new Vector3(deltaPos,0,0));
-            MonoSingleton<FXManager>.Instance.beginAudioEffect(FXManager.AudioEffectType.Scroll_Shift);
+            FXManager.Instance.beginAudioEffect(FXManager.AudioEffectType.Scroll_Shift);
         }
         
         if (rate < 1.0f && !mousePress)
@@ -226,8 +226,8 @@ public class SelectSuitPage : MonoBehaviour
         {
             return;
         }
-        MonoSingleton<FXManager>.Instance.endAudioEffect();
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.endAudioEffect();
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 
         // The one-based index comes from the last character of the clicked object's name, so names
         // must end in a digit 1 to 9, or int.Parse throws.
@@ -254,8 +254,8 @@ public class SelectSuitPage : MonoBehaviour
         {
             return;
         }
-        MonoSingleton<FXManager>.Instance.endAudioEffect();
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.endAudioEffect();
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         hide();
         if (OnExit != null)
         {
@@ -275,11 +275,11 @@ public class SelectSuitPage : MonoBehaviour
         // Scrolling and buttons stay off until suitUpgradePageExit, which both sub-pages call on
         // exit.
         m_inputActive = false;
-        MonoSingleton<FXManager>.Instance.endAudioEffect();
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
-        MonoSingleton<FXManager>.Instance.setBackgroundLayer(m_hideLayer);
+        FXManager.Instance.endAudioEffect();
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.setBackgroundLayer(m_hideLayer);
         // The return key goes to the open sub-page until suitUpgradePageExit restores it.
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = m_suitUpgradePage.returnKeyPress;
+        FlowManager.Instance.ReturnKeyPress = m_suitUpgradePage.returnKeyPress;
     }
 
     void allItemPress(ClickBehaviour cb)
@@ -290,20 +290,20 @@ public class SelectSuitPage : MonoBehaviour
         }
         m_allItemPage.show();
         m_inputActive = false;
-        MonoSingleton<FXManager>.Instance.endAudioEffect();
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = m_allItemPage.returnKeyPress;
+        FXManager.Instance.endAudioEffect();
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FlowManager.Instance.ReturnKeyPress = m_allItemPage.returnKeyPress;
     }
 
     void suitUpgradePageExit()
     {
         m_inputActive = true;
-        MonoSingleton<FXManager>.Instance.endAudioEffect();
+        FXManager.Instance.endAudioEffect();
         updateSuitState();
-        MonoSingleton<FlowManager>.Instance.ReturnKeyPress = returnKeyPress;
+        FlowManager.Instance.ReturnKeyPress = returnKeyPress;
 
         // Restores the background layer for both sub-pages, even though only the upgrade page
         // changes it.
-        MonoSingleton<FXManager>.Instance.setBackgroundLayer(6);
+        FXManager.Instance.setBackgroundLayer(6);
     }
 }

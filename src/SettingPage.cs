@@ -27,7 +27,7 @@ public class SettingPage : MonoBehaviour {
 		// every click handler.
 		m_musicSprite.changeSprite(GameData.m_musicEanble ? 1 : 0);
 		m_soundFXSprite.changeSprite(GameData.m_soundEnable ? 1 : 0);
-		m_tutorialSprite.changeSprite( MonoSingleton<PlayerData>.Instance.HasTutorial ? 1 : 0 );
+		m_tutorialSprite.changeSprite( PlayerData.Instance.HasTutorial ? 1 : 0 );
 		m_staffButton.gameObject.SetActive( false );
 	}
 
@@ -47,7 +47,7 @@ public class SettingPage : MonoBehaviour {
 	{
 		// The page is hidden before OnExit runs, so the caller already sees it closed.
 		show( false );
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 		
 		// OnExit may have no subscriber, and invoking a null delegate would throw.
 		if( OnExit != null ) {
@@ -59,7 +59,7 @@ public class SettingPage : MonoBehaviour {
 	{
 		GameData.m_musicEanble = !GameData.m_musicEanble;
 		m_musicSprite.changeSprite(GameData.m_musicEanble ? 1 : 0);
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 
 		m_menuPage.bgmEnable( GameData.m_musicEanble );
 		// Stored as 1 or 0 so the choice survives restarts.
@@ -72,20 +72,20 @@ public class SettingPage : MonoBehaviour {
 		m_soundFXSprite.changeSprite(GameData.m_soundEnable ? 1 : 0);		
 		// Enable is set before the click plays, so the click follows the new setting rather than
 		// the old one.
-		MonoSingleton<FXManager>.Instance.Enable = GameData.m_soundEnable;
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		FXManager.Instance.Enable = GameData.m_soundEnable;
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 		PlayerPrefs.SetInt(GameData.SoundKey, GameData.m_soundEnable ? 1 : 0);
 	}
 
 	private void OnStaffClick(ClickBehaviour cb) 
 	{
-		MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+		FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 	}
 
 	private void OnTutorialClick(ClickBehaviour cb) 
 	{
-		MonoSingleton<PlayerData>.Instance.HasTutorial = !MonoSingleton<PlayerData>.Instance.HasTutorial;
-		m_tutorialSprite.changeSprite( MonoSingleton<PlayerData>.Instance.HasTutorial ? 1 : 0 );
+		PlayerData.Instance.HasTutorial = !PlayerData.Instance.HasTutorial;
+		m_tutorialSprite.changeSprite( PlayerData.Instance.HasTutorial ? 1 : 0 );
 	}
 	
 }

@@ -51,7 +51,7 @@ public class StorePage : UIPage
             curRenderer.material.color = Color.black;
         }
 
-        IAPManager iapManager = MonoSingleton<IAPManager>.Instance;
+        IAPManager iapManager = IAPManager.Instance;
         // Exactly five packs. Their order matches the digit at the end of each item button's name.
         m_itemNames = new string[5] {IAPManager.SELSATIA_RICEBALL_PACK1,
                                         IAPManager.SELSATIA_RICEBALL_PACK2, 
@@ -143,7 +143,7 @@ public class StorePage : UIPage
         // Up
         else if (m_lastMousePress)
         {
-            MonoSingleton<FXManager>.Instance.endAudioEffect();
+            FXManager.Instance.endAudioEffect();
             // Clearing this lets item clicks through again after a drag.
             m_scollMoving = false;
         }
@@ -169,7 +169,7 @@ public class StorePage : UIPage
             // 50 px of finger travel at scaleFactor 0.5 moves the bar 0.25 units.
             float dragOffset = (mousePosition.x - m_lastMousePos.x) * 0.01f * scaleFactor;
             m_itemBarRoot.Translate(new Vector3(dragOffset, 0, 0));
-            MonoSingleton<FXManager>.Instance.beginAudioEffect(FXManager.AudioEffectType.Scroll_Shift);
+            FXManager.Instance.beginAudioEffect(FXManager.AudioEffectType.Scroll_Shift);
             m_scollMoving = true;
         }
 
@@ -196,7 +196,7 @@ public class StorePage : UIPage
     void onCloseButtonClick()
     {
         pageHide();
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
     }
 
     void onPurcheseItemClick(ClickBehaviour cb)
@@ -206,13 +206,13 @@ public class StorePage : UIPage
         {
             return;
         }
-        MonoSingleton<FXManager>.Instance.endAudioEffect();
-        MonoSingleton<FXManager>.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
+        FXManager.Instance.endAudioEffect();
+        FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 
         // The last character of the item name picks the pack. "Item4" buys m_itemNames[3].
         string itemName = cb.name.Substring(cb.name.Length - 1);
         int index = int.Parse(itemName) - 1;
-        MonoSingleton<IAPManager>.Instance.purchase(m_itemNames[index]);
+        IAPManager.Instance.purchase(m_itemNames[index]);
     }
     #endregion
 }

@@ -53,7 +53,7 @@ public class SuitUpgradePage : MonoBehaviour {
 	private void updateSuitState(){
 
 		m_suitName.changeSprite (m_suitIndex);
-		PlayerData pd = MonoSingleton<PlayerData>.Instance;
+		PlayerData pd = PlayerData.Instance;
 		// Item 17 + suitIndex stores that suit's level. Suit 2 reads item 19.
 		m_curLevel = (int)pd.getItem (17 + m_suitIndex);
 		m_nextLevel.changeSprite (m_curLevel);
@@ -109,14 +109,14 @@ public class SuitUpgradePage : MonoBehaviour {
 
 	private void closePress(ClickBehaviour cb){
 		hide ();
-		MonoSingleton<FXManager>.Instance.playAudioEffect (FXManager.AudioEffectType.Button_Down);
+		FXManager.Instance.playAudioEffect (FXManager.AudioEffectType.Button_Down);
 	}
 
 	private void confirmPress(ClickBehaviour cb){
 
 		// Relies on m_hasEnough from the last updateSuitState. show must have been called first.
 		if (m_hasEnough) {
-			PlayerData pd = MonoSingleton<PlayerData>.Instance;
+			PlayerData pd = PlayerData.Instance;
 			// upgrade!
 			pd.setItem (17 + m_suitIndex, m_curLevel + 1);
 			//apply material
@@ -133,10 +133,10 @@ public class SuitUpgradePage : MonoBehaviour {
 			} else {
 				updateSuitState ();
 				pd.save ();
-				MonoSingleton<FXManager>.Instance.playAudioEffect (FXManager.AudioEffectType.Suit_Make);
+				FXManager.Instance.playAudioEffect (FXManager.AudioEffectType.Suit_Make);
 			}
 		} else {
-			MonoSingleton<FXManager>.Instance.playAudioEffect (FXManager.AudioEffectType.No_Function);
+			FXManager.Instance.playAudioEffect (FXManager.AudioEffectType.No_Function);
 		}
 	}
 }

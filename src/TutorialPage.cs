@@ -19,7 +19,7 @@ public class TutorialPage : MonoSingleton<TutorialPage> {
 		m_enterGameBe.OnClick += new System.Action<ClickBehaviour> (enterGameClickEvent);
 		// The check icon is shown when HasTutorial is false, meaning "never show" is ticked.
 		refreshNeverShowIcon ();
-		MonoSingleton<FlowManager>.Instance.ReturnKeyPress = new System.Action (returnKeyPress);
+		FlowManager.Instance.ReturnKeyPress = new System.Action (returnKeyPress);
 	}
 	
 	// Update is called once per frame
@@ -36,14 +36,14 @@ public class TutorialPage : MonoSingleton<TutorialPage> {
 	}
 
 	private void refreshNeverShowIcon(){
-		bool play = !MonoSingleton<PlayerData>.Instance.HasTutorial;
+		bool play = !PlayerData.Instance.HasTutorial;
 		m_neverShowCheckIcon.SetActive (play);
 	}
 
 	private void neverShowClickEvent(ClickBehaviour cb){
-		MonoSingleton<PlayerData>.Instance.HasTutorial = !MonoSingleton<PlayerData>.Instance.HasTutorial;
+		PlayerData.Instance.HasTutorial = !PlayerData.Instance.HasTutorial;
 		refreshNeverShowIcon ();
-		MonoSingleton<PlayerData>.Instance.save ();
+		PlayerData.Instance.save ();
 	}
 
 	private void enterGameClickEvent(ClickBehaviour cb){
@@ -55,8 +55,8 @@ public class TutorialPage : MonoSingleton<TutorialPage> {
 			if(!m_exit && m_enable){
 				m_exit = true;
 				// Cleared so the back key no longer routes to this page after it leaves.
-				MonoSingleton<FlowManager>.Instance.ReturnKeyPress = null;
-				MonoSingleton<FlowManager>.Instance.changeFlow (FlowManager.Flow.Game);
+				FlowManager.Instance.ReturnKeyPress = null;
+				FlowManager.Instance.changeFlow (FlowManager.Flow.Game);
 			}
 		} else {
 			m_curSpriteIndex++;
