@@ -24,12 +24,12 @@ public class AchiRewardPage : UIPage {
 
 	//be called after page show, use to set icon texture if needed
 	public void pageSetup(int rewardType, int amount){
-		// find imcon and show
+		// find icon and show
 		Common.setChildInaciveButThis (m_iconRootGO, rewardType.ToString ());
 		m_rewardAmountText.text = amount.ToString ();
 		// if it is rocket, unable to icon board and amount
-		m_iconBoardSprite.enabled = rewardType != RocketIndex? true : false;
-		m_rewardAmountText.enabled = rewardType != RocketIndex? true : false;
+		m_iconBoardSprite.enabled = rewardType != RocketIndex;
+		m_rewardAmountText.enabled = rewardType != RocketIndex;
 	}
 
 	public override void returnKeyPress (){

@@ -52,7 +52,7 @@ public class AchievementPage : UIPage
         m_fxMgr = FXManager.Instance;
 
         m_rewardPage.pageInit();
-        m_rewardPage.OnPageClose += subPageEixt;
+        m_rewardPage.OnPageClose += subPageExit;
     }
 
     public override void pageShow()
@@ -94,7 +94,7 @@ public class AchievementPage : UIPage
         OnPageClose();
     }
 
-    private void refrashList()
+    private void refreshList()
     {
         for (int i = m_achiSys.Number, j = 0; j < i; j++)
         {
@@ -102,7 +102,7 @@ public class AchievementPage : UIPage
         }
     }
 
-    public void subPageEixt()
+    public void subPageExit()
     {
         InputActive = true;
         FlowManager.Instance.ReturnKeyPress = returnKeyPress;
@@ -143,13 +143,13 @@ public class AchievementPage : UIPage
             m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
             m_rewardPage.pageShow();
             m_rewardPage.pageSetup(m_achiSys.getRewardType(item), m_achiSys.getRewardAmount(item));
-            // Back key goes to the reward page while it is open; subPageEixt restores it.
+            // Back key goes to the reward page while it is open; subPageExit restores it.
             FlowManager.Instance.ReturnKeyPress = m_rewardPage.returnKeyPress;
             InputActive = false;
             // The reward is applied after the reward page is set up from the current level's type
             // and amount, and the list is refreshed afterwards.
             m_achiSys.applyReward(item);
-            refrashList();
+            refreshList();
         }
     }
 }

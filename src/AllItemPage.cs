@@ -47,11 +47,10 @@ public class AllItemPage : MonoBehaviour
     /// </summary>
     void updateInfo()
     {
-        int itemCount = 15;
         PlayerData playerData = PlayerData.Instance;
-        for(int i = 0; i < itemCount; i++)
+        for(int i = 0; i < 15; i++)
         {
-            m_items[i].SetNumber((int)playerData.getItem(2 + i));
+            m_items[i].SetNumber((int)playerData.getItem((int)GameData.Item.Scene1_head + i));
         }
     }
 

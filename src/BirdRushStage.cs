@@ -612,7 +612,7 @@ public class BirdRushStage : MonoBehaviour
         oneGameData.VideoPress = 0;
         oneGameData.OnigiriUse = 0;
         oneGameData.StageMode = StageModeIndex;
-        oneGameData.SuitLV = playerData.getCurSuitLeve();
+        oneGameData.SuitLV = playerData.getCurSuitLevel();
         oneGameData.Coin = (int)(m_rewardMgr.Coin * coinRate);
         oneGameData.Items = GameData.m_gameItemFlag;
 

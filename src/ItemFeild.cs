@@ -55,7 +55,7 @@ public class ItemFeild : MonoBehaviour
         {
             // Only suit 4 gives a discount, a percentage from the suit effect table at the current
             // suit level.
-            discount = GameData.m_suitEffectList[m_playerData.getCurSuitLeve() - 1][curSuit][0];
+            discount = GameData.m_suitEffectList[m_playerData.getCurSuitLevel() - 1][curSuit][0];
         }
         // Rounded down: price 150 with a 15 % discount gives floor(127.5) = 127.
         m_price = Mathf.FloorToInt(GameData.ItemPrice[m_index] * ((100.0f - discount) / 100.0f));
@@ -66,7 +66,7 @@ public class ItemFeild : MonoBehaviour
     /// Refunds the current m_price, which matches the charge only if refreshPrice was not called
     /// between purchase and cancel.
     /// </summary>
-    public void cancelPurchse()
+    public void cancelPurchase()
     {
         if (m_pressed)
         {

@@ -39,7 +39,7 @@ public class ItemPage : UIPage {
         // starts without pageHide being called.
         foreach (ItemFeild item in m_items)
         {
-            item.cancelPurchse();
+            item.cancelPurchase();
         }
         m_springPos.enabled = false;
         m_springHidePos.enabled = true;

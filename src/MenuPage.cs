@@ -187,7 +187,7 @@ public class MenuPage : MonoBehaviour
 			var suit = m_suitsMaterialList[i][curLevel];
 			var isEnough = true;
 			foreach (var material in suit.Data) {
-				debugText += (((GameData.Item)material.Type)).ToString() + " " + material.Amount + "/" + playerData.getItem(material.Type);
+				debugText += ((GameData.Item)material.Type).ToString() + " " + material.Amount + "/" + playerData.getItem(material.Type);
 				if (material.Amount > (int)playerData.getItem(material.Type)) {
 					isEnough = false;
 				}

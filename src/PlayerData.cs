@@ -125,7 +125,7 @@ public class PlayerData : MonoSingleton<PlayerData>  {
 
     }
 
-    public int getCurSuitLeve()
+    public int getCurSuitLevel()
     {
         return getSuitLevel(CurSuit);
     }

@@ -14,11 +14,10 @@ public class PrestartAllItemPage : UIPage
 		base.pageShow();
 		// Fifteen labels are filled from item slots 2 through 16; m_itemTexts must hold at least
 		// 15 entries or the loop throws.
-		int num = 15;
-		PlayerData instance = PlayerData.Instance;
-		for (int i = 0; i < num; i++)
+		PlayerData playerData = PlayerData.Instance;
+		for (int i = 0; i < 15; i++)
 		{
-			this.m_itemTexts[i].text = instance.getItem(2 + i).ToString();
+			this.m_itemTexts[i].text = playerData.getItem((int)GameData.Item.Scene1_head + i).ToString();
 		}
 	}
 

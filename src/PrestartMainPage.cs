@@ -223,7 +223,7 @@ public class PrestartMainPage : UIPage
         int curSuit = this.m_playerData.CurSuit;
         // Level is used as a 1-based index into m_suitEffectList, so a level of 0 would index -1
         // and throw.
-        int level = this.m_playerData.getCurSuitLeve();
+        int level = this.m_playerData.getCurSuitLevel();
         this.m_levelText.text = level.ToString();
         GameData.setUILabelTextFromCSV(this.m_suitNameText, curSuit, string.Empty);
         // Description keys are the label's object name plus the 1-based suit number, e.g. suit
@@ -243,7 +243,7 @@ public class PrestartMainPage : UIPage
         Common.setChildInaciveButThis(this.m_suitIamgeRoot, (this.m_playerData.CurSuit + 1).ToString());
         // Integer division picks the level badge: level 0-9 shows child "1", 10-19 shows "2", and
         // so on.
-        string name = (this.m_playerData.getCurSuitLeve() / 10 + 1).ToString();
+        string name = (this.m_playerData.getCurSuitLevel() / 10 + 1).ToString();
         Common.setChildInaciveButThis(this.m_suitLevelIconRoot, name);
         // The role preview is drawn as a uniform dark grey silhouette.
         float gray = 0.12941177f;

@@ -78,24 +78,21 @@ public class PrestartSelectSuitPage : UIPage
         {
             // Suit entries are found by the names "Suit1" to "SuitN"; every index up to SuitSize
             // must exist in the grid.
-            GameObject gameObject = Common.find(this.m_gridRoot, "Suit" + (i + 1).ToString());
-            UIToggle componentInChildren = gameObject.GetComponentInChildren<UIToggle>();
-            this.m_toggleList.Add(componentInChildren);
-            GameObject gameObject2 = Common.find(gameObject, "SuitName");
-            UILabel component = gameObject2.GetComponent<UILabel>();
-            this.m_suitNameList.Add(component);
-            this.m_levelList.Add(Common.find(gameObject, "level"));
-            this.m_modelImageList.Add(Common.find(gameObject, "ModelImage").GetComponent<UISprite>());
-            this.m_upgradeButtonTexts.Add(Common.find(gameObject, "UpgradeButton").GetComponentInChildren<UILabel>());
-            this.m_notifyObj.Add(Common.deepFind(gameObject, "Notify"));
-            this.m_levelTexts.Add(Common.deepFind(gameObject, "LevelText").GetComponent<UILabel>());
+            GameObject suit = Common.find(this.m_gridRoot, "Suit" + (i + 1).ToString());
+            this.m_toggleList.Add(suit.GetComponentInChildren<UIToggle>());
+            this.m_suitNameList.Add(Common.find(suit, "SuitName").GetComponent<UILabel>());
+            this.m_levelList.Add(Common.find(suit, "level"));
+            this.m_modelImageList.Add(Common.find(suit, "ModelImage").GetComponent<UISprite>());
+            this.m_upgradeButtonTexts.Add(Common.find(suit, "UpgradeButton").GetComponentInChildren<UILabel>());
+            this.m_notifyObj.Add(Common.deepFind(suit, "Notify"));
+            this.m_levelTexts.Add(Common.deepFind(suit, "LevelText").GetComponent<UILabel>());
         }
         this.updateSuitInfo();
         this.m_scrollView = base.gameObject.GetComponentInChildren<UIScrollView>();
         this.m_upgradePage.pageInit();
         this.m_allItemPage.pageInit();
-        this.m_upgradePage.OnPageClose += new Action(this.subPageClose);
-        this.m_allItemPage.OnPageClose += new Action(this.subPageClose);
+        this.m_upgradePage.OnPageClose += this.subPageClose;
+        this.m_allItemPage.OnPageClose += this.subPageClose;
         base.gameObject.SetActive(false);
     }
 
@@ -119,16 +116,16 @@ public class PrestartSelectSuitPage : UIPage
 
     private void setRocketItemsEnable(bool value)
     {
-        foreach (GameObject gameObject in this.m_rocketItems)
+        foreach (GameObject rocketItem in this.m_rocketItems)
         {
-            gameObject.SetActive(value);
+            rocketItem.SetActive(value);
         }
     }
 
     private void updateSuitInfo()
     {
         int suitSize = GameData.SuitSize;
-        IList materialEnableArray = GameData.getMaterialEnableArray();
+        List<bool> materialEnableArray = GameData.getMaterialEnableArray();
         for (int i = 0; i < suitSize; i++)
         {
             int suitLevel = this.m_playerData.getSuitLevel(i);
@@ -151,10 +148,10 @@ public class PrestartSelectSuitPage : UIPage
             // column from that row, so this order must be kept.
             this.m_allText.searchKey(this.m_suitNameList[i].name);
             this.m_suitNameList[i].text = this.m_allText.getString(i, string.Empty);
-            this.m_notifyObj[i].SetActive((bool)materialEnableArray[i]);
+            this.m_notifyObj[i].SetActive(materialEnableArray[i]);
             this.m_levelTexts[i].text = suitLevel.ToString();
             // Integer division gives badge "1" for levels 0-9, "2" for 10-19, and so on.
-            string id = (Mathf.FloorToInt((float)(suitLevel / 10)) + 1).ToString();
+            string id = (suitLevel / 10 + 1).ToString();
             if (suitLevel == GameData.SuitLvMax)
             {
                 this.m_levelList[i].SetActive(true);
@@ -190,7 +187,7 @@ public class PrestartSelectSuitPage : UIPage
     public void subPageClose()
     {
         base.InputActive = true;
-        FlowManager.Instance.ReturnKeyPress = new Action(this.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = this.returnKeyPress;
         this.updateSuitInfo();
     }
 
@@ -208,15 +205,15 @@ public class PrestartSelectSuitPage : UIPage
     {
         // The suit index comes from the last character of the toggle name, e.g. "Suit3" gives 2;
         // this only works for single-digit numbers.
-        int num = int.Parse(toggle.name.Substring(toggle.name.Length - 1)) - 1;
+        int suit = int.Parse(toggle.name.Substring(toggle.name.Length - 1)) - 1;
         // The toggle fires on both select and deselect; only the newly selected one, when it
         // differs from the current suit, is acted on.
-        if (!base.InputActive || !toggle.value || num == this.m_playerData.CurSuit)
+        if (!base.InputActive || !toggle.value || suit == this.m_playerData.CurSuit)
         {
             return;
         }
         this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
-        this.m_playerData.CurSuit = int.Parse(toggle.name.Substring(toggle.name.Length - 1)) - 1;
+        this.m_playerData.CurSuit = suit;
         this.m_playerData.save();
     }
 
@@ -232,7 +229,7 @@ public class PrestartSelectSuitPage : UIPage
         this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         this.m_upgradePage.pageShow();
         this.m_upgradePage.refreshPage(suit);
-        FlowManager.Instance.ReturnKeyPress = new Action(this.m_upgradePage.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = this.m_upgradePage.returnKeyPress;
     }
 
     public void allItemPress()
@@ -243,6 +240,6 @@ public class PrestartSelectSuitPage : UIPage
         }
         this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
         this.m_allItemPage.pageShow();
-        FlowManager.Instance.ReturnKeyPress = new Action(this.m_allItemPage.returnKeyPress);
+        FlowManager.Instance.ReturnKeyPress = this.m_allItemPage.returnKeyPress;
     }
 }

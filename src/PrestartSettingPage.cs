@@ -33,7 +33,7 @@ public class PrestartSettingPage : UIPage
 		this.m_fxButton.value = GameData.m_soundEnable;
 		this.m_fxMgr = FXManager.Instance;
 		this.m_languagePage.pageInit();
-		this.m_languagePage.OnPageClose += new Action(this.subPageClose);
+		this.m_languagePage.OnPageClose += this.subPageClose;
 		this.m_versionText.text = CurrentBundleVersion.version;
 	}
 
@@ -45,7 +45,7 @@ public class PrestartSettingPage : UIPage
 
 	public void subPageClose()
 	{
-		FlowManager.Instance.ReturnKeyPress = new Action(this.returnKeyPress);
+		FlowManager.Instance.ReturnKeyPress = this.returnKeyPress;
 	}
 
 	public void closePress()
@@ -74,7 +74,7 @@ public class PrestartSettingPage : UIPage
 		this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 		GameData.m_musicEanble = this.m_musicButton.value;
 		this.m_main.setBGMEnable(GameData.m_musicEanble);
-		PlayerPrefs.SetInt(GameData.MusicKey, (!GameData.m_musicEanble) ? 0 : 1);
+		PlayerPrefs.SetInt(GameData.MusicKey, GameData.m_musicEanble ? 1 : 0);
 	}
 
 	public void fxPress()
@@ -88,13 +88,13 @@ public class PrestartSettingPage : UIPage
 		GameData.m_soundEnable = this.m_fxButton.value;
 		this.m_fxMgr.Enable = GameData.m_soundEnable;
 		this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
-		PlayerPrefs.SetInt(GameData.SoundKey, (!GameData.m_soundEnable) ? 0 : 1);
+		PlayerPrefs.SetInt(GameData.SoundKey, GameData.m_soundEnable ? 1 : 0);
 	}
 
 	public void languagePress()
 	{
 		this.m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Button_Down);
 		this.m_languagePage.pageShow();
-		FlowManager.Instance.ReturnKeyPress = new Action(this.m_languagePage.returnKeyPress);
+		FlowManager.Instance.ReturnKeyPress = this.m_languagePage.returnKeyPress;
 	}
 }

@@ -97,7 +97,7 @@ public class PrestartUpgradePage : UIPage
         m_levelText.text = (m_curLevel + 1).ToString();
 
         // which to show on level icon panel
-        string activatedPanelName = (Mathf.FloorToInt((m_curLevel + 1) / 10) + 1).ToString();
+        string activatedPanelName = ((m_curLevel + 1) / 10 + 1).ToString();
         Common.setChildInaciveButThis(m_levels, activatedPanelName);
 
         // get present suit upgrade list
@@ -201,7 +201,7 @@ public class PrestartUpgradePage : UIPage
 
             // Achievement credit is the number of levels skipped. From level 3 with a max of 10,
             // it adds 7.
-            m_playerData.setItem(17 + m_suitIndex, GameData.SuitLvMax);
+            m_playerData.setItem((int)GameData.Item.Suit1 + m_suitIndex, GameData.SuitLvMax);
 
             m_fxMgr.playAudioEffect(FXManager.AudioEffectType.Suit_Make);
             m_riceballPanel.SetActive(false);
@@ -271,7 +271,7 @@ public class PrestartUpgradePage : UIPage
         if (m_hasEnough)
         {
             // Increase suit level.
-            m_playerData.setItem(17 + m_suitIndex, m_curLevel + 1);
+            m_playerData.setItem((int)GameData.Item.Suit1 + m_suitIndex, m_curLevel + 1);
 
             // Decrease all material consumed.
             foreach(var curData in m_curLevelData.Data)

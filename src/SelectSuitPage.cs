@@ -184,13 +184,13 @@ public class SelectSuitPage : MonoBehaviour
     {
         int count = m_checkMarks.Length;
 
-        System.Collections.IList ret = m_menuPage.getMaterialEnableArray();
+        System.Collections.Generic.List<bool> materialEnableArray = m_menuPage.getMaterialEnableArray();
 
         for (int i = 0; i < count; i++)
         {
             m_checkMarks[i].renderer.enabled = (i == m_playerData.CurSuit);
             // The list must hold a bool for every suit index.
-            m_upgradeIconsInSelectPage[i].SetActive((bool)ret[i]);
+            m_upgradeIconsInSelectPage[i].SetActive(materialEnableArray[i]);
             // Assumes the suit gem types follow SUIT1 consecutively in the same order as these
             // arrays.
             int suitLevel = (int)m_playerData.getItem(GemType.SUIT1 + i);

@@ -867,7 +867,7 @@ public class StageManager : MonoBehaviour{
         data.VideoPress = m_videoPress;
         data.OnigiriUse = m_onigiriUse;
         data.StageMode = StageModeIndex;
-        data.SuitLV = playerData.getCurSuitLeve();
+        data.SuitLV = playerData.getCurSuitLevel();
         data.Coin = (int)m_rewardMgr.Coin;
         data.Items = GameData.m_gameItemFlag;
         LogManager.Instance.onceGame(data);    

@@ -70,7 +70,7 @@ public class StorePage : UIPage
 
         foreach (ClickBehaviour curItem in m_itemCBs)
         {
-            curItem.OnClick += onPurcheseItemClick;
+            curItem.OnClick += onPurchaseItemClick;
         }
     }
 
@@ -199,7 +199,7 @@ public class StorePage : UIPage
         FXManager.Instance.playAudioEffect(FXManager.AudioEffectType.Button_Down);
     }
 
-    void onPurcheseItemClick(ClickBehaviour cb)
+    void onPurchaseItemClick(ClickBehaviour cb)
     {
         // Ignored during a drag, so lifting a finger over an item does not start a purchase.
         if (!InputActive || m_scollMoving)

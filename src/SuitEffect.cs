@@ -24,7 +24,7 @@ public class SuitEffect : MonoSingleton<SuitEffect> {
 	void Start () {
         m_playerData = PlayerData.Instance;
         m_suitIndex = m_playerData.CurSuit;
-        m_lv = m_playerData.getCurSuitLeve();
+        m_lv = m_playerData.getCurSuitLevel();
         // Table is indexed by level minus 1, so a suit level of 0 reads out of range.
         m_effectList = GameData.m_suitEffectList[m_lv-1][m_suitIndex];
         IsRush = false;

@@ -45,7 +45,7 @@ public class SuitUpgradePage : MonoBehaviour {
 		}
 	}
 
-	// default call from nemu (android back key)
+	// default call from menu (android back key)
 	public void returnKeyPress(){
 		closePress (null);
 	}
@@ -55,7 +55,7 @@ public class SuitUpgradePage : MonoBehaviour {
 		m_suitName.changeSprite (m_suitIndex);
 		PlayerData pd = PlayerData.Instance;
 		// Item 17 + suitIndex stores that suit's level. Suit 2 reads item 19.
-		m_curLevel = (int)pd.getItem (17 + m_suitIndex);
+		m_curLevel = (int)pd.getItem ((int)GameData.Item.Suit1 + m_suitIndex);
 		m_nextLevel.changeSprite (m_curLevel);
 
 		int total_effet = 6;
@@ -118,7 +118,7 @@ public class SuitUpgradePage : MonoBehaviour {
 		if (m_hasEnough) {
 			PlayerData pd = PlayerData.Instance;
 			// upgrade!
-			pd.setItem (17 + m_suitIndex, m_curLevel + 1);
+			pd.setItem ((int)GameData.Item.Suit1 + m_suitIndex, m_curLevel + 1);
 			//apply material
 			foreach (MenuPage.Material data in m_curLevelData.Data) {
 				// Every listed material is deducted. The level is raised first, and both changes
